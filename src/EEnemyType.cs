@@ -1,0 +1,8 @@
+using UnityEngine;
+/// <summary>
+/// Only Monkey is listed here.
+/// </summary>
+internal enum EEnemyType
+{
+    Monkey
+}

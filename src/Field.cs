@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Field : MonoBehaviour
+{
+    [SerializeField] FieldSlot[] slot;
+    [SerializeField] IngameHand hand;
+    [SerializeField] Material mat;
+    [HideInInspector]public FieldSlot pressed;
+    public void ShowIcons(bool IsVisible)
+    {
+        // Assumes exactly two slots; any further slots are left as they are.
+        slot[0].ShowIcon(IsVisible);
+        slot[1].ShowIcon(IsVisible);
+    }
+}
