@@ -1067,9 +1067,9 @@ public class GameMaster : MonoBehaviour
     {
         if (!continuing)
             return true;
-        foreach(CustomUIButton button in option.buttons)
+        foreach(CustomUIButton uiButton in option.buttons)
         {
-            button.SetHover(false);
+            uiButton.SetHover(false);
         }
         Vector3 mousePos = Input.mousePosition;
         RaycastHit hit;

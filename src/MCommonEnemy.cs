@@ -341,7 +341,7 @@ public class MCommonEnemy : MEnemy
                 }
                 usedPosterThisSet = false;
                 ganpadCompass = false;
-                if (MLocalText.currentLocation == MLocalText.ELocal.ko)
+                if (MLocalText.currentLocation == MLocalText.ELocal.kr)
                 {
                     ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 '" + MSaver.GetKey("Compass") + "' '" + MSaver.GetKey("Poster") + "' 사용을 의심합니다.");
                 }
@@ -378,7 +378,7 @@ public class MCommonEnemy : MEnemy
                 yield return StartCoroutine(talker.Talk(EConvType.Detection));
             }
             usedPosterThisSet = false;
-            if (MLocalText.currentLocation == MLocalText.ELocal.ko)
+            if (MLocalText.currentLocation == MLocalText.ELocal.kr)
             {
                 ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 '" + MSaver.GetKey("Poster") + "' 사용을 의심합니다.");
             }
@@ -413,7 +413,7 @@ public class MCommonEnemy : MEnemy
                 yield return StartCoroutine(talker.Talk(EConvType.Detection));
             }
             ganpadCompass = false;
-            if (MLocalText.currentLocation == MLocalText.ELocal.ko)
+            if (MLocalText.currentLocation == MLocalText.ELocal.kr)
             {
                 ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 '" + MSaver.GetKey("Compass") + "' 사용을 의심합니다.");
             }
@@ -845,7 +845,7 @@ public class MCommonEnemy : MEnemy
             {
                 yield return StartCoroutine(talker.Talk(EConvType.Detection));
             }
-            if (MLocalText.currentLocation == MLocalText.ELocal.ko)
+            if (MLocalText.currentLocation == MLocalText.ELocal.kr)
             {
                 ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 " + konsolSAs + " 사용을 의심합니다.");
             }

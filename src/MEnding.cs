@@ -54,7 +54,7 @@ public class MEnding : MonoBehaviour
         }
 
         // Credits wait until the talker has emptied its queue.
-        while (talker.Istalking != MTalker.TalkerState.NoTalk)
+        while (talker.Istalking != 0)
         {
             yield return null;
         }

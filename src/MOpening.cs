@@ -97,7 +97,7 @@ public class MOpening : MonoBehaviour
         yield return new WaitForSeconds(1.0f);
         skipButton.gameObject.SetActive(true); 
         // Waits until the talker finishes its queue or MakeSkip sets skip.
-        yield return new WaitUntil(() => talker.Istalking == false || skip);
+        yield return new WaitUntil(() => talker.Istalking == 0 || skip);
         skipButton.gameObject.SetActive(false);
         if (MSaver.GetBool($"Chapter{mainGameLogic.enemy.StageNum}_SkillDiscovered", false))
         {

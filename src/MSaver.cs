@@ -33,6 +33,46 @@ public class MSaver : MonoBehaviour
 	private TextAsset keyFile;
 
 	/// <summary>
+	/// The first MSaver becomes the instance and lives across scenes. It reads back what Write
+	/// wrote (no file gives no values) and the locale table in keyFile: one row a key, then the
+	/// texts in ELocal order, split by tabs.
+	/// </summary>
+	private void Awake()
+	{
+		instance = this;
+		DontDestroyOnLoad(gameObject);
+		values = new Dictionary<string, string>();
+		string path = Application.persistentDataPath + "/DATA_Ace.dice";
+		if (File.Exists(path))
+		{
+			byte[] bytes = Convert.FromBase64String(File.ReadAllText(path));
+			RijndaelManaged rijndaelManaged = new RijndaelManaged();
+			rijndaelManaged.Mode = CipherMode.ECB;
+			rijndaelManaged.Padding = PaddingMode.PKCS7;
+			rijndaelManaged.KeySize = 128;
+			ICryptoTransform transform = rijndaelManaged.CreateDecryptor(Encoding.UTF8.GetBytes(KEY), Encoding.UTF8.GetBytes(KEY));
+			string text = Encoding.UTF8.GetString(transform.TransformFinalBlock(bytes, 0, bytes.Length));
+			foreach (string line in text.Split('\n'))
+			{
+				int colon = line.IndexOf(':');
+				if (colon > 0)
+				{
+					values[line.Substring(0, colon)] = line.Substring(colon + 1);
+				}
+			}
+		}
+		localeTexts = new Dictionary<string, List<string>>();
+		foreach (string row in keyFile.text.Split('\n'))
+		{
+			string[] cells = row.TrimEnd('\r').Split('\t');
+			if (cells.Length > 1)
+			{
+				localeTexts[cells[0]] = cells.Skip(1).ToList();
+			}
+		}
+	}
+
+	/// <summary>
 	/// Rewrites the whole file each time; a key or value containing ':' or a newline would not
 	/// survive the line format.
 	/// </summary>
@@ -89,7 +129,7 @@ public class MSaver : MonoBehaviour
 	/// Parsing uses the current culture, so a value saved under one number format may fail to parse
 	/// under another.
 	/// </summary>
-	public static int GetInt(string key, int defaultValue)
+	public static int GetInt(string key, int defaultValue = 0)
 	{
 		if (values.ContainsKey(key))
 		{
@@ -107,7 +147,7 @@ public class MSaver : MonoBehaviour
 		return defaultValue;
 	}
 
-	public static bool GetBool(string key, bool defaultValue)
+	public static bool GetBool(string key, bool defaultValue = false)
 	{
 		if (values.ContainsKey(key))
 		{

@@ -15,8 +15,8 @@ public class MSoundSettingManager : MonoBehaviour
     public void Start()
     {
         master.HandleSetToArrow(MSettingApplier.tempMaster);
-        bgm.HandleSetToArrow(MSettingApplier.Bgm);
-        sfx.HandleSetToArrow(MSettingApplier.Sfx);
+        bgm.HandleSetToArrow(MSettingApplier.tempBgm);
+        sfx.HandleSetToArrow(MSettingApplier.tempSfx);
     }
     public void SetMaster(float value)
     {

@@ -1621,7 +1621,7 @@ public class MTalker : MonoBehaviour
 
                     enemy.freeTalking = true;
 
-                    isRunning = StartCoroutine(freeTalkToastText.ShowText(temp.text[(int)MLocalText.currentLocation], 10f));
+                    isRunning = StartCoroutine(freeTalkToastText.ShowText(temp.text[(int)MLocalText.currentLocation], 10f, ClearSprite));
                 }
             }
 

@@ -194,7 +194,7 @@ public class Title : MonoBehaviour
     {
         // The community invite depends on language: Korean, Japanese, or English for everything
         // else.
-        if (MLocalText.currentLocation == MLocalText.ELocal.KO)
+        if (MLocalText.currentLocation == MLocalText.ELocal.kr)
             Application.OpenURL("https://discord.gg/ExampleInviteKo");
         else if (MLocalText.currentLocation == MLocalText.ELocal.ja)
             Application.OpenURL("https://discord.gg/ExampleInviteJa");

@@ -1,0 +1,93 @@
+// The typed commands of the start: click, hover, key, wait, show, save and quit. A click moves the
+// mouse to the named object's point on the screen, presses for one frame and releases on the next,
+// so that it goes through the game's own raycast observers.
+using System;
+using System.Linq;
+using Stubs;
+using TMPro;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public static class Commands
+    {
+        /// <summary>Runs one command line; false when the program should stop.</summary>
+        public static bool Run(string line)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return true;
+            string arg = words.Length > 1 ? words[1] : "";
+            switch (words[0])
+            {
+                case "click":
+                    if (Point(arg))
+                    {
+                        Input.PressMouse(0);
+                        Engine.Frame();
+                        Input.ReleaseMouse(0);
+                        Engine.Frame();
+                    }
+                    break;
+                case "hover":
+                    if (Point(arg))
+                        Engine.Frame();
+                    break;
+                case "key":
+                    Input.PressKey(Enum.Parse<KeyCode>(arg, true));
+                    Engine.Frame();
+                    break;
+                case "wait":
+                    Engine.RunSeconds(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                    break;
+                case "show":
+                    Show();
+                    break;
+                case "save":
+                    foreach (var pair in MSaver.values.OrderBy(p => p.Key, StringComparer.Ordinal))
+                        Console.WriteLine($"{pair.Key}={pair.Value}");
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    Console.WriteLine($"unknown command: {words[0]}");
+                    break;
+            }
+            return !Engine.QuitRequested;
+        }
+
+        /// <summary>Moves the mouse onto the named active object, through the camera whose ray reaches its collider.</summary>
+        public static bool Point(string name)
+        {
+            var target = Object.FindObjectsByType<Collider>(FindObjectsInactive.Exclude, FindObjectsSortMode.None)
+                .FirstOrDefault(c => c.name == name && c.enabled);
+            if (target == null)
+            {
+                Console.WriteLine($"no active object named {name}");
+                return false;
+            }
+            var box = target as BoxCollider;
+            Vector3 centre = target.transform.TransformPoint(box != null ? box.center : Vector3.zero);
+            var cameras = Camera.allCameras.OrderBy(c => c.gameObject.layer == LayerMask.NameToLayer("UI") ? 0 : 1);
+            foreach (var cam in cameras)
+            {
+                Vector3 screen = cam.WorldToScreenPoint(centre);
+                if (screen.z <= 0)
+                    continue;
+                Input.mousePosition = new Vector3(screen.x, screen.y, 0);
+                if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f, ~0) && hit.collider == target)
+                    return true;
+            }
+            return true;
+        }
+
+        static void Show()
+        {
+            Console.WriteLine($"scene {Engine.ActiveScene}");
+            foreach (var text in Object.FindObjectsByType<TMP_Text>(FindObjectsInactive.Exclude, FindObjectsSortMode.None))
+                if (text.text.Length > 0 && text.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0))
+                    Console.WriteLine($"  {text.name}: {text.text}");
+        }
+    }
+}
