@@ -57,7 +57,7 @@ namespace Host
             return !Engine.QuitRequested;
         }
 
-        /// <summary>Moves the mouse onto the named active object, through the camera whose ray reaches its collider.</summary>
+        /// <summary>Moves the mouse onto a point of the named active object that a camera's ray reaches first.</summary>
         public static bool Point(string name)
         {
             var target = Object.FindObjectsByType<Collider>(FindObjectsInactive.Exclude, FindObjectsSortMode.None)
@@ -68,17 +68,19 @@ namespace Host
                 return false;
             }
             var box = target as BoxCollider;
-            Vector3 centre = target.transform.TransformPoint(box != null ? box.center : Vector3.zero);
-            var cameras = Camera.allCameras.OrderBy(c => c.gameObject.layer == LayerMask.NameToLayer("UI") ? 0 : 1);
+            Vector3 centre = box != null ? box.center : Vector3.zero, size = box != null ? box.size : Vector3.one;
+            var cameras = Camera.allCameras.OrderBy(c => c.gameObject.layer == LayerMask.NameToLayer("UI") ? 0 : 1).ToList();
+            var offsets = Enumerable.Range(0, 49).Select(i => new Vector3((i % 7 - 3) / 7f, (i / 7 - 3) / 7f, 0)).OrderBy(o => o.magnitude);
             foreach (var cam in cameras)
-            {
-                Vector3 screen = cam.WorldToScreenPoint(centre);
-                if (screen.z <= 0)
-                    continue;
-                Input.mousePosition = new Vector3(screen.x, screen.y, 0);
-                if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f, ~0) && hit.collider == target)
-                    return true;
-            }
+                foreach (var offset in offsets)
+                {
+                    var local = centre + Vector3.Scale(size, offset);
+                    Vector3 screen = cam.WorldToScreenPoint(target.transform.TransformPoint(local));
+                    Input.mousePosition = new Vector3(screen.x, screen.y, 0);
+                    if (screen.z > 0 && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f, ~0) && hit.collider == target)
+                        return true;
+                }
+            Input.mousePosition = cameras.Count > 0 ? cameras[cameras.Count - 1].WorldToScreenPoint(target.transform.TransformPoint(centre)) : Vector3.zero;
             return true;
         }
 

@@ -11,7 +11,7 @@ namespace Host
     {
         public static void Register()
         {
-            Engine.RegisterScene(0, () => { Persistent(); });
+            Engine.RegisterScene(0, () => { Persistent(); TitleScene.Build(); });
         }
 
         /// <summary>MSaver with the locale table, MMainSetting, MSoundManager and MSettingApplier, made once.</summary>

@@ -2,6 +2,7 @@
 // by deltaTime / length (1 s unless the scene gives a length). The scene may declare, as the
 // controller and clips did in assets, which state a state leads to when it ends and which
 // method an animation event calls at a normalized time.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Stubs;
@@ -40,10 +41,13 @@ namespace UnityEngine
         readonly Dictionary<int, Layer> layers = new Dictionary<int, Layer>();
         readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
         readonly Dictionary<string, string> nextStates = new Dictionary<string, string>();
-        readonly List<(string state, float at, string method, object arg)> events = new List<(string, float, string, object)>();
+        readonly List<(string state, float at, Action action)> events = new List<(string, float, Action)>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
         public AnimatorUpdateMode updateMode { get; set; }
+
+        /// <summary>Scene data: the state that plays from its start whenever the animator is enabled.</summary>
+        public string defaultState { get; set; }
 
         /// <summary>Scene data: the state's clip length in seconds.</summary>
         public void SetLength(string state, float seconds) => lengths[state] = seconds;
@@ -53,7 +57,22 @@ namespace UnityEngine
 
         /// <summary>Scene data: an animation event calling a method on this object's scripts.</summary>
         public void AddEvent(string state, float normalizedTime, string method, object arg = null) =>
-            events.Add((state, normalizedTime, method, arg));
+            AddEvent(state, normalizedTime, () =>
+            {
+                foreach (var mb in GetComponents<MonoBehaviour>())
+                    if (Engine.FindMethod(mb.GetType(), method) != null)
+                        Engine.Send(mb, method, arg);
+            });
+
+        /// <summary>Scene data: what the clip does at a normalized time, such as an object it shows or hides.</summary>
+        public void AddEvent(string state, float normalizedTime, Action action) => events.Add((state, normalizedTime, action));
+
+        void OnEnable()
+        {
+            layers.Clear();
+            if (defaultState != null)
+                Play(defaultState, 0, 0);
+        }
 
         Layer Get(int layer) => layers.TryGetValue(layer < 0 ? 0 : layer, out var l) ? l : layers[layer < 0 ? 0 : layer] = new Layer();
 
@@ -113,9 +132,14 @@ namespace UnityEngine
                 l.time += deltaTime / Length(state);
                 foreach (var e in events.Where(e => e.state == state && e.at > from && e.at <= l.time).ToList())
                 {
-                    foreach (var mb in GetComponents<MonoBehaviour>())
-                        if (Engine.FindMethod(mb.GetType(), e.method) != null)
-                            Engine.Send(mb, e.method, e.arg);
+                    try
+                    {
+                        e.action();
+                    }
+                    catch (Exception ex)
+                    {
+                        Engine.Error(ex);
+                    }
                     if (l.state != state)
                         break;
                 }
