@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -31,9 +33,14 @@ public class MSettingApplier : MonoBehaviour
 
     public GameObject root;
     [SerializeField] private CanvasGroup blackFade;
+    [SerializeField] private MSettingRaycastObserver settingObserver;
     [SerializeField] private MGraphicsSettingManager graphicsSetting;
     [SerializeField] private MScreenSettingManager screenSetting;
     [SerializeField] private MSoundSettingManager soundSetting;
+    /// <summary>
+    /// The scene's own raycast observers, paused while the overlay takes the pointer.
+    /// </summary>
+    private List<MRaycastObserver> pausedObservers = new List<MRaycastObserver>();
 
     private void Awake()
     {
@@ -89,15 +96,20 @@ public class MSettingApplier : MonoBehaviour
             return;
         }
         opened = true;
+        pausedObservers = FindObjectsByType<MRaycastObserver>(FindObjectsInactive.Exclude, FindObjectsSortMode.None).Where(x => x.enabled).ToList();
+        pausedObservers.ForEach(x => x.enabled = false);
         root.SetActive(true);
+        settingObserver.OnOpen();
     }
 
     /// <summary>
-    /// Closes the overlay and keeps the values it shows.
+    /// Closes the overlay, gives the pointer back to the scene and keeps the values it shows.
     /// </summary>
     public void CloseSetting()
     {
         opened = false;
+        root.SetActive(false);
+        pausedObservers.Where(x => x != null).ToList().ForEach(x => x.enabled = true);
         MSaver.SaveString("ScreenMode", TempScreenMode);
         MSaver.SaveString("ScreenResolution", TempScreenResolution);
         MSaver.SaveInt("GraphicsLevel", tempGraphicsLevel);

@@ -169,6 +169,7 @@ namespace UnityEngine
         float? _aspect;
 
         public float fieldOfView { get; set; } = 60;
+        public float depth { get; set; }
         public float aspect { get => _aspect ?? (float)Screen.width / Screen.height; set => _aspect = value; }
         public RenderTexture targetTexture { get; set; }
 
@@ -177,7 +178,8 @@ namespace UnityEngine
         public static Camera[] allCameras => Object.FindObjectsByType<Camera>(FindObjectsInactive.Exclude, FindObjectsSortMode.None)
             .Where(c => c.enabled).ToArray();
 
-        public static Camera main => allCameras.FirstOrDefault(c => c.gameObject.tag == "MainCamera");
+        /// <summary>The MainCamera-tagged camera drawn last, the one with the highest depth.</summary>
+        public static Camera main => allCameras.Where(c => c.gameObject.tag == "MainCamera").OrderByDescending(c => c.depth).FirstOrDefault();
 
         public static void SetupCurrent(Camera cur) => current = cur;
 
