@@ -12,6 +12,8 @@ namespace Host
         public static void Register()
         {
             Engine.RegisterScene(0, () => { Persistent(); TitleScene.Build(); });
+            Engine.RegisterScene(1, () => { Persistent(); RoomScene.Build(); });
+            Engine.RegisterScene(8, () => { Persistent(); RoomScene.Build(); });
         }
 
         /// <summary>MSaver with the locale table, MMainSetting, MSoundManager and MSettingApplier, made once.</summary>
