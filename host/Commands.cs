@@ -89,7 +89,7 @@ namespace Host
             Console.WriteLine($"scene {Engine.ActiveScene}");
             foreach (var text in Object.FindObjectsByType<TMP_Text>(FindObjectsInactive.Exclude, FindObjectsSortMode.None))
                 if (text.text.Length > 0 && text.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0))
-                    Console.WriteLine($"  {text.name}: {text.text}");
+                    Console.WriteLine($"  {text.name}: {text.GetParsedText()}");
         }
     }
 }

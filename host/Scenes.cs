@@ -14,6 +14,7 @@ namespace Host
             Engine.RegisterScene(0, () => { Persistent(); TitleScene.Build(); });
             Engine.RegisterScene(1, () => { Persistent(); RoomScene.Build(); });
             Engine.RegisterScene(8, () => { Persistent(); RoomScene.Build(); });
+            Engine.RegisterScene(3, () => { Persistent(); StageScene.Build(1); });
         }
 
         /// <summary>MSaver with the locale table, MMainSetting, MSoundManager and MSettingApplier, made once.</summary>

@@ -18,6 +18,8 @@ namespace Stubs
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
+        internal static readonly List<Camera> Cameras = new List<Camera>();
+        internal static readonly List<Collider> Colliders = new List<Collider>();
         static readonly List<Coroutine> routines = new List<Coroutine>();
         static readonly List<Object> toDestroy = new List<Object>();
         static readonly Dictionary<int, Action> builders = new Dictionary<int, Action>();
@@ -45,6 +47,8 @@ namespace Stubs
                 Kill(go);
             objects.Clear();
             behaviours.Clear();
+            Cameras.Clear();
+            Colliders.Clear();
             routines.Clear();
             toDestroy.Clear();
             builders.Clear();
@@ -104,14 +108,14 @@ namespace Stubs
                         StartCoroutine((MonoBehaviour)b, e);
                 }
             }
-            Pass("Update");
+            Pass(false);
             foreach (var r in routines.ToList())
                 r.Step();
             routines.RemoveAll(r => r.done);
             foreach (var a in behaviours.OfType<Animator>().ToList())
                 if (a.enableCalled && !a.destroyed)
                     a.Update(a.FrameDelta);
-            Pass("LateUpdate");
+            Pass(true);
             foreach (var cam in Camera.allCameras)
                 UnityEngine.Rendering.RenderPipelineManager.endCameraRendering?.Invoke(default, cam);
             EndFrame();
@@ -147,11 +151,37 @@ namespace Stubs
             }
         }
 
-        static void Pass(string message)
+        /// <summary>Update or LateUpdate, through delegates made once per behaviour.</summary>
+        static void Pass(bool late)
         {
             foreach (var b in behaviours.ToList())
-                if (b is MonoBehaviour && b.started && b.enableCalled && !b.destroyed)
-                    Send(b, message);
+            {
+                if (!(b is MonoBehaviour && b.started && b.enableCalled && !b.destroyed))
+                    continue;
+                if (!b.callsResolved)
+                {
+                    b.callsResolved = true;
+                    b.updateCall = Call(b, "Update");
+                    b.lateUpdateCall = Call(b, "LateUpdate");
+                }
+                var call = late ? b.lateUpdateCall : b.updateCall;
+                if (call == null)
+                    continue;
+                try
+                {
+                    call();
+                }
+                catch (Exception e)
+                {
+                    Error(e);
+                }
+            }
+        }
+
+        static Action Call(Behaviour b, string message)
+        {
+            var m = FindMethod(b.GetType(), message);
+            return m == null || m.GetParameters().Length > 0 ? null : (Action)Delegate.CreateDelegate(typeof(Action), b, m);
         }
 
         /// <summary>Sends a message to every live behaviour, as Unity does for OnApplicationFocus.</summary>
@@ -200,6 +230,10 @@ namespace Stubs
 
         internal static void ComponentAdded(Component c)
         {
+            if (c is Camera cam)
+                Cameras.Add(cam);
+            if (c is Collider col)
+                Colliders.Add(col);
             if (c is not Behaviour b)
                 return;
             behaviours.Add(b);
@@ -300,6 +334,8 @@ namespace Stubs
                 behaviours.Remove(b);
             }
             c.destroyed = true;
+            Cameras.Remove(c as Camera);
+            Colliders.Remove(c as Collider);
             if (c is not Transform)
                 c.gameObject.components.Remove(c);
         }

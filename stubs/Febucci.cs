@@ -1,5 +1,5 @@
-// Stand-in for Febucci Text Animator: TextAnimator_TMP.textFull shows its text in the TMP text of
-// its object, and the typewriter shows text plainly, all at once.
+// Stand-in for Febucci Text Animator: TextAnimator_TMP.textFull shows its text, without its
+// animation tags, in the TMP text of its object, and the typewriter shows text plainly, all at once.
 using TMPro;
 using UnityEngine;
 
@@ -7,14 +7,18 @@ namespace Febucci.UI.Core
 {
     public abstract class TAnimCore : MonoBehaviour
     {
+        string full = "";
+
+        /// <summary>The text with its animation tags; the TMP text gets it without them.</summary>
         public string textFull
         {
-            get => GetComponent<TMP_Text>()?.text ?? "";
+            get => full;
             set
             {
+                full = value ?? "";
                 var tmp = GetComponent<TMP_Text>();
                 if (tmp != null)
-                    tmp.text = value;
+                    tmp.text = System.Text.RegularExpressions.Regex.Replace(full, "{[^}]*}", "");
             }
         }
     }

@@ -196,7 +196,8 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         private bool _enabled = true;
-        internal bool awoken, started, enableCalled;
+        internal bool awoken, started, enableCalled, callsResolved;
+        internal Action updateCall, lateUpdateCall;
 
         public bool enabled
         {

@@ -60,9 +60,9 @@ namespace UnityEngine
         {
             hitInfo = default;
             float best = maxDistance;
-            foreach (var c in Object.FindObjectsByType<Collider>(FindObjectsInactive.Exclude, FindObjectsSortMode.None))
+            foreach (var c in Stubs.Engine.Colliders)
             {
-                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0)
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.gameObject.activeInHierarchy)
                     continue;
                 if (Hit(c, ray, out float d, out Vector3 point) && d <= best)
                 {

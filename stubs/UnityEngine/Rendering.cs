@@ -175,8 +175,7 @@ namespace UnityEngine
 
         public static Camera current { get; private set; }
 
-        public static Camera[] allCameras => Object.FindObjectsByType<Camera>(FindObjectsInactive.Exclude, FindObjectsSortMode.None)
-            .Where(c => c.enabled).ToArray();
+        public static Camera[] allCameras => Engine.Cameras.Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
 
         /// <summary>The MainCamera-tagged camera drawn last, the one with the highest depth.</summary>
         public static Camera main => allCameras.Where(c => c.gameObject.tag == "MainCamera").OrderByDescending(c => c.depth).FirstOrDefault();

@@ -80,24 +80,36 @@ namespace TMPro
     public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         string _text = "";
+        string reported = "";
 
         public virtual string text
         {
             get => _text;
             set
             {
-                value ??= "";
-                if (_text == value)
-                    return;
-                _text = value;
-                if (value.Length > 0 && gameObject.activeInHierarchy)
-                    Engine.Say($"[text] {name}: {value}");
+                _text = value ?? "";
+                Report();
             }
         }
 
         public virtual Material fontMaterial { get; set; } = new Material();
 
         public void SetText(string sourceText) => text = sourceText;
+
+        /// <summary>The text as shown, without its rich-text tags.</summary>
+        public string GetParsedText() => System.Text.RegularExpressions.Regex.Replace(_text, "<[^>]*>", "");
+
+        protected virtual void OnEnable() => Report();
+
+        /// <summary>Tells the host's transcript of a text that shows anew on an active object.</summary>
+        void Report()
+        {
+            string shown = GetParsedText();
+            if (shown.Length == 0 || shown == reported || !gameObject.activeInHierarchy)
+                return;
+            reported = shown;
+            Engine.Say($"[text] {name}: {shown}");
+        }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
