@@ -1,0 +1,99 @@
+using System.Linq;
+using Steamworks;
+using Stubs;
+using Xunit;
+
+namespace Tests
+{
+    public class StageTests
+    {
+        /// <summary>A chapter scene started from a save that holds the given values.</summary>
+        internal static Session Stage(int scene, params (string key, object value)[] saved)
+        {
+            var game = new Session();
+            foreach (var (key, value) in saved)
+                MSaver.SaveString(key, value.ToString());
+            MSaver.instance.Write();
+            return game.Restart(scene);
+        }
+
+        [Fact]
+        public void J9_TheOpeningTalkGoesOnByKeysOrIsSkippedThenRoundOneStarts()
+        {
+            var game = new Session(3);
+            game.Run("wait 3");
+            Assert.True(game.Said("OpeningText: The room smells of old paper and dice."));
+            Assert.False(game.Said("OpeningText: A table waits"));
+            game.Run("key Return", "wait 1.5");
+            Assert.True(game.Said("OpeningText: A table waits, with two cards for each player."));
+            game.Run("key E", "wait 1.5");
+            Assert.True(game.Said("OpeningText: Win the dice, and you may leave."));
+
+            game = new Session(3);
+            game.Run("wait 3", "click Skip", "wait 3", "key Return", "wait 1", "key Return", "wait 1", "key Return", "wait 1", "key Return", "wait 4");
+            Assert.False(game.Said("OpeningText: A table waits"));
+            Assert.True(game.Said("RoundSub: Round start"));
+            Assert.Equal(1, TitleTests.Find<MMainGameLogic>().CurrentRound);
+        }
+
+        [Fact]
+        public void J12_TheTalkShowsItsLinesInOrderAndItsCommandsTakeEffect()
+        {
+            var game = new Session(3);
+            game.Run("wait 3", "click Skip", "wait 0.5");
+            var spot = TitleTests.Find<UnityEngine.Transform>("SpotLight");
+            Assert.Equal(65, spot.localEulerAngles.x, 1);
+            game.Run("wait 3");
+            Assert.True(game.Said("NarrativeText: A monkey steps out of the dark."));
+            Assert.Equal(5, spot.localEulerAngles.x, 1);
+            Assert.False(game.Said("EnemyText: Welcome."));
+            game.Run("click Barrier", "wait 1.5");
+            Assert.True(game.Said("EnemyText: Welcome. Sit down and play with me."));
+            Assert.False(game.Said("EnemyText: Two cards each set."));
+            game.Run("key Return", "wait 1.5");
+            Assert.True(game.Said("EnemyText: Two cards each set. Beat mine and take my dice."));
+            game.Run("key Return", "wait 4");
+            Assert.Equal(0, TitleTests.Find<MTalker>().Istalking);
+            Assert.True(game.Said("RoundSub: Round start"));
+        }
+
+        [Fact]
+        public void J3_ContinueOpensTheSavedChapterAtTheSavedRoundWithoutItsOpening()
+        {
+            var game = new Session(3);
+            Bot.Play(game, win: true, stop: () => TitleTests.Find<MMainGameLogic>().CurrentRound == 2);
+            Assert.Equal(1, MSaver.GetInt("Chapter1_Round"));
+            int setWins = MSaver.GetInt("Chapter1_SetWin1");
+            game = game.Restart();
+            game.Run("wait 14", "click Card3", "wait 2");
+            Assert.Equal(3, Engine.ActiveScene);
+            game.Run("wait 4");
+            Assert.False(game.Said("OpeningText:"));
+            Assert.Equal(2, TitleTests.Find<MMainGameLogic>().CurrentRound);
+            Assert.Equal(setWins, TitleTests.Find<MTalker>().GetConversationCount(EConvType.SetWin1));
+        }
+
+        [Fact]
+        public void J10_AMatchWonInItsLastRoundRunsTheWinCommandsAndLeavesForTheRoom()
+        {
+            var game = Stage(3, ("Chapter1_Round", 2), ("Chapter1_RoundScore", 1));
+            Bot.Play(game, win: true);
+            Assert.Equal(1, Engine.ActiveScene);
+            Assert.True(game.Said("[text] EnemyText: You beat me. Take the dice and go."));
+            Assert.True(MSaver.GetBool("ClearedStageNum1"));
+            Assert.True(MSaver.GetBool("SpecialDice3") && MSaver.GetBool("SpecialDice4"));
+            Assert.True(SteamUserStats.GetAchievement("DiceEater_MonkeyHunter", out bool achieved) && achieved);
+        }
+
+        [Fact]
+        public void J10_AMatchLostInItsLastRoundCountsTheLossAndRestartsTheChapter()
+        {
+            var game = Stage(3, ("Chapter1_Round", 2), ("Chapter1_RoundScore", -1));
+            Bot.Play(game, win: false, stop: () => game.Lines.Count(l => l == "[scene] 3") > 1);
+            Assert.Equal(3, Engine.ActiveScene);
+            Assert.Equal(2, game.Lines.Count(l => l == "[scene] 3"));
+            Assert.Equal(1, MSaver.GetInt("Chapter1_LoseCount"));
+            Assert.True(game.Said("[text] NarrativeText: You sit down to try again."));
+        }
+    }
+}
