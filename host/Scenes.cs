@@ -14,7 +14,11 @@ namespace Host
             Engine.RegisterScene(0, () => { Persistent(); TitleScene.Build(); });
             Engine.RegisterScene(1, () => { Persistent(); RoomScene.Build(); });
             Engine.RegisterScene(8, () => { Persistent(); RoomScene.Build(); });
-            Engine.RegisterScene(3, () => { Persistent(); StageScene.Build(1); });
+            for (int stage = 0; stage < 6; stage++)
+            {
+                int stageNum = stage;
+                Engine.RegisterScene(stageNum + 2, () => { Persistent(); StageScene.Build(stageNum); });
+            }
         }
 
         /// <summary>MSaver with the locale table, MMainSetting, MSoundManager and MSettingApplier, made once.</summary>

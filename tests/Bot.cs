@@ -15,8 +15,9 @@ namespace Tests
 
         static bool Shown(string name) => Active<Collider>().Any(c => c.name == name && c.enabled);
 
-        /// <summary>Plays until the scene changes or stop holds. To win it shows its cards (the
-        /// monkey reads hidden ones) and swaps when that beats the enemy's cards.</summary>
+        /// <summary>Plays until the scene changes or stop holds. To win it shows its cards to the
+        /// monkey (which reads hidden ones) and hides them from the others, and swaps when that
+        /// beats the enemy's cards.</summary>
         public static void Play(Session game, bool win, float seconds = 2000, Func<bool> stop = null)
         {
             int scene = Engine.ActiveScene;
@@ -37,7 +38,11 @@ namespace Tests
                 else if (talker != null && talker.Istalking != 0)
                     game.Run("key Return");
                 else if (dice.Count > 0 && dice.All(d => Mathf.Abs(d.transform.localPosition.y) < 1.5f))
-                    game.Run("click " + dice[0].name);
+                {
+                    var crow = dice.FirstOrDefault(d => d.Type == MDice.EDiceType.SpecialCrow);
+                    bool rolling = dice[0].owner == player && phase != EPhase.RoundStanby;
+                    game.Run("click " + (win && rolling && enemy.StageNum == 3 && crow != null ? crow : dice[0]).name);
+                }
                 else if (player != null && phase == EPhase.StartCardSelect)
                     PlaceCards(game, player, win);
                 else if (player != null && phase == EPhase.CardChange && Shown("Bell"))
@@ -95,7 +100,8 @@ namespace Tests
                 if (card == null)
                     return;
                 game.Run("click " + card.name, "wait 0.2", "click " + (i == 0 ? "LeftSlot" : "RightSlot"), "wait 0.2");
-                if (win)
+                int stage = Active<MEnemy>()[0].StageNum;
+                if (win && (stage == 1 || (stage == 2 && i == 0)))
                     game.Run("click " + (i == 0 ? "LeftSlot" : "RightSlot"), "wait 0.2", "click FirstOption", "wait 0.2");
                 return;
             }

@@ -22,13 +22,13 @@ namespace Tests
         public readonly List<string> Lines = new List<string>();
         public readonly string SaveDir;
 
-        public Session(int scene = 0, string saveDir = null)
+        public Session(int scene = 0, string saveDir = null, int seed = 1)
         {
             SaveDir = saveDir ?? Directory.CreateTempSubdirectory("game").FullName;
             foreach (var (field, value) in statics)
                 field.SetValue(null, value);
             Engine.Reset();
-            UnityEngine.Random.InitState(1);
+            UnityEngine.Random.InitState(seed);
             Application.persistentDataPath = SaveDir;
             Engine.Say = Lines.Add;
             Scenes.Register();
@@ -37,7 +37,7 @@ namespace Tests
         }
 
         /// <summary>The program started again on the same save folder.</summary>
-        public Session Restart(int scene = 0) => new Session(scene, SaveDir);
+        public Session Restart(int scene = 0, int seed = 1) => new Session(scene, SaveDir, seed);
 
         public void Run(params string[] commands)
         {

@@ -8,13 +8,15 @@ namespace Tests
     public class StageTests
     {
         /// <summary>A chapter scene started from a save that holds the given values.</summary>
-        internal static Session Stage(int scene, params (string key, object value)[] saved)
+        internal static Session Stage(int scene, params (string key, object value)[] saved) => Stage(scene, 1, saved);
+
+        internal static Session Stage(int scene, int seed, params (string key, object value)[] saved)
         {
             var game = new Session();
             foreach (var (key, value) in saved)
                 MSaver.SaveString(key, value.ToString());
             MSaver.instance.Write();
-            return game.Restart(scene);
+            return game.Restart(scene, seed);
         }
 
         [Fact]

@@ -1,0 +1,65 @@
+using System.Linq;
+using Steamworks;
+using Stubs;
+using Xunit;
+using static Tests.TitleTests;
+
+namespace Tests
+{
+    public class ChapterTests
+    {
+        /// <summary>A chapter started at its deciding third round.</summary>
+        static Session Decider(int stage, int seed) =>
+            StageTests.Stage(stage + 2, seed, ($"Chapter{stage}_Round", 2), ($"Chapter{stage}_RoundScore", 0));
+
+        [Fact]
+        public void Chapter1_TheTutorialTalkDrivesTheTableThenOneRoundEndsIt()
+        {
+            var game = new Session(2);
+            Bot.Play(game, win: true);
+            Assert.Equal(1, Engine.ActiveScene);
+            Assert.True(game.Said("[text] NarrativeText: The lesson is over."));
+            Assert.True(game.Said("[SFX] Dice_1"));
+            Assert.True(MSaver.GetBool("ClearedStageNum0"));
+            Assert.Equal(1, MSaver.GetInt("TempStage"));
+        }
+
+        [Theory]
+        [InlineData(2)]
+        [InlineData(4)]
+        public void Chapters3And5_LostCountTheLossAndRestart(int stage)
+        {
+            var game = Decider(stage, 1);
+            Bot.Play(game, win: true, stop: () => game.Lines.Count(l => l == $"[scene] {stage + 2}") > 1);
+            Assert.Equal(1, MSaver.GetInt($"Chapter{stage}_LoseCount"));
+            Assert.Equal(stage + 2, Engine.ActiveScene);
+            Assert.True(game.Said("[text] EnemyText: I win. Your dice are mine."));
+        }
+
+        [Fact]
+        public void Chapter4_IsWonToTheRoomWithTheCrowDie()
+        {
+            var game = Decider(3, 1);
+            Bot.Play(game, win: true);
+            Assert.Equal(1, Engine.ActiveScene);
+            Assert.True(MSaver.GetBool("ClearedStageNum3"));
+            Assert.True(MSaver.GetBool("SpecialDice7") && MSaver.GetBool("SpecialDice8"));
+            Assert.True(SteamUserStats.GetAchievement("DiceEater_EagleHunter", out bool achieved) && achieved);
+        }
+
+        [Fact]
+        public void Chapter6_WonLeadsToTheEndingAndLostStartsAgainWithoutCounting()
+        {
+            var game = Decider(5, 2);
+            Bot.Play(game, win: true, stop: () => Find<UnityEngine.Transform>("Ending").gameObject.activeSelf);
+            Assert.True(MSaver.GetBool("ClearedStageNum5"));
+            Assert.Equal(-1, MSaver.GetInt("RecentStage"));
+            Assert.Equal(0, MSaver.GetInt("TempStage"));
+
+            game = Decider(5, 1);
+            Bot.Play(game, win: true, stop: () => game.Lines.Count(l => l == "[scene] 7") > 1);
+            Assert.Equal(7, Engine.ActiveScene);
+            Assert.False(MSaver.values.ContainsKey("Chapter5_LoseCount"));
+        }
+    }
+}
