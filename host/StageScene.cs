@@ -189,6 +189,7 @@ namespace Host
             memo.Set("player", player).Set("text", Text("MemoText", memo.transform)).Set("canvasGroup", memoGroup)
                 .Set("pivotTrs", Obj("MemoPivot", subUI.transform, new Vector3(0, 0, -3.5f)).transform);
             var book = Book(ui, subUI, out var bookBack);
+            talker.Set("mbook", book);
             subUI.Set("publisher", publisher).Set("buttonRoot", buttonRoot).Set("memoRoot", optionsParent)
                 .Set("infoUI", book).Set("memoUI", memo).Set("talker", talker)
                 .Set("firstButton", optionButtons[0]).Set("secondButton", optionButtons[1]).Set("thirdButton", optionButtons[2]);

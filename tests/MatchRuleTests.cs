@@ -13,18 +13,18 @@ namespace Tests
 {
     public class MatchRuleTests
     {
-        static MMainGameLogic Logic => Find<MMainGameLogic>();
+        internal static MMainGameLogic Logic => Find<MMainGameLogic>();
 
-        /// <summary>Chapter 2 resumed at round 2 and played to the first card select.</summary>
-        static Session AtCardSelect()
+        /// <summary>A chapter resumed at round 2 and played to the first card select.</summary>
+        internal static Session AtCardSelect(int stage = 1)
         {
-            var game = StageTests.Stage(3, ("Chapter1_Round", 1));
+            var game = StageTests.Stage(stage + 2, ($"Chapter{stage}_Round", 1));
             Bot.Play(game, win: true, stop: () => MMainGameLogic.currentPhase == EPhase.StartCardSelect && Logic.thinkingUI.activeSelf);
             return game;
         }
 
-        /// <summary>Runs one of the game logic's own coroutines to its end, answering dice picks as a player.</summary>
-        static void Run(Session game, string coroutine, params object[] args)
+        /// <summary>Runs one of the game logic's own coroutines to its end, answering dice picks and talk as a player.</summary>
+        internal static void Run(Session game, string coroutine, params object[] args)
         {
             bool done = false;
             var routine = (IEnumerator)typeof(MMainGameLogic).GetMethod(coroutine, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Logic, args);
@@ -35,6 +35,8 @@ namespace Tests
                     .FirstOrDefault(b => b.transform.parent.name == "DiceSelection" && b.GetComponent<MVirtualButton>().enabled);
                 if (dice != null && Mathf.Abs(dice.transform.localPosition.y) < 1.5f)
                     game.Run("click " + dice.name);
+                else if (Find<MTalker>().Istalking != 0)
+                    game.Run("key Return");
                 Engine.RunSeconds(0.1f);
             }
             Assert.True(done);

@@ -38,12 +38,12 @@ namespace Tests
             Assert.Equal(-1, MSaver.GetInt("RecentStage"));
 
             MSaver.SaveInt("Chapter1_Round", 2);
-            MSaver.SaveInt("Chapter1_EnemyPageCount", 3);
+            MSaver.SaveInt("Chapter1_LoseCount", 3);
             game.Run("click Enter", "wait 1.5");
             Assert.Equal(3, Engine.ActiveScene);
             Assert.Equal(1, MSaver.GetInt("RecentStage"));
             Assert.False(MSaver.values.ContainsKey("Chapter1_Round"));
-            Assert.Equal(3, MSaver.GetInt("Chapter1_EnemyPageCount"));
+            Assert.Equal(3, MSaver.GetInt("Chapter1_LoseCount"));
 
             game = Room(1, ("RecentStage", 3));
             Assert.Equal("Chapter 4", Chapter);
