@@ -55,6 +55,10 @@ namespace Host
             var sculpture1 = MapButton("Sculpture1", ui, new Vector3(7, 3, 0), "MapEnemySculpture", subUI, () => talker.Interaction(300));
             var frame0 = MapButton("Frame0", ui, new Vector3(-7, 1, 0), "MapFrame", subUI, () => talker.Interaction(400));
             var frame1 = MapButton("Frame1", ui, new Vector3(7, 1, 0), "MapFrame", subUI, () => talker.Interaction(400));
+            var mask = Button<MVirtualButton>("Mask", ui, new Vector3(0, 4.5f, 0), new Vector3(1, 0.6f, 0.1f));
+            On(mask, "_clickEvent", () => talker.Interaction(100));
+            var body = Button<MVirtualButton>("EnemyBody", ui, new Vector3(0, 3.5f, 0), new Vector3(2, 1, 0.1f));
+            On(body, "_clickEvent", () => talker.Interaction(200));
 
             // Dice: the buttons to pick from, their labels, and the two thrown dice.
             var selection = Obj("DiceSelection", ui, new Vector3(0, 1.5f, -2)).transform;
@@ -154,7 +158,7 @@ namespace Host
                 .Set("tempUI", Obj("TempUI", ui, false)).Set("ClearSprite", clear).Set("SelectionUI", selectionUI)
                 .Set("barrier", barrier).Set("tutorial1cg", tutorial1).Set("tutorialP2", Obj("TutorialP2", ui, false))
                 .Set("answer", answer).Set("ending", Obj("Ending", root, false))
-                .Set("enemyStaff", new CanvasGroup[0]).Set("staffPage", Obj("StaffPage", ui, false))
+                .Set("enemyStaff", new CanvasGroup[0]).Set("staffPage", Obj("StaffItemPage", ui, false))
                 .Set("glove", Obj("GloveStaff", ui, false)).Set("UseStaff", Obj("UseStaff", ui, false));
 
             // The enemy's figures and mana.
@@ -559,17 +563,12 @@ namespace Host
             var tablePage = Obj("TablePage", bt).AddComponent<TablePage>().Set("pageIdx", 1).Set("hoverObj", Obj("TableMark", bt));
             Text("TablePageText", tablePage.transform, "Book_Table");
             var enemyPage = Obj("EnemyPage", bt, false).AddComponent<EnemyPage>();
-            var slider = Button<MEnemyPageSliderButton>("EnemySlider", enemyPage.transform, new Vector3(4, 0, 0), new Vector3(0.3f, 3, 0.1f), "UI");
-            slider.gameObject.AddComponent<RectTransform>();
-            slider.Set("handle", Obj("SliderHandle", slider.transform).AddComponent<RectTransform>())
-                .Set("upButton", Button<MVirtualButton>("SliderUp", enemyPage.transform, new Vector3(4, 2, 0), new Vector3(0.3f, 0.3f, 0.1f), "UI"))
-                .Set("downButton", Button<MVirtualButton>("SliderDown", enemyPage.transform, new Vector3(4, -2, 0), new Vector3(0.3f, 0.3f, 0.1f), "UI"))
-                .Set("maxValue", 1f).Set("clickValue", 0.1f).Set("minPosition", -100f).Set("maxPosition", 100f);
+            var slider = Slider("EnemySlider", enemyPage.transform);
             var infoBox = Obj("InfoBox", enemyPage.transform).AddComponent<RectTransform>();
             var infoTexts = Enumerable.Range(0, 8).Select(i =>
             {
                 var detail = Button<MDetailButton>($"Info{i}", infoBox, new Vector3(-1, 2 - 0.5f * i, 0), Vector3.one, "UI");
-                detail.gameObject.AddComponent<RectTransform>();
+                detail.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(4, 0.4f);
                 detail.enabled = false;
                 On(detail, "_hoverEvent", () => subUI.OpenMemo(detail));
                 On(detail, "_unHoverEvent", subUI.CloseMemo);
@@ -578,26 +577,48 @@ namespace Host
             enemyPage.Set("pageIdx", 0).Set("hoverObj", Obj("EnemyMark", bt, false)).Set("infoTexts", infoTexts)
                 .Set("manaText", Text("ManaText", enemyPage.transform)).Set("slider", slider)
                 .Set("contect", infoBox).Set("infoBox", infoBox);
+            var staffPage = Obj("StaffPage", bt, false).AddComponent<StaffPage>();
+            var staffBox = Obj("StaffBox", staffPage.transform).AddComponent<RectTransform>();
+            Text("StaffText", staffBox, "Book_Staff");
+            staffPage.Set("pageIdx", 2).Set("hoverObj", Obj("StaffMark", bt, false))
+                .Set("slider", Slider("StaffSlider", staffPage.transform)).Set("rectMaskBox", Obj("StaffMask", staffPage.transform).AddComponent<RectTransform>())
+                .Set("infoBox", staffBox).Set("content", staffBox);
             var previous = Button<MVirtualButton>("PreviousPage", bt, new Vector3(-5, -3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
             var next = Button<MVirtualButton>("NextPage", bt, new Vector3(5, -3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
-            var enemyMark = Button<MVirtualButton>("EnemyPageMark", bt, new Vector3(5, 3, 0), new Vector3(1, 0.6f, 0.1f), "UI", false);
-            var tableMark = Button<MVirtualButton>("TablePageMark", bt, new Vector3(5, 2, 0), new Vector3(1, 0.6f, 0.1f), "UI");
             On(previous, "_clickEvent", book.PreviousPage);
             On(next, "_clickEvent", book.NextPage);
-            On(enemyMark, "_clickEvent", () => book.SetPage(0));
-            On(tableMark, "_clickEvent", () => book.SetPage(1));
+            var marks = new[] { ("EnemyPageMark", 0, false), ("TablePageMark", 1, true), ("StaffPageMark", 2, true) }.Select(m =>
+            {
+                var (name, index, active) = m;
+                var mark = Button<MVirtualButton>(name, bt, new Vector3(5.5f, 3 - index, 0), new Vector3(1, 0.6f, 0.1f), "UI", active);
+                Text(name + "Label", mark.transform, $"Book_Mark{index}");
+                On(mark, "_clickEvent", () => book.SetPage(index));
+                return mark;
+            }).ToArray();
+            var enemyMark = marks[0];
             tablePage.Set("enemyPageButton", enemyMark);
             back = Button<MVirtualButton>("BookBack", bt, new Vector3(-5, 3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
             Text("BookBackLabel", back.transform, "Stage_Back");
             On(back, "_clickEvent", subUI.CloseUI);
             var refresh = Obj("Refresh", bt);
-            return book.Set("page", new List<Page> { tablePage }).Set("enemyInfoKeys", EnemyInfos()).Set("enemyPage", enemyPage)
+            return book.Set("page", new List<Page> { tablePage, staffPage }).Set("enemyInfoKeys", EnemyInfos()).Set("enemyPage", enemyPage)
                 .Set("previousPageButton", previous.gameObject).Set("nextPageButton", next.gameObject)
                 .Set("enemyPageButton", enemyMark.gameObject)
                 .Set("snakeProfilObj", Obj("SnakeProfile", bt, false)).Set("monkeyProfilObj", Obj("MonkeyProfile", bt, false))
                 .Set("foxProfilObj", Obj("FoxProfile", bt, false)).Set("eagleProfilObj", Obj("EagleProfile", bt, false))
                 .Set("wolfProfilObj", Obj("WolfProfile", bt, false)).Set("refreshObj", refresh).Set("refreshObj2", Obj("Refresh2", bt))
                 .Set("dataUpdateAnim", refresh.AddComponent<Animator>()).Set("tutorialArrow", Obj("TutorialArrow", bt).transform);
+        }
+
+        /// <summary>A scroll bar with up and down arrows beside a page.</summary>
+        static MEnemyPageSliderButton Slider(string name, Transform page)
+        {
+            var slider = Button<MEnemyPageSliderButton>(name, page, new Vector3(4, 0, 0), new Vector3(0.3f, 3, 0.1f), "UI");
+            slider.gameObject.AddComponent<RectTransform>();
+            return slider.Set("handle", Obj(name + "Handle", slider.transform).AddComponent<RectTransform>())
+                .Set("upButton", Button<MVirtualButton>(name + "Up", page, new Vector3(4, 2, 0), new Vector3(0.3f, 0.3f, 0.1f), "UI"))
+                .Set("downButton", Button<MVirtualButton>(name + "Down", page, new Vector3(4, -2, 0), new Vector3(0.3f, 0.3f, 0.1f), "UI"))
+                .Set("maxValue", 1f).Set("clickValue", 0.1f).Set("minPosition", -100f).Set("maxPosition", 100f);
         }
 
         /// <summary>The enemy info entries the notebook can collect, by index.</summary>
