@@ -14,11 +14,12 @@ namespace Host
             Engine.RegisterScene(0, () => { Persistent(); TitleScene.Build(); });
             Engine.RegisterScene(1, () => { Persistent(); RoomScene.Build(); });
             Engine.RegisterScene(8, () => { Persistent(); RoomScene.Build(); });
-            for (int stage = 0; stage < 6; stage++)
+            for (int stage = 0; stage < 12; stage++)
             {
                 int stageNum = stage;
-                Engine.RegisterScene(stageNum + 2, () => { Persistent(); StageScene.Build(stageNum); });
+                Engine.RegisterScene(stageNum < 6 ? stageNum + 2 : stageNum + 3, () => { Persistent(); StageScene.Build(stageNum); });
             }
+            Engine.RegisterScene(16, () => { Persistent(); StageScene.Build(12); });
         }
 
         /// <summary>MSaver with the locale table, MMainSetting, MSoundManager and MSettingApplier, made once.</summary>

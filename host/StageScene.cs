@@ -21,8 +21,18 @@ namespace Host
     {
         static readonly Sprite clear = new Sprite { name = "Clear" };
 
+        /// <summary>The staff items each EX opponent holds, which its reasoning notebook asks for.</summary>
+        static readonly Dictionary<int, EStaff[]> staffs = new Dictionary<int, EStaff[]>
+        {
+            [6] = new[] { EStaff.Glass }, [7] = new[] { EStaff.Compass }, [8] = new[] { EStaff.Poster },
+            [9] = new[] { EStaff.Clock }, [10] = new[] { EStaff.Glass, EStaff.Poster }, [11] = new[] { EStaff.Compass, EStaff.Clock },
+        };
+
+        /// <summary>A part-1 chapter (StageNum 0-5), an EX chapter (6-11) against MCommonEnemy, or the
+        /// finale (12), which starts at its end.</summary>
         public static void Build(int stageNum)
         {
+            bool ex = stageNum >= 6;
             var root = Obj("StageScene").transform;
             var camera = Camera("Main Camera", root, new Vector3(0, 0, -10));
             camera.gameObject.tag = "MainCamera";
@@ -42,8 +52,11 @@ namespace Host
 
             var talker = Obj("Talker", ui).AddComponent<MTalker>();
             var player = Obj("Player", ui).AddComponent<MPlayer>();
-            var enemy = Obj("Enemy", ui).AddComponent<MEnemy>();
+            var enemyObject = Obj("Enemy", ui);
+            var enemy = ex ? enemyObject.AddComponent<MCommonEnemy>() : enemyObject.AddComponent<MEnemy>();
             enemy.StageNum = stageNum;
+            game.modeC2 = ex;
+            game.isToEnd = stageNum == 12;
             var subUI = Obj("SubUI", ui).AddComponent<MSubUI>();
 
             // The player's side; its field is rectUI, whose buttons are on during card select.
@@ -158,8 +171,7 @@ namespace Host
                 .Set("tempUI", Obj("TempUI", ui, false)).Set("ClearSprite", clear).Set("SelectionUI", selectionUI)
                 .Set("barrier", barrier).Set("tutorial1cg", tutorial1).Set("tutorialP2", Obj("TutorialP2", ui, false))
                 .Set("answer", answer).Set("ending", Obj("Ending", root, false))
-                .Set("enemyStaff", new CanvasGroup[0]).Set("staffPage", Obj("StaffItemPage", ui, false))
-                .Set("glove", Obj("GloveStaff", ui, false)).Set("UseStaff", Obj("UseStaff", ui, false));
+                .Set("enemyStaff", Enumerable.Range(6, 7).Select(i => EnemyStaff($"EnemyStaff{i}", ui)).ToArray());
 
             // The enemy's figures and mana.
             var spot = Obj("SpotLight", enemy.transform).transform;
@@ -176,6 +188,15 @@ namespace Host
                 .Set("ownerSpineAnimOther", Obj("OwnerSpineOther", enemy.transform).AddComponent<Animator>())
                 .Set("sculpture0", sculpture0).Set("sculpture1", sculpture1).Set("frame0", frame0).Set("frame1", frame1);
             enemy.gloveObj = Obj("Glove", enemy.transform, false);
+            if (enemy is MCommonEnemy common)
+            {
+                if (staffs.TryGetValue(stageNum, out var held))
+                    common.havedStaff.AddRange(held);
+                common.ganpa = Obj("Detection", ui, false);
+                common.ganpa.AddComponent<Animator>();
+                for (int i = 0; i < 3; i++)
+                    Text($"DetectionText{i}", common.ganpa.transform);
+            }
             player.Set("sculpture0", sculpture0).Set("sculpture1", sculpture1).Set("frame0", frame0).Set("frame1", frame1)
                 .Set("enemy", enemy);
 
@@ -192,10 +213,21 @@ namespace Host
             memoGroup.alpha = 0;
             memo.Set("player", player).Set("text", Text("MemoText", memo.transform)).Set("canvasGroup", memoGroup)
                 .Set("pivotTrs", Obj("MemoPivot", subUI.transform, new Vector3(0, 0, -3.5f)).transform);
-            var book = Book(ui, subUI, out var bookBack);
-            talker.Set("mbook", book);
+            MVirtualButton bookBack;
+            if (ex)
+            {
+                var book2 = Book2(ui, subUI, (MCommonEnemy)enemy, out bookBack);
+                talker.Set("mbook2", book2);
+                subUI.Set("infoUI2", book2);
+            }
+            else
+            {
+                var book = Book(ui, subUI, out bookBack);
+                talker.Set("mbook", book);
+                subUI.Set("infoUI", book);
+            }
             subUI.Set("publisher", publisher).Set("buttonRoot", buttonRoot).Set("memoRoot", optionsParent)
-                .Set("infoUI", book).Set("memoUI", memo).Set("talker", talker)
+                .Set("memoUI", memo).Set("talker", talker)
                 .Set("firstButton", optionButtons[0]).Set("secondButton", optionButtons[1]).Set("thirdButton", optionButtons[2]);
             var bookButton = Button<MVirtualButton>("Book", ui, new Vector3(-8, 3.5f, -1), new Vector3(1, 0.6f, 0.1f));
             Text("BookLabel", bookButton.transform, "Stage_Book");
@@ -222,14 +254,34 @@ namespace Host
                 .Set("answerAnim", answer);
             SetList(game, "diceContextDict", diceLabels);
 
+            // The staff items of the EX chapters: the staff button, its page, the finale's page, the
+            // glove, and the EX tutorial.
+            var staffPage = StaffItems("StaffItemPage", ui, player, talker, thinking, false, out var staffClose);
+            var staffButton = Button<MVirtualButton>("Staff", ui, new Vector3(-8, 2.5f, -1), new Vector3(1, 0.6f, 0.1f), "Button", ex && stageNum != 6);
+            var manaStaff = staffButton.gameObject.AddComponent<MManaStaff>()
+                .Set("sprites", Sprites("StaffCool", 4)).Set("image", staffButton.gameObject.AddComponent<Image>()).Set("staffPage", staffPage);
+            staffPage.Set("manaStaffButton", manaStaff);
+            var useStaff = Obj("UseStaff", ui, false);
+            StaffItems("FinalStaffPage", useStaff.transform, player, talker, thinking, true, out _).Set("manaStaffButton", manaStaff);
+            var glove = Obj("GloveStaff", ui, false);
+            Obj("GloveAnimation", glove.transform).AddComponent<Animator>();
+            talker.Set("staffPage", staffPage.gameObject).Set("glove", glove).Set("UseStaff", useStaff)
+                .Set("tutorialP2", TutorialP2(ui));
+            if (ex)
+            {
+                player.Set("manaStaff", manaStaff);
+                game.Set("manaStaffButton", manaStaff);
+                observer.Set("staffBack", staffClose);
+            }
+
             // The opening, over the main prefab until it fades.
             var opening = Obj("Opening", root).AddComponent<MOpening>();
             var cover = opening.gameObject.AddComponent<CanvasGroup>();
             var skip = Button<MVirtualButton>("Skip", opening.transform, new Vector3(7, -4, -8), new Vector3(1.5f, 0.6f, 0.1f), "UI");
             Text("SkipLabel", skip.transform, "Stage_Skip");
             var script = Data($"opening{stageNum}.tsv");
-            opening.Set("mainPrefab", main).Set("canvasGroup", cover).Set("preOpening", new[] { script, script, script, script, script })
-                .Set("ClearSprite", clear).Set("talker", talker);
+            opening.Set("mainPrefab", main).Set("canvasGroup", cover).Set("ClearSprite", clear).Set("talker", talker).Set("isNewSystem", ex)
+                .Set("preOpening", ex ? new[] { script } : new[] { script, script, script, script, script });
         }
 
         /// <summary>Hand, pocket, dice profile and field of one side; the player's hand cards and slots are buttons.</summary>
@@ -619,6 +671,96 @@ namespace Host
                 .Set("upButton", Button<MVirtualButton>(name + "Up", page, new Vector3(4, 2, 0), new Vector3(0.3f, 0.3f, 0.1f), "UI"))
                 .Set("downButton", Button<MVirtualButton>(name + "Down", page, new Vector3(4, -2, 0), new Vector3(0.3f, 0.3f, 0.1f), "UI"))
                 .Set("maxValue", 1f).Set("clickValue", 0.1f).Set("minPosition", -100f).Set("maxPosition", 100f);
+        }
+
+        /// <summary>The reasoning notebook of the EX chapters: one page marks the items the opponent may
+        /// hold (empty, O, X) and sends the guess, the other is the table.</summary>
+        static MBook2 Book2(Transform parent, MSubUI subUI, MCommonEnemy enemy, out MVirtualButton back)
+        {
+            var book = Obj("BookUI", parent, new Vector3(0, 0, -4), false).AddComponent<MBook2>();
+            var bt = book.transform;
+            var reasonPage = Obj("ReasonPage", bt).AddComponent<Page>().Set("pageIdx", 0).Set("hoverObj", Obj("ReasonMark", bt));
+            var tablePage = Obj("TablePage", bt, false).AddComponent<Page>().Set("pageIdx", 1).Set("hoverObj", Obj("TableMark", bt, false));
+            Text("TablePageText", tablePage.transform, "Book_Table");
+            string[] items = { "Glass", "Compass", "Poster", "Watch", "Ring" };
+            var marksO = new List<GameObject>();
+            var marksX = new List<GameObject>();
+            var images = new List<Image>();
+            for (int i = 0; i < items.Length; i++)
+            {
+                int index = i;
+                var item = Button<MVirtualButton>($"Item{i}", reasonPage.transform, new Vector3(-4 + 2 * i, 1, 0), new Vector3(1.5f, 1, 0.1f), "UI");
+                Text($"Item{i}Label", item.transform, items[i]);
+                images.Add(item.gameObject.AddComponent<Image>());
+                marksO.Add(Obj($"Item{i}O", item.transform, false));
+                marksX.Add(Obj($"Item{i}X", item.transform, false));
+                On(item, "_clickEvent", () => book.CheckMarkItem(index));
+            }
+            var answer = Button<MVirtualButton>("Answer", reasonPage.transform, new Vector3(0, -2, 0), new Vector3(2, 0.8f, 0.1f), "UI");
+            Text("AnswerLabel", answer.transform, "Book_Answer");
+            On(answer, "_clickEvent", book.CheckAnswer);
+            On(answer, "_pushEvent", book.Push);
+            On(answer, "_unPushEvent", book.UnPush);
+            var previous = Button<MVirtualButton>("PreviousPage", bt, new Vector3(-5, -3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
+            var next = Button<MVirtualButton>("NextPage", bt, new Vector3(5, -3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
+            On(previous, "_clickEvent", book.PreviousPage);
+            On(next, "_clickEvent", book.NextPage);
+            back = Button<MVirtualButton>("BookBack", bt, new Vector3(-5, 3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
+            Text("BookBackLabel", back.transform, "Stage_Back");
+            On(back, "_clickEvent", subUI.CloseUI);
+            var refresh = Obj("Refresh", bt);
+            return book.Set("page", new List<Page> { reasonPage, tablePage }).Set("previousPageButton", previous.gameObject)
+                .Set("nextPageButton", next.gameObject).Set("combiButton", answer).Set("combiButtonImage", answer.gameObject.AddComponent<Image>())
+                .Set("MarkO", marksO).Set("MarkX", marksX).Set("MarkPerItem", images).Set("EOX", Sprites("Mark", 3).ToList())
+                .Set("buttonSprite", Sprites("AnswerButton", 15).ToList()).Set("enemy", enemy).Set("refreshObj", refresh)
+                .Set("refreshObj2", Obj("Refresh2", bt)).Set("dataUpdateAnim", refresh.AddComponent<Animator>())
+                .Set("staffCounter", Text("StaffCounter", reasonPage.transform));
+        }
+
+        /// <summary>The pager over the staff items: glove, glass, compass, poster and clock.</summary>
+        static MStaffPage StaffItems(string name, Transform parent, MPlayer player, MTalker talker, GameObject thinking, bool isFinal, out MVirtualButton close)
+        {
+            var page = Obj(name, parent, new Vector3(0, 0, -5.5f), isFinal).AddComponent<MStaffPage>();
+            var list = Obj(name + "List", page.transform).AddComponent<RectTransform>();
+            string[] items = { "Glove", "Glass", "Compass", "Poster", "Clock" };
+            var use = Button<MVirtualButton>(name + "Use", page.transform, new Vector3(0, -2, 0), new Vector3(2, 0.8f, 0.1f), "UI");
+            for (int i = 0; i < 3; i++)
+                Obj("UseImage", use.transform).AddComponent<Image>();
+            Text(name + "UseLabel", use.transform, "Staff_Use");
+            close = Button<MVirtualButton>(name + "Close", page.transform, new Vector3(5, 3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
+            Text(name + "CloseLabel", close.transform, "Stage_Back");
+            return page.Set("staffs", items.Select((item, i) => Obj(name + item, list, new Vector3(500 * i, 0, 0))).ToArray())
+                .Set("staffList", list).Set("player", player).Set("useButton", use).Set("closeButton", close)
+                .Set("leftButton", Button<MVirtualButton>(name + "Left", page.transform, new Vector3(-4, 0, 0), new Vector3(1, 1, 0.1f), "UI"))
+                .Set("rightButton", Button<MVirtualButton>(name + "Right", page.transform, new Vector3(4, 0, 0), new Vector3(1, 1, 0.1f), "UI"))
+                .Set("itemName", Text(name + "ItemName", page.transform)).Set("itemContext", Text(name + "ItemContext", page.transform))
+                .Set("itemCoolTime", Text(name + "ItemCoolTime", page.transform))
+                .Set("itemNameKey", items.Select(i => $"Staff_{i}").ToArray()).Set("itemContextKey", items.Select(i => $"Staff_{i}_Context").ToArray())
+                .Set("itemCoolTimeKey", items.Select(i => $"Staff_{i}_Cool").ToArray()).Set("buttonSPR", Sprites("Use", 3))
+                .Set("thinkingUI", thinking).Set("isFinal", isFinal).Set("talker", talker)
+                .Set("blink", Obj(name + "Blink", page.transform, false)).Set("finalCamera", Obj(name + "Camera", page.transform, false));
+        }
+
+        /// <summary>The staff an EX opponent hands over, shown until it is clicked.</summary>
+        static CanvasGroup EnemyStaff(string name, Transform parent)
+        {
+            var staff = Button<MVirtualButton>(name, parent, new Vector3(0, 0, -6.5f), new Vector3(6, 4, 0.1f), "UI", false);
+            Text(name + "Text", staff.transform, "Stage_GetStaff");
+            On(staff, "_clickEvent", () => staff.gameObject.SetActive(false));
+            return staff.gameObject.AddComponent<CanvasGroup>();
+        }
+
+        /// <summary>The EX tutorial pages, turned by two arrows and closed by a click.</summary>
+        static GameObject TutorialP2(Transform parent)
+        {
+            var go = Obj("TutorialP2", parent, new Vector3(0, 0, -6.5f), false);
+            var tutorial = go.AddComponent<Part2Tutorial>().Set("spr", Sprites("TutorialP2", 5)).Set("img", go.AddComponent<Image>());
+            foreach (var arrow in new[] { ("TutorialP2Previous", -5f), ("TutorialP2Next", 5f) })
+                On(Button<MVirtualButton>(arrow.Item1, go.transform, new Vector3(arrow.Item2, 0, 0), new Vector3(1, 1, 0.1f), "UI"), "_clickEvent", tutorial.OnNextPrev);
+            var close = Button<MVirtualButton>("TutorialP2Close", go.transform, new Vector3(5, 3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
+            Text("TutorialP2Text", go.transform, "Stage_TutorialP2");
+            On(close, "_clickEvent", () => go.SetActive(false));
+            return go;
         }
 
         /// <summary>The enemy info entries the notebook can collect, by index.</summary>

@@ -29,7 +29,8 @@ namespace Tests
                 var player = Active<MPlayer>().FirstOrDefault();
                 var enemy = Active<MEnemy>().FirstOrDefault();
                 var phase = MMainGameLogic.currentPhase;
-                var tutorial = Active<MVirtualButton>().FirstOrDefault(b => b.name.StartsWith("Tutorial") && b.enabled);
+                var tutorial = Active<MVirtualButton>().Where(b => b.enabled && (b.name.StartsWith("Tutorial") || b.name.StartsWith("EnemyStaff")))
+                    .OrderBy(b => b.name.EndsWith("Close") ? 0 : 1).FirstOrDefault();
                 var dice = Active<MDiceButtonAddOn>()
                     .Where(b => b.transform.parent.name == "DiceSelection" && b.GetComponent<MVirtualButton>().enabled)
                     .OrderByDescending(b => Mean(b.Type)).ToList();

@@ -1,0 +1,92 @@
+using System.Collections;
+using System.Linq;
+using Host;
+using Stubs;
+using Xunit;
+using static Tests.ExTests;
+using static Tests.TitleTests;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class ExRuleTests
+    {
+        static void Belief(MEnemy enemy, ECardType left, ECardType right)
+        {
+            typeof(MEnemy).GetProperty("playerSlot0Type").GetSetMethod(true).Invoke(enemy, new object[] { left });
+            typeof(MEnemy).GetProperty("playerSlot1Type").GetSetMethod(true).Invoke(enemy, new object[] { right });
+        }
+
+        [Fact]
+        public void TheOpponentSwapsItsCardsOnlyWhenItsBeliefSaysTheSameSideWins()
+        {
+            AtExCardSelect(7);
+            var enemy = Find<MCommonEnemy>();
+            Belief(enemy, ECardType.Plant, ECardType.Unknown);
+            enemy.SetMyCard(ECardType.Carnivore, ECardType.Herbivore);
+            Assert.False(enemy.ChangeOrNoted());
+            enemy.SetMyCard(ECardType.Herbivore, ECardType.Carnivore);
+            Assert.True(enemy.ChangeOrNoted());
+            Belief(enemy, ECardType.Unknown, ECardType.Carnivore);
+            enemy.SetMyCard(ECardType.Carnivore, ECardType.Plant);
+            Assert.True(enemy.ChangeOrNoted());
+            Belief(enemy, ECardType.Unknown, ECardType.Unknown);
+            Assert.False(enemy.ChangeOrNoted());
+        }
+
+        [Fact]
+        public void TheOpponentPlacesTheCardsThatBeatWhatItBelieves()
+        {
+            var game = AtExCardSelect(7);
+            var player = Find<MPlayer>();
+            var enemy = Find<MCommonEnemy>();
+            foreach (var i in new[] { 0, 1 })
+                player.PutCardToSlot(player.GetHand().ActiveHandSlots()[0].GetCard(), player.GetSlot(i));
+            var believed = new[] { player.GetLeftCard().GetCardType(), player.GetRightCard().GetCardType() };
+            bool done = false;
+            enemy.StartCoroutine(Then(enemy.CardReadyStage(), () => done = true));
+            game.Run("wait 2.5");
+            Assert.True(done);
+            Assert.Equal((ECardType)(((int)believed[0] + 1) % 3), enemy.GetRightCard().GetCardType());
+            Assert.Equal(enemy.GetRightCard().GetCardType(), enemy.putedCard[1]);
+        }
+
+        static IEnumerator Then(IEnumerator routine, System.Action done)
+        {
+            yield return routine;
+            done();
+        }
+
+        [Fact]
+        public void APosterOnTheOpponentsSideMakesItRollSix()
+        {
+            AtExCardSelect(8);
+            var enemy = Find<MCommonEnemy>();
+            enemy.StartDiceSelection();
+            Assert.Equal(6, enemy.RolltheDice());
+            enemy.havedStaff.Clear();
+            enemy.GetPocket().Renew();
+            enemy.GetPocket().Insert(MDice.EDiceType.SpecialCrow);
+            enemy.StartDiceSelection();
+            Assert.Equal(1, enemy.RolltheDice());
+        }
+
+        [Fact]
+        public void TheClockMarksANoteAndWaitsTwoSetsBeforeItsNextUse()
+        {
+            AtExCardSelect(7);
+            var enemy = Find<MCommonEnemy>();
+            Build.Set(enemy, "clockCoolTime", 0);
+            enemy.UseClockSkill();
+            Assert.True(enemy.faith && enemy.noteNotChecked && enemy.clockUsedThisSet);
+            Assert.Single(Object.FindObjectsByType<MMapButton>(UnityEngine.FindObjectsInactive.Exclude, UnityEngine.FindObjectsSortMode.None)
+                .Where(b => b.ChangedBySkill && b.GetType() == typeof(MMapButton)));
+            Assert.Equal(2, (int)Build.Get(enemy, "clockCoolTime"));
+            enemy.SetOver();
+            Assert.Equal(1, (int)Build.Get(enemy, "clockCoolTime"));
+            enemy.SetOver();
+            enemy.SetOver();
+            Assert.Equal(0, (int)Build.Get(enemy, "clockCoolTime"));
+        }
+    }
+}

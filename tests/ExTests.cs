@@ -1,0 +1,106 @@
+using System.Linq;
+using Host;
+using Steamworks;
+using Stubs;
+using UnityEngine;
+using Xunit;
+using static Tests.MatchRuleTests;
+using static Tests.TitleTests;
+
+namespace Tests
+{
+    public class ExTests
+    {
+        [Fact]
+        public void J11_AnExChapterIsPlayedFromTheExRoomToItsWinAndBack()
+        {
+            var game = StageTests.Stage(8, ("ClearedStageNum5", true), ("ClearedStageNum6", true), ("TempStagePart2", 1));
+            game.Run("wait 1.5", "click Enter", "wait 1.5");
+            Assert.Equal(10, Engine.ActiveScene);
+            Bot.Play(game, win: true);
+            Assert.Equal(8, Engine.ActiveScene);
+            Assert.True(game.Said("NarrativeText: The fox hands over its staff."));
+            Assert.True(MSaver.GetBool("ClearedStageNum7"));
+            Assert.Equal(3, MSaver.GetInt("StaffFullLength"));
+            Assert.Equal(2, MSaver.GetInt("TempStagePart2"));
+        }
+    
+
+        /// <summary>An EX chapter from its start to the first card select.</summary>
+        internal static Session AtExCardSelect(int stage, params (string, object)[] saved)
+        {
+            var game = StageTests.Stage(stage + 3, saved);
+            Bot.Play(game, win: true, stop: () => MMainGameLogic.currentPhase == EPhase.StartCardSelect && Logic.thinkingUI.activeSelf);
+            game.Run("wait 2");
+            return game;
+        }
+
+        static bool Active(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
+
+        [Fact]
+        public void J14_TheReasoningNotebookMarksItemsAndJudgesTheGuess()
+        {
+            var game = AtExCardSelect(8);
+            game.Run("key Q", "wait 0.2", "click Item2", "wait 0.1");
+            Assert.True(Active("Item2O"));
+            game.Run("click Item2", "wait 0.1");
+            Assert.True(Active("Item2X") && !Active("Item2O"));
+            Assert.False(Find<MVirtualButton>("Answer").enabled);
+            game.Run("click Item2", "wait 0.1", "click Item0", "wait 0.1");
+            Assert.False(Active("Item2X") || Active("Item2O"));
+            Assert.True(Find<MVirtualButton>("Answer").enabled);
+            game.Run("click Answer", "wait 1");
+            Assert.True(Find<Animator>("Answer").GetCurrentAnimatorStateInfo(0).IsName("Answer_FailedStart"));
+            Bot.Play(game, win: true, stop: () => game.Lines.Count(l => l == "[scene] 11") > 1);
+            Assert.True(game.Said("NarrativeText: Your guess was wrong."));
+
+            game = AtExCardSelect(8);
+            Build.Set(Logic, "_currentSet", 2);
+            game.Run("key Q", "wait 0.2", "click Item2", "wait 0.1", "click Answer", "wait 1");
+            Assert.True(Find<Animator>("Answer").GetCurrentAnimatorStateInfo(0).IsName("Answer_SuccessStart"));
+            Bot.Play(game, win: true);
+            Assert.True(game.Said("EnemyText: You saw through my staff."));
+            Assert.Equal(8, Engine.ActiveScene);
+            Assert.True(MSaver.GetBool("ClearedStageNum8"));
+            Assert.True(SteamUserStats.GetAchievement("DiceEater_Eagle_2_I", out bool achieved) && achieved);
+        }
+
+        [Fact]
+        public void J17_TheStaffPageBrowsesTheItemsAndUsesOne()
+        {
+            var game = AtExCardSelect(7, ("StaffFullLength", 5));
+            game.Run("click Staff", "wait 0.5");
+            Assert.True(Active("StaffItemPage"));
+            Assert.Equal("Glove", Find<MLocalText>("StaffItemPageItemName").text);
+            game.Run("key W", "wait 0.2");
+            Assert.False(Active("StaffItemPage"));
+
+            game.Run("click Staff", "wait 0.5", "click StaffItemPageRight", "wait 0.5", "click StaffItemPageRight", "wait 0.5", "click StaffItemPageRight", "wait 0.5");
+            Assert.Equal(3, MSaver.GetInt("StaffIndex"));
+            Assert.Equal("Poster", Find<MLocalText>("StaffItemPageItemName").text);
+            game.Run("click StaffItemPageUse", "wait 0.2");
+            var player = Find<MPlayer>();
+            Assert.Equal(3, player.posterLeft.Max());
+            Assert.False(Active("StaffItemPage"));
+            Assert.False(Active("Staff"));
+            Assert.Equal(1, MSettingApplier.timeScale);
+        }
+
+        [Fact]
+        public void J17_TheFinalesChoiceLeadsToTheGoodEndOrToTheRetryScene()
+        {
+            var game = StageTests.Stage(16, ("StaffFullLength", 5));
+            Bot.Play(game, win: true, stop: () => Find<Transform>("FinalStaffPageUse").gameObject.activeInHierarchy);
+            game.Run("click FinalStaffPageUse");
+            Bot.Play(game, win: true, stop: () => Find<Transform>("Ending").gameObject.activeSelf);
+            Assert.True(game.Said("EnemyText: The truth... you found it."));
+            Assert.True(MSaver.GetBool("ClearedStageNum12"));
+
+            game = StageTests.Stage(16, ("StaffFullLength", 5));
+            Bot.Play(game, win: true, stop: () => Find<Transform>("FinalStaffPageUse").gameObject.activeInHierarchy);
+            game.Run("click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageRight", "wait 0.3",
+                "click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageUse", "wait 2");
+            Assert.Equal(2, game.Lines.Count(l => l == "[scene] 16"));
+        }
+    }
+}
