@@ -1372,13 +1372,13 @@ public class MEnemy : MCharacter
         MSoundManager.Instance.PlaySFX("Door");
         MSoundManager.Instance.PlayBGM2();
 
-        // Stages above 5 go to scene 8 and the others to scene 1. Stages above 11 then request
-        // scene 0 as well, so two transitions are asked for in a row.
-        if (StageNum > 5)
+        // Stages 6 to 11 go to scene 8, the stages below them to scene 1, and stages above 11 to
+        // scene 0.
+        if (StageNum > 5 && StageNum < 12)
         {
             MSettingApplier._settingApplier.ToSceneN(8);
         }
-        else
+        else if (StageNum < 12)
         {
             MSettingApplier._settingApplier.ToSceneN(1);
         }

@@ -101,6 +101,14 @@ namespace Tests
             game.Run("click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageRight", "wait 0.3",
                 "click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageUse", "wait 2");
             Assert.Equal(2, game.Lines.Count(l => l == "[scene] 16"));
+
+            game = StageTests.Stage(16, ("StaffFullLength", 5));
+            Bot.Play(game, win: true, stop: () => Find<Transform>("FinalStaffPageUse").gameObject.activeInHierarchy);
+            game.Run("click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageUse");
+            Bot.Play(game, win: true);
+            Assert.True(game.Said("EnemyText: Wrong staff. The game goes on forever."));
+            Assert.Equal(0, Engine.ActiveScene);
+            Assert.DoesNotContain("[scene] 8", game.Lines);
         }
     }
 }
