@@ -170,7 +170,7 @@ namespace Host
                 .Set("ruleObj", Obj("Rule", ui).AddComponent<CanvasGroup>())
                 .Set("tempUI", Obj("TempUI", ui, false)).Set("ClearSprite", clear).Set("SelectionUI", selectionUI)
                 .Set("barrier", barrier).Set("tutorial1cg", tutorial1).Set("tutorialP2", Obj("TutorialP2", ui, false))
-                .Set("answer", answer).Set("ending", Obj("Ending", root, false))
+                .Set("answer", answer).Set("ending", Ending(root, main, talker, stageNum, player.GetHand().gameObject))
                 .Set("enemyStaff", Enumerable.Range(6, 7).Select(i => EnemyStaff($"EnemyStaff{i}", ui)).ToArray());
 
             // The enemy's figures and mana.
@@ -761,6 +761,33 @@ namespace Host
             Text("TutorialP2Text", go.transform, "Stage_TutorialP2");
             On(close, "_clickEvent", () => go.SetActive(false));
             return go;
+        }
+
+        /// <summary>The ending that ToCutScene shows: its script through the talker's ending toasts, then
+        /// the credits in three columns, then the title. Only the last chapter of each part and the
+        /// finale have one; the finale's is the true end.</summary>
+        static GameObject Ending(Transform root, GameObject main, MTalker talker, int stageNum, GameObject hand)
+        {
+            var ending = Obj("Ending", root, new Vector3(0, 0, -8), false);
+            if (stageNum != 5 && stageNum != 12)
+                return ending;
+            var script = Data($"ending{stageNum}.tsv");
+            var credit = Obj("Credit", ending.transform, false);
+            var roll = credit.AddComponent<Animator>();
+            roll.defaultState = "Credit";
+            roll.SetLength("Credit", 10);
+            var columns = new[] { "CreditColumn1", "CreditColumn2", "CreditColumn3" }.Select(n => Obj(n, credit.transform).AddComponent<TMPro.TextMeshProUGUI>()).ToArray();
+            var credits = credit.AddComponent<Credit>();
+            credits.textAsset = Data("credits.tsv");
+            credits.text = columns[0];
+            credits.text2 = columns[1];
+            credits.text3 = columns[2];
+            ending.AddComponent<MEnding>().Set("mainPrefab", main).Set("canvasGroup", ending.AddComponent<CanvasGroup>())
+                .Set("endingscript", stageNum == 12 ? new[] { script } : new[] { script, script, script, script, script })
+                .Set("ClearSprite", clear).Set("talker", talker).Set("credit", credit).Set("isNewSystem", stageNum == 12)
+                .Set("hand", hand).Set("isTrueEnd", stageNum == 12);
+            ending.GetComponent<CanvasGroup>().alpha = 0;
+            return ending;
         }
 
         /// <summary>The enemy info entries the notebook can collect, by index.</summary>

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's runtime services: Time (a fixed frame step times timeScale), Input
 // (set by the host or a test before a frame), Debug, Application, PlayerPrefs (in memory),
 // Screen, QualitySettings and Cursor (they keep what they were asked), Resources (a blank
-// placeholder named after its path) and SceneManager (loads through Stubs.Engine).
+// placeholder named after the file its path points at) and SceneManager (loads through Stubs.Engine).
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -183,12 +183,13 @@ namespace UnityEngine
         internal static void Reset() => level = antiAliasing = vSyncCount = 0;
     }
 
+    /// <summary>Missing art: a blank asset with the name of the file the path points at.</summary>
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object
         {
             var asset = (T)Activator.CreateInstance(typeof(T), true);
-            asset.name = path;
+            asset.name = path.Substring(path.LastIndexOf('/') + 1);
             return asset;
         }
     }
