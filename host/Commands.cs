@@ -1,4 +1,4 @@
-// The typed commands of the start: click, hover, key, wait, show, save and quit. A click moves the
+// The typed commands of the start: click, hover, key, pad, wait, show, save and quit. A click moves the
 // mouse to the named object's point on the screen, presses for one frame and releases on the next,
 // so that it goes through the game's own raycast observers.
 using System;
@@ -6,6 +6,7 @@ using System.Linq;
 using Stubs;
 using TMPro;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -40,6 +41,9 @@ namespace Host
                     break;
                 case "wait":
                     Engine.RunSeconds(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                    break;
+                case "pad":
+                    Pad(arg);
                     break;
                 case "show":
                     Show();
@@ -82,6 +86,35 @@ namespace Host
                 }
             Input.mousePosition = cameras.Count > 0 ? cameras[cameras.Count - 1].WorldToScreenPoint(target.transform.TransformPoint(centre)) : Vector3.zero;
             return true;
+        }
+
+        /// <summary>Connects a gamepad on first use. A stick direction (left, right, up, down) is held
+        /// for a frame, or S seconds, then let go; a button (east, south, west, north) is pressed for
+        /// a frame.</summary>
+        static void Pad(string arg)
+        {
+            var gamepad = Gamepad.current ??= new Gamepad();
+            string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            Vector2? direction = words[0] switch
+            {
+                "left" => Vector2.left, "right" => Vector2.right, "up" => Vector2.up, "down" => Vector2.down, _ => null,
+            };
+            if (direction is Vector2 tilt)
+            {
+                gamepad.leftStick.Set(tilt);
+                Engine.Frame();
+                Engine.RunSeconds(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 0);
+                gamepad.leftStick.Set(Vector2.zero);
+            }
+            else
+            {
+                var button = words[0] switch
+                {
+                    "east" => gamepad.buttonEast, "south" => gamepad.buttonSouth, "west" => gamepad.buttonWest, _ => gamepad.buttonNorth,
+                };
+                button.Press();
+            }
+            Engine.Frame();
         }
 
         static void Show()

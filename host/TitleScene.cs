@@ -6,6 +6,7 @@
 // it ends), one state per card named as the card ("Card1" the EX card leads to GoGame, "Card2"
 // new game to scene 1, "Card3" continue to the saved stage), "ZoomIn" (to the language panel),
 // "ZoomOut" (back to the title) and "GameIn" (to scene 8).
+using System.Collections.Generic;
 using UnityEngine;
 using static Host.Build;
 
@@ -15,7 +16,10 @@ namespace Host
     {
         public static void Build()
         {
+            // The title lies on a table seen from above, so that the gamepad's focus moves over the
+            // table's plane (x right, z up), as MRaycastObserver.PadUpdate measures it.
             var root = Obj("TitleScene").transform;
+            root.rotation = Quaternion.Euler(90, 0, 0);
             var cameraRig = Camera("Main Camera", root, new Vector3(0, 0, -10));
             cameraRig.gameObject.tag = "MainCamera";
             var anim = cameraRig.gameObject.AddComponent<Animator>();
@@ -29,6 +33,7 @@ namespace Host
             observer.Set("mouseHud", Obj("MouseHud", observer.transform))
                 .Set("padHud", Obj("PadHud", observer.transform, false))
                 .Set("publisher", observer.gameObject.AddComponent<MPublisher>());
+            var firstFocus = new List<MVirtualButton>();
             var buttons = observer.transform;
 
             var cards = new GameObject[3];
@@ -43,7 +48,9 @@ namespace Host
                 On(card, "_unHoverEvent", title.UnHover);
                 On(card, "_clickEvent", () => title.CardClick(card));
                 cards[i] = card.gameObject;
+                firstFocus.Add(card);
             }
+            observer.Set("firstFocusButton", firstFocus[1]);
             var continueLabel = Text("ContinueStage", cards[2].GetComponentInChildren<Canvas>(true).transform);
 
             var exLock = Button<MVirtualButton>("Card1Lock", buttons, new Vector3(-3, 0, -0.5f), new Vector3(2, 3, 0.1f));

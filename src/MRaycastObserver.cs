@@ -76,6 +76,19 @@ public class MRaycastObserver : MonoBehaviour
         dtime -= Time.unscaledDeltaTime;
         dtime = dtime > 0 ? dtime : 0;
 
+        // A used gamepad takes over from the mouse until the mouse moves or clicks again.
+        if (Gamepad.current != null && Gamepad.current.allControls.Any(x => x.magnitude > deadzone))
+            isMouseMode = false;
+        if (lastMousePos != (Vector2)Input.mousePosition || Input.GetMouseButtonDown(0))
+            isMouseMode = true;
+        if (!isMouseMode)
+        {
+            mouseHud.SetActive(false);
+            padHud.SetActive(true);
+            PadUpdate();
+            return;
+        }
+
         if (Mouse.current != null)
         {
             Camera uiCamera = null;

@@ -26,6 +26,10 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
+        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+        public override bool Equals(object other) => other is Vector2 v && this == v;
+        public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode();
         public override string ToString() => $"({x:0.##}, {y:0.##})";
     }
 
