@@ -60,7 +60,7 @@ namespace Stubs
             QuitRequested = false;
             LastUrl = null;
             Time.Reset();
-            Input.Clear();
+            Input.Reset();
             UnityEngine.InputSystem.Gamepad.current = null;
             PlayerPrefs.DeleteAll();
             Screen.Reset();

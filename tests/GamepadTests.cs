@@ -21,6 +21,12 @@ namespace Tests
             game.Run("pad east", "wait 1.5");
             Assert.Equal(1, Engine.ActiveScene);
 
+            game = new Session(1);
+            game.Run("wait 1.5", "pad right", "wait 1.2");
+            Assert.Equal("Chapter 2", Find<MLocalText>("ChapterText").text);
+            game.Run("pad east", "wait 1.5");
+            Assert.Equal(3, Engine.ActiveScene);
+
             game = new Session();
             game.Run("wait 14", "click Option", "wait 0.2", "pad down", "wait 0.4");
             Assert.Equal("SoundCategory", Focused<MSettingRaycastObserver>());

@@ -52,6 +52,13 @@ namespace UnityEngine
         public static void ReleaseMouse(int button) { held[button] = false; up[button] = true; }
         public static void PressKey(KeyCode key) => keys.Add(key);
 
+        internal static void Reset()
+        {
+            Array.Clear(held);
+            mousePosition = Vector3.zero;
+            Clear();
+        }
+
         internal static void Clear()
         {
             Array.Clear(down);
