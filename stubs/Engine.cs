@@ -34,7 +34,6 @@ namespace Stubs
         public static int ActiveScene { get; private set; }
         public static bool QuitRequested { get; internal set; }
         public static string LastUrl { get; internal set; }
-        public static readonly List<string> Errors = new List<string>();
 
         internal static IEnumerable<GameObject> Objects => objects.ToList();
 
@@ -52,7 +51,6 @@ namespace Stubs
             routines.Clear();
             toDestroy.Clear();
             builders.Clear();
-            Errors.Clear();
             pendingScene = null;
             building = false;
             FrameCount = 0;
@@ -114,7 +112,7 @@ namespace Stubs
             routines.RemoveAll(r => r.done);
             foreach (var a in behaviours.OfType<Animator>().ToList())
                 if (a.enableCalled && !a.destroyed)
-                    a.Update(a.FrameDelta);
+                    a.Update(Time.deltaTime);
             Pass(true);
             foreach (var cam in Camera.allCameras)
                 UnityEngine.Rendering.RenderPipelineManager.endCameraRendering?.Invoke(default, cam);
@@ -184,14 +182,6 @@ namespace Stubs
             return m == null || m.GetParameters().Length > 0 ? null : (Action)Delegate.CreateDelegate(typeof(Action), b, m);
         }
 
-        /// <summary>Sends a message to every live behaviour, as Unity does for OnApplicationFocus.</summary>
-        public static void Broadcast(string message, params object[] args)
-        {
-            foreach (var b in behaviours.ToList())
-                if (b is MonoBehaviour && b.enableCalled && !b.destroyed)
-                    Send(b, message, args);
-        }
-
         internal static MethodInfo FindMethod(Type type, string name)
         {
             if (methods.TryGetValue((type, name), out var m))
@@ -222,7 +212,6 @@ namespace Stubs
 
         internal static void Error(Exception e)
         {
-            Errors.Add(e.ToString());
             Say($"[exception] {e.GetType().Name}: {e.Message}");
         }
 

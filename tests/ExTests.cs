@@ -27,13 +27,7 @@ namespace Tests
     
 
         /// <summary>An EX chapter from its start to the first card select.</summary>
-        internal static Session AtExCardSelect(int stage, params (string, object)[] saved)
-        {
-            var game = StageTests.Stage(stage + 3, saved);
-            Bot.Play(game, win: true, stop: () => MMainGameLogic.currentPhase == EPhase.StartCardSelect && Logic.thinkingUI.activeSelf);
-            game.Run("wait 2");
-            return game;
-        }
+        internal static Session AtExCardSelect(int stage, params (string, object)[] saved) => AtCardSelect(stage + 3, saved);
 
         static bool Active(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
 

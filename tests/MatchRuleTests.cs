@@ -15,13 +15,17 @@ namespace Tests
     {
         internal static MMainGameLogic Logic => Find<MMainGameLogic>();
 
-        /// <summary>A chapter resumed at round 2 and played to the first card select.</summary>
-        internal static Session AtCardSelect(int stage = 1)
+        /// <summary>A chapter scene from a save holding the given values, played to the first card select.</summary>
+        internal static Session AtCardSelect(int scene, params (string, object)[] saved)
         {
-            var game = StageTests.Stage(stage + 2, ($"Chapter{stage}_Round", 1));
+            var game = StageTests.Stage(scene, saved);
             Bot.Play(game, win: true, stop: () => MMainGameLogic.currentPhase == EPhase.StartCardSelect && Logic.thinkingUI.activeSelf);
+            game.Run("wait 2");
             return game;
         }
+
+        /// <summary>Chapter 2 resumed at its second round.</summary>
+        static Session AtCardSelect() => AtCardSelect(3, ("Chapter1_Round", 1));
 
         /// <summary>Runs one of the game logic's own coroutines to its end, answering dice picks and talk as a player.</summary>
         internal static void Run(Session game, string coroutine, params object[] args)
@@ -79,7 +83,7 @@ namespace Tests
             var game = AtCardSelect();
             var player = Find<MPlayer>();
             var card = player.GetHand().ActiveHandSlots()[0].GetCard();
-            game.Run("wait 3", "click " + card.name, "wait 0.2", "click LeftSlot", "wait 0.2");
+            game.Run("click " + card.name, "wait 0.2", "click LeftSlot", "wait 0.2");
             Assert.Equal(card, player.GetSlot(0).GetCardData());
             game.Run("click LeftSlot", "wait 0.2", "click FirstOption", "wait 0.2");
             Assert.True(player.GetSlot(0).GetIsFront());

@@ -13,15 +13,7 @@ namespace Tests
     {
         /// <summary>Chapter 2 at its second round's card select, with two enemy notes already collected.</summary>
         static Session WithNotes() =>
-            StageAt(("Chapter1_Round", 1), ("Chapter1_EnemyPageCount", 2), ("Chapter1_EnemyPage_0", 0), ("Chapter1_EnemyPage_1", 1));
-
-        static Session StageAt(params (string, object)[] saved)
-        {
-            var game = StageTests.Stage(3, saved);
-            Bot.Play(game, win: true, stop: () => MMainGameLogic.currentPhase == EPhase.StartCardSelect && Logic.thinkingUI.activeSelf);
-            game.Run("wait 2");
-            return game;
-        }
+            AtCardSelect(3, ("Chapter1_Round", 1), ("Chapter1_EnemyPageCount", 2), ("Chapter1_EnemyPage_0", 0), ("Chapter1_EnemyPage_1", 1));
 
         static bool Active(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
 
@@ -95,7 +87,7 @@ namespace Tests
         [Fact]
         public void J15_TheEyeShowsTheManaOnceTalksAndFillsTheNotebook()
         {
-            var game = StageAt(("Chapter1_Round", 1));
+            var game = AtCardSelect(3, ("Chapter1_Round", 1));
             game.Run("key W", "wait 1");
             Assert.True(game.Said("[BGM2] Mana"));
             Assert.True(game.Said("NarrativeText: Mana gathers in the monkey's eyes."));
@@ -112,7 +104,7 @@ namespace Tests
         [Fact]
         public void J16_AMapObjectShowsItsMemoWhileHoveredAndItsTouchTalks()
         {
-            var game = StageAt(("Chapter1_Round", 1));
+            var game = AtCardSelect(3, ("Chapter1_Round", 1));
             var memo = Find<MMemoButton>().GetComponent<CanvasGroup>();
             game.Run("hover Frame0", "wait 0.2");
             Assert.Equal(1, memo.alpha);

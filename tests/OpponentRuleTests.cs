@@ -27,7 +27,7 @@ namespace Tests
         [InlineData(4, 1, true)]
         public void TheSkillIsDiscoveredByAWinAfterEnoughReversedSetsAndKept(int stage, int reversed, bool discovered)
         {
-            var game = AtCardSelect(stage);
+            var game = AtCardSelect(stage + 2, ($"Chapter{stage}_Round", 1));
             var player = Find<MPlayer>();
             var enemy = Find<MEnemy>();
             Deal(player, enemy);
@@ -42,7 +42,7 @@ namespace Tests
         [Fact]
         public void TheFoxSwapsTheCardsAfterPlacementUnlessOneIsShown()
         {
-            var game = AtCardSelect(2);
+            var game = AtCardSelect(4, ("Chapter2_Round", 1));
             var player = Find<MPlayer>();
             var enemy = Find<MEnemy>();
             Deal(player, enemy);
@@ -63,7 +63,7 @@ namespace Tests
         [Fact]
         public void TheEagleOwlAlwaysRollsSixAndTheCrowDieFindsItOut()
         {
-            var game = AtCardSelect(3);
+            var game = AtCardSelect(5, ("Chapter3_Round", 1));
             var player = Find<MPlayer>();
             var enemy = Find<MEnemy>();
             for (int roll = 0; roll < 2; roll++)
@@ -82,7 +82,7 @@ namespace Tests
         [Fact]
         public void TheWolfReadsThePlacedCardsUntilItsChangedNoteIsChecked()
         {
-            var game = AtCardSelect(4);
+            var game = AtCardSelect(6, ("Chapter4_Round", 1));
             var player = Find<MPlayer>();
             var enemy = Find<MEnemy>();
             Deal(player, enemy);
@@ -101,7 +101,7 @@ namespace Tests
         [Fact]
         public void TheSnakesManaMovesAndTheNotebookRecordsEachPlace()
         {
-            var game = AtCardSelect(5);
+            var game = AtCardSelect(7, ("Chapter5_Round", 1));
             var enemy = Find<MEnemy>();
             game.Run("key W", "wait 1");
             var shown = ((System.Collections.Generic.List<MEnemy.ManaTypeAndValue>)Build.Get(enemy, "manaParticleDict"))

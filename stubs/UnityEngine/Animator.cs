@@ -27,8 +27,6 @@ namespace UnityEngine
         public bool IsName(string name) => this.name == name || (this.name != null && this.name.EndsWith("." + name));
     }
 
-    public enum AnimatorUpdateMode { Normal, UnscaledTime }
-
     public class Animator : Behaviour
     {
         class Layer
@@ -44,8 +42,6 @@ namespace UnityEngine
         readonly List<(string state, float at, Action action)> events = new List<(string, float, Action)>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-        public AnimatorUpdateMode updateMode { get; set; }
-
         /// <summary>Scene data: the state that plays from its start whenever the animator is enabled.</summary>
         public string defaultState { get; set; }
 
@@ -55,16 +51,8 @@ namespace UnityEngine
         /// <summary>Scene data: the state that follows when this one ends.</summary>
         public void SetNext(string state, string next) => nextStates[state] = next;
 
-        /// <summary>Scene data: an animation event calling a method on this object's scripts.</summary>
-        public void AddEvent(string state, float normalizedTime, string method, object arg = null) =>
-            AddEvent(state, normalizedTime, () =>
-            {
-                foreach (var mb in GetComponents<MonoBehaviour>())
-                    if (Engine.FindMethod(mb.GetType(), method) != null)
-                        Engine.Send(mb, method, arg);
-            });
-
-        /// <summary>Scene data: what the clip does at a normalized time, such as an object it shows or hides.</summary>
+        /// <summary>Scene data: what the clip does at a normalized time, an animation event or an
+        /// object it shows or hides.</summary>
         public void AddEvent(string state, float normalizedTime, Action action) => events.Add((state, normalizedTime, action));
 
         void OnEnable()
@@ -147,7 +135,5 @@ namespace UnityEngine
                     Play(next, index, 0);
             }
         }
-
-        internal float FrameDelta => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
     }
 }

@@ -74,17 +74,12 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
-            transform = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
-            transform.go = this;
-            this.components.Add(transform);
+            transform = new Transform { go = this };
+            components.Add(transform);
             Engine.Register(this);
-            foreach (var t in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
-                AddComponent(t);
         }
 
         public bool activeSelf => active;
@@ -263,8 +258,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -327,7 +320,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 up
         {

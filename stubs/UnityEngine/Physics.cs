@@ -27,12 +27,13 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        bool sleeping;
+
         public Vector3 linearVelocity { get; set; }
         public Vector3 angularVelocity { get; set; }
-        public bool IsSleeping { get; private set; }
 
-        public void Sleep() => IsSleeping = true;
-        public void WakeUp() => IsSleeping = false;
+        public void Sleep() => sleeping = true;
+        public void WakeUp() => sleeping = false;
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => linearVelocity += force;
     }
@@ -40,8 +41,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
     }
 
     public struct LayerMask
@@ -64,19 +63,18 @@ namespace UnityEngine
             {
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.gameObject.activeInHierarchy)
                     continue;
-                if (Hit(c, ray, out float d, out Vector3 point) && d <= best)
+                if (Hit(c, ray, out float d) && d <= best)
                 {
                     best = d;
-                    hitInfo = new RaycastHit { collider = c, distance = d, point = point };
+                    hitInfo = new RaycastHit { collider = c };
                 }
             }
             return hitInfo.collider is not null;
         }
 
-        static bool Hit(Collider c, Ray ray, out float distance, out Vector3 point)
+        static bool Hit(Collider c, Ray ray, out float distance)
         {
             distance = 0;
-            point = default;
             Transform t = c.transform;
             Vector3 o = t.InverseTransformPoint(ray.origin);
             Vector3 d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
@@ -98,8 +96,7 @@ namespace UnityEngine
             if (near > far || far < 0)
                 return false;
             float s = MathF.Max(near, 0);
-            point = t.TransformPoint(o + d * s);
-            distance = Vector3.Distance(ray.origin, point);
+            distance = Vector3.Distance(ray.origin, t.TransformPoint(o + d * s));
             return true;
         }
     }

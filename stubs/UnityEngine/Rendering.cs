@@ -63,7 +63,6 @@ namespace UnityEngine
         public bool HasFloat(string name) => floats.ContainsKey(name);
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var v) ? v : Color.clear;
         public void SetColor(string name, Color value) => colors[name] = value;
         public Texture GetTexture(string name) => textures.TryGetValue(name, out var v) ? v : null;
         public void SetTexture(string name, Texture value) => textures[name] = value;
@@ -129,11 +128,11 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public bool emitting { get; private set; } = true;
+        bool playing;
+        internal bool emitting = true;
 
-        public void Play() => isPlaying = true;
-        public void Pause() => isPlaying = false;
+        public void Play() => playing = true;
+        public void Pause() => playing = false;
 
         public EmissionModule emission => new EmissionModule(this);
 
@@ -173,7 +172,7 @@ namespace UnityEngine
         public float aspect { get => _aspect ?? (float)Screen.width / Screen.height; set => _aspect = value; }
         public RenderTexture targetTexture { get; set; }
 
-        public static Camera current { get; private set; }
+        static Camera current;
 
         public static Camera[] allCameras => Engine.Cameras.Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
 

@@ -99,8 +99,6 @@ namespace UnityEngine
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
         public static void DeleteAll() => values.Clear();
     }
 
@@ -109,7 +107,7 @@ namespace UnityEngine
     public class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static Texture2D texture { get; private set; }
+        static Texture2D texture;
 
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Cursor.texture = texture;
     }
@@ -119,12 +117,10 @@ namespace UnityEngine
     public struct RefreshRate
     {
         public uint numerator, denominator;
-        public double value => denominator == 0 ? 0 : (double)numerator / denominator;
     }
 
     public struct DisplayInfo
     {
-        public int width, height;
         public RefreshRate refreshRate;
     }
 
@@ -133,7 +129,6 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     /// <summary>A fixed 1920 x 1080 monitor at 60 Hz; SetResolution keeps the size and mode it was asked for.</summary>
@@ -155,7 +150,6 @@ namespace UnityEngine
 
         public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo
         {
-            width = monitor.width, height = monitor.height,
             refreshRate = new RefreshRate { numerator = 60, denominator = 1 },
         };
 
