@@ -60,8 +60,8 @@ namespace Host
             var subUI = Obj("SubUI", ui).AddComponent<MSubUI>();
 
             // The player's side; its field is rectUI, whose buttons are on during card select.
-            var playerField = Side(player, game, talker, true, out var rectUI);
-            var enemyField = Side(enemy, game, talker, false, out _);
+            var rectUI = Side(player, game, talker, true);
+            Side(enemy, game, talker, false);
 
             // Map objects: their memos and touches.
             var sculpture0 = MapButton("Sculpture0", ui, new Vector3(-7, 3, 0), "MapPlayerSculpture", subUI, () => talker.Interaction(300));
@@ -284,8 +284,9 @@ namespace Host
                 .Set("preOpening", ex ? new[] { script } : new[] { script, script, script, script, script });
         }
 
-        /// <summary>Hand, pocket, dice profile and field of one side; the player's hand cards and slots are buttons.</summary>
-        static MField Side(MCharacter character, MMainGameLogic game, MTalker talker, bool isPlayer, out GameObject rectUI)
+        /// <summary>Hand, pocket, dice profile and field of one side; the player's hand cards and slots
+        /// are buttons, and the player's field is the rectUI whose buttons are on during card select.</summary>
+        static GameObject Side(MCharacter character, MMainGameLogic game, MTalker talker, bool isPlayer)
         {
             string prefix = isPlayer ? "" : "Enemy";
             float y = isPlayer ? -1 : 1;
@@ -322,7 +323,6 @@ namespace Host
 
             var field = Obj(prefix + "Field", side, new Vector3(0, y, 0));
             var fieldComp = field.AddComponent<MField>();
-            rectUI = field;
             field.AddComponent<CanvasGroup>();
             var left = FieldSlot(prefix + "LeftSlot", field.transform, new Vector3(-1.5f, 0, 0), talker, hand, isPlayer);
             var right = FieldSlot(prefix + "RightSlot", field.transform, new Vector3(1.5f, 0, 0), talker, hand, isPlayer);
@@ -347,7 +347,7 @@ namespace Host
 
             character.Set("_hand", hand).Set("_pocket", pocket).Set("_diceProfle", DiceProfile(prefix + "DiceProfile", side, isPlayer))
                 .Set("_field", fieldComp).Set("_fieldAnim", field.AddComponent<Animator>());
-            return fieldComp;
+            return field;
         }
 
         /// <summary>A card with a front and a back renderer and a collider.</summary>
