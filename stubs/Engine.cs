@@ -60,7 +60,6 @@ namespace Stubs
             Time.Reset();
             Input.Reset();
             UnityEngine.InputSystem.Gamepad.current = null;
-            PlayerPrefs.DeleteAll();
             Screen.Reset();
             QualitySettings.Reset();
             Steamworks.SteamUserStats.Reset();

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's runtime services: Time (a fixed frame step times timeScale), Input
-// (set by the host or a test before a frame), Debug, Application, PlayerPrefs (in memory),
+// (set by the host or a test before a frame), Debug, Application, PlayerPrefs (never written, so defaults),
 // Screen, QualitySettings and Cursor (they keep what they were asked), Resources (a blank
 // placeholder named after the file its path points at) and SceneManager (loads through Stubs.Engine).
 using System;
@@ -92,14 +92,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing in the game writes PlayerPrefs, so every read gives its default.</summary>
     public class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
         public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static void DeleteAll() => values.Clear();
+        public static int GetInt(string key, int defaultValue) => defaultValue;
+        public static float GetFloat(string key, float defaultValue) => defaultValue;
     }
 
     public enum CursorMode { Auto, ForceSoftware }
