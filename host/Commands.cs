@@ -61,7 +61,8 @@ namespace Host
             return !Engine.QuitRequested;
         }
 
-        /// <summary>Moves the mouse onto a point of the named active object that a camera's ray reaches first.</summary>
+        /// <summary>Moves the mouse onto a point of the named active object that a camera's ray from the
+        /// screen reaches first; false when there is none.</summary>
         public static bool Point(string name)
         {
             var target = Object.FindObjectsByType<Collider>(FindObjectsInactive.Exclude, FindObjectsSortMode.None)
@@ -71,6 +72,7 @@ namespace Host
                 Console.WriteLine($"no active object named {name}");
                 return false;
             }
+            Vector3 before = Input.mousePosition;
             var box = target as BoxCollider;
             Vector3 centre = box != null ? box.center : Vector3.zero, size = box != null ? box.size : Vector3.one;
             var cameras = Camera.allCameras.OrderBy(c => c.gameObject.layer == LayerMask.NameToLayer("UI") ? 0 : 1).ToList();
@@ -81,11 +83,13 @@ namespace Host
                     var local = centre + Vector3.Scale(size, offset);
                     Vector3 screen = cam.WorldToScreenPoint(target.transform.TransformPoint(local));
                     Input.mousePosition = new Vector3(screen.x, screen.y, 0);
-                    if (screen.z > 0 && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f, ~0) && hit.collider == target)
+                    bool onScreen = screen.z > 0 && screen.x >= 0 && screen.x < Screen.width && screen.y >= 0 && screen.y < Screen.height;
+                    if (onScreen && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f, ~0) && hit.collider == target)
                         return true;
                 }
-            Input.mousePosition = cameras.Count > 0 ? cameras[cameras.Count - 1].WorldToScreenPoint(target.transform.TransformPoint(centre)) : Vector3.zero;
-            return true;
+            Input.mousePosition = before;
+            Console.WriteLine($"no ray from the screen reaches {name}");
+            return false;
         }
 
         /// <summary>Connects a gamepad on first use. A stick direction (left, right, up, down) is held

@@ -277,7 +277,7 @@ namespace Host
             // The opening, over the main prefab until it fades.
             var opening = Obj("Opening", root).AddComponent<MOpening>();
             var cover = opening.gameObject.AddComponent<CanvasGroup>();
-            var skip = Button<MVirtualButton>("Skip", opening.transform, new Vector3(7, -4, -8), new Vector3(1.5f, 0.6f, 0.1f), "UI");
+            var skip = Button<MVirtualButton>("Skip", opening.transform, new Vector3(1.6f, -0.9f, -8), new Vector3(0.6f, 0.25f, 0.1f), "UI");
             Text("SkipLabel", skip.transform, "Stage_Skip");
             var script = Data($"opening{stageNum}.tsv");
             opening.Set("mainPrefab", main).Set("canvasGroup", cover).Set("ClearSprite", clear).Set("talker", talker).Set("isNewSystem", ex)
@@ -402,7 +402,7 @@ namespace Host
 
         static MDiceProfle DiceProfile(string name, Transform side, bool isPlayer)
         {
-            var profile = Obj(name, side, new Vector3(isPlayer ? -6 : 6, isPlayer ? -4 : 4, -1)).AddComponent<MDiceProfle>();
+            var profile = Obj(name, side, new Vector3(isPlayer ? -6 : 5, isPlayer ? -4 : 4, -1)).AddComponent<MDiceProfle>();
             var info = Obj(name + "Info", profile.transform, false);
             var upper = NewHud(typeof(MDiceProfle).GetNestedType("DiceUpperInfo", System.Reflection.BindingFlags.NonPublic), null, null);
             upper = upper.Set("group", info).Set("diceType", Text(name + "DiceType", info.transform))
@@ -727,7 +727,7 @@ namespace Host
             for (int i = 0; i < 3; i++)
                 Obj("UseImage", use.transform).AddComponent<Image>();
             Text(name + "UseLabel", use.transform, "Staff_Use");
-            close = Button<MVirtualButton>(name + "Close", page.transform, new Vector3(5, 3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
+            close = Button<MVirtualButton>(name + "Close", page.transform, new Vector3(3.5f, 2, 0), new Vector3(1, 0.6f, 0.1f), "UI");
             Text(name + "CloseLabel", close.transform, "Stage_Back");
             return page.Set("staffs", items.Select((item, i) => Obj(name + item, list, new Vector3(500 * i, 0, 0))).ToArray())
                 .Set("staffList", list).Set("player", player).Set("useButton", use).Set("closeButton", close)
@@ -755,9 +755,9 @@ namespace Host
         {
             var go = Obj("TutorialP2", parent, new Vector3(0, 0, -6.5f), false);
             var tutorial = go.AddComponent<Part2Tutorial>().Set("spr", Sprites("TutorialP2", 5)).Set("img", go.AddComponent<Image>());
-            foreach (var arrow in new[] { ("TutorialP2Previous", -5f), ("TutorialP2Next", 5f) })
+            foreach (var arrow in new[] { ("TutorialP2Previous", -3f), ("TutorialP2Next", 3f) })
                 On(Button<MVirtualButton>(arrow.Item1, go.transform, new Vector3(arrow.Item2, 0, 0), new Vector3(1, 1, 0.1f), "UI"), "_clickEvent", tutorial.OnNextPrev);
-            var close = Button<MVirtualButton>("TutorialP2Close", go.transform, new Vector3(5, 3, 0), new Vector3(1, 0.6f, 0.1f), "UI");
+            var close = Button<MVirtualButton>("TutorialP2Close", go.transform, new Vector3(3, 1.6f, 0), new Vector3(1, 0.6f, 0.1f), "UI");
             Text("TutorialP2Text", go.transform, "Stage_TutorialP2");
             On(close, "_clickEvent", () => go.SetActive(false));
             return go;

@@ -968,7 +968,7 @@ public class MMainGameLogic : EventGetter
 
             OptionAndFastUI.SetActive(false);
             thinkingUI.GetComponent<Image>().enabled = false;
-            thinkingUI.GetComponentInChildren<MLocalText>().enabled = false;
+            thinkingUI.GetComponentInChildren<MLocalText>(true).enabled = false;
             yield return StartCoroutine(sethudUI.CloseHudSetUI());
             yield return talker.Talk(EConvType.Surrender);
             yield break;
@@ -1010,7 +1010,7 @@ public class MMainGameLogic : EventGetter
             
             OptionAndFastUI.SetActive(false);
             thinkingUI.GetComponent<Image>().enabled = false;
-            thinkingUI.GetComponentInChildren<MLocalText>().enabled = false;
+            thinkingUI.GetComponentInChildren<MLocalText>(true).enabled = false;
             yield return StartCoroutine(sethudUI.CloseHudSetUI());
             yield return talker.Talk(EConvType.Surrender);
             yield break;

@@ -124,7 +124,7 @@ public class MStaffPage : MonoBehaviour
         if(!isFinal)
         {
             thinkingUI.GetComponent<Image>().enabled = false;
-            thinkingUI.GetComponentInChildren<MLocalText>().enabled = false;
+            thinkingUI.GetComponentInChildren<MLocalText>(true).enabled = false;
         }
 
         // Re-enabled here because a close during a slide would otherwise leave the use button
@@ -307,7 +307,7 @@ public class MStaffPage : MonoBehaviour
         if(!isFinal)
         {
             thinkingUI.GetComponent<Image>().enabled = true;
-            thinkingUI.GetComponentInChildren<MLocalText>().enabled = true;
+            thinkingUI.GetComponentInChildren<MLocalText>(true).enabled = true;
         }
         gameObject.SetActive(false);
     }

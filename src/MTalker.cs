@@ -1365,7 +1365,7 @@ public class MTalker : MonoBehaviour
             mainGameLogic.OptionAndFastUI.SetActive(false);
 
             mainGameLogic.thinkingUI.GetComponent<Image>().enabled = false;
-            mainGameLogic.thinkingUI.GetComponentInChildren<MLocalText>().enabled = false;
+            mainGameLogic.thinkingUI.GetComponentInChildren<MLocalText>(true).enabled = false;
 
             yield return StartCoroutine(mainGameLogic.sethudUI.CloseHudSetUI());
 
@@ -1410,7 +1410,7 @@ public class MTalker : MonoBehaviour
             mainGameLogic.OptionAndFastUI.SetActive(false);
 
             mainGameLogic.thinkingUI.GetComponent<Image>().enabled = false;
-            mainGameLogic.thinkingUI.GetComponentInChildren<MLocalText>().enabled = false;
+            mainGameLogic.thinkingUI.GetComponentInChildren<MLocalText>(true).enabled = false;
 
             yield return StartCoroutine(mainGameLogic.sethudUI.CloseHudSetUI());
 

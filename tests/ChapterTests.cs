@@ -48,6 +48,33 @@ namespace Tests
         }
 
         [Fact]
+        public void Chapter3_TheFoxGivesUpWhenItsSwapsKeepFailing()
+        {
+            var game = StageTests.Stage(4, ("Chapter2_Round", 1), ("Chapter2_RealizeSkill", 1), ("Chapter2_SkillDiscovered", true),
+                ("Chapter2_EnemyPageOpened", true), ("Chapter2_EnemyPageCount", 1), ("Chapter2_EnemyPage_0", 2));
+            var enemy = Find<MEnemy>();
+            int swappedIn = 0;
+            // Once the fox has swapped the cards, the player swaps them back while it chatters.
+            Bot.Play(game, win: false, stop: () =>
+            {
+                if (MMainGameLogic.currentPhase == EPhase.CardChange && MMainGameLogic.SkillUsedThisSet
+                    && swappedIn != MatchRuleTests.Logic._currentSet && Find<MVirtualButton>("Bell").isActiveAndEnabled)
+                {
+                    swappedIn = MatchRuleTests.Logic._currentSet;
+                    for (int i = 0; i < 200 && !enemy.freeTalking; i++)
+                        game.Run("wait 0.1");
+                    game.Run("click LeftSlot", "wait 0.2", "click SecondOption", "wait 0.2");
+                }
+                return false;
+            });
+            Assert.True(game.Said("[text] EnemyText: What? My swap came to nothing!"));
+            Assert.True(game.Said("[text] EnemyText: Enough! I give up."));
+            Assert.Equal(1, Engine.ActiveScene);
+            Assert.True(MSaver.GetBool("ClearedStageNum2"));
+            Assert.DoesNotContain(game.Lines, l => l.StartsWith("[exception]"));
+        }
+
+        [Fact]
         public void Chapter6_WonLeadsToTheEndingAndLostStartsAgainWithoutCounting()
         {
             var game = Decider(5, 2);

@@ -60,6 +60,32 @@ namespace Tests
         }
 
         [Fact]
+        public void J14_J17_AnAnswerAfterTheBellAndTheStaffPageInCardChangeTakeEffect()
+        {
+            var game = AtExCardSelect(6);
+            game.Run("click Card0", "wait 0.2", "click LeftSlot", "wait 0.2", "click Card2", "wait 0.2", "click RightSlot", "wait 0.2",
+                "click Bell", "wait 5", "key Q", "wait 0.5", "click Item0", "wait 0.2", "click Answer", "wait 3");
+            Assert.True(game.Said("EnemyText: You saw through my staff."));
+            Bot.Play(game, win: true);
+            Assert.Equal(8, Engine.ActiveScene);
+            Assert.DoesNotContain(game.Lines, l => l.StartsWith("[exception]"));
+
+            game = AtExCardSelect(7, ("StaffFullLength", 5));
+            bool InCardChange() => MMainGameLogic.currentPhase == EPhase.CardChange && Find<MVirtualButton>("Bell").isActiveAndEnabled;
+            Bot.Play(game, win: true, stop: InCardChange);
+            game.Run("click Staff", "wait 0.5", "click StaffItemPageRight", "wait 0.5", "click StaffItemPageRight", "wait 0.5",
+                "click StaffItemPageRight", "wait 0.5", "click StaffItemPageUse", "wait 0.2");
+            Assert.Equal(3, Find<MPlayer>().posterLeft.Max());
+            Assert.False(Active("StaffItemPage"));
+            int set = Logic._currentSet;
+            Bot.Play(game, win: true, stop: () => Logic._currentSet > set && InCardChange());
+            Assert.True(Active("Staff"));
+            game.Run("click Staff", "wait 0.5");
+            Assert.False(Active("StaffItemPage"));
+            Assert.DoesNotContain(game.Lines, l => l.StartsWith("[exception]"));
+        }
+
+        [Fact]
         public void J17_TheStaffPageBrowsesTheItemsAndUsesOne()
         {
             var game = AtExCardSelect(7, ("StaffFullLength", 5));

@@ -95,10 +95,18 @@ namespace Tests
             game.Run("key Return", "wait 1", "key W", "wait 1.5");
             Assert.False(Find<MManaSign>().GetSight());
             Assert.Equal("Mana_Eye", MSaver.GetString("Chapter1_Mana", ""));
+            Assert.Equal("Mana in the eyes", Find<MLocalText>("ManaText").text);
             game.Lines.Clear();
             game.Run("wait 10", "key W", "wait 1");
             Assert.True(Find<MManaSign>().GetSight());
             Assert.False(game.Said("NarrativeText:"));
+
+            game.Run("wait 2");
+            game = game.Restart(3);
+            game.Run("wait 8", "click Mask", "wait 1");
+            Assert.Equal("Mana in the eyes", Find<MLocalText>("ManaText").text);
+            Assert.True(game.Said("EnemyText: Hands off my mask."));
+            Assert.DoesNotContain(game.Lines, l => l.StartsWith("[exception]"));
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Tests
         public void J4_ExCardIsRefusedUntilPartOneIsCleared()
         {
             var game = new Session();
-            game.Run("wait 14", "click Card1", "wait 2");
+            game.Run("wait 14", "click Card1Lock", "wait 2");
             Assert.True(Find<Animator>("Card1Lock").GetCurrentAnimatorStateInfo(0).IsName("scaler"));
             Assert.Equal(0, Engine.ActiveScene);
 
