@@ -60,6 +60,23 @@ namespace Tests
         }
 
         [Fact]
+        public void J12_TheSnakesQuestionEndsTheChapterWithTheGloveOrTheMatchGoesOn()
+        {
+            foreach (int choice in new[] { 2, 1 })
+            {
+                var game = new Session(7);
+                Bot.Play(game, win: true, stop: () => TitleTests.Find<UnityEngine.Transform>("SelectionUI").gameObject.activeSelf);
+                Assert.True(game.Said("EnemyText: Will you stop here, take my glove and go?"));
+                game.Run("click Select" + choice, "wait 1");
+                Bot.Play(game, win: true, stop: () => game.Said("WaveSub: Set 4"));
+                Assert.Equal(choice == 1, game.Said("EnemyText: Then take this glove."));
+                Assert.Equal(choice == 1 ? 1 : 7, Engine.ActiveScene);
+                Assert.Equal(choice == 1, MSaver.GetBool("HaveGlove"));
+                Assert.False(MSaver.GetBool("ClearedStageNum5"));
+            }
+        }
+
+        [Fact]
         public void J3_ContinueOpensTheSavedChapterAtTheSavedRoundWithoutItsOpening()
         {
             var game = new Session(3);

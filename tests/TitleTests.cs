@@ -69,6 +69,16 @@ namespace Tests
         }
 
         [Fact]
+        public void J4_TheGloveAloneOpensTheExPart()
+        {
+            var game = new Session();
+            MSaver.SaveBool("HaveGlove", true);
+            MSaver.instance.Write();
+            game.Restart().Run("wait 14", "click Card1", "wait 2.5");
+            Assert.Equal(8, Engine.ActiveScene);
+        }
+
+        [Fact]
         public void J5_LanguagePanelSavesTheLanguageAndRedrawsEveryText()
         {
             var game = new Session();
