@@ -1,4 +1,4 @@
-// The chapter scenes (2-7, StageNum 0-5): the opening, and the main prefab under an
+// The chapter scenes (2-7, 9-14 and 16; StageNum 0-12): the opening, and the main prefab under an
 // MInGameRaycastObserver with the game logic, the player and the enemy (hand, field, pocket,
 // dice profile), the dice buttons and physical dice, the HUD, the talker and its toasts, the
 // option toast (MSubUI), the memo, the map objects and the notebook.
@@ -126,9 +126,13 @@ namespace Host
             var answer = Obj("Answer", ui).AddComponent<AnswerAnimatorUI>();
             answer.gameObject.AddComponent<AudioSource>();
             var answerAnim = answer.gameObject.AddComponent<Animator>();
-            foreach (var state in new[] { "Answer_SuccessStart", "Answer_FailedStart", "Answer1", "Answer2" })
+            // Each state's clip plays its sound as it starts: the right answer, the wrong one, and the hit.
+            foreach (var (state, sound) in new[] { ("Answer_SuccessStart", 0), ("Answer_FailedStart", 1), ("Answer1", 2), ("Answer2", 2) })
+            {
                 answerAnim.SetLength(state, 1.5f);
-            answer.Set("animator", answerAnim).Set("audioSource", new[] { new AudioClip(), new AudioClip(), new AudioClip() });
+                answerAnim.AddEvent(state, 0, () => answer.OneShot(sound));
+            }
+            answer.Set("animator", answerAnim).Set("audioSource", new[] { "AnswerRight", "AnswerWrong", "AnswerHit" }.Select(n => new AudioClip { name = n }).ToArray());
             var table = Obj("Table", ui, new Vector3(0, 0, 1)).AddComponent<MeshRenderer>();
 
             // The mana eye.
@@ -162,8 +166,6 @@ namespace Host
                 .Set("gameEndToastText", Toast<MToastText>("GameEndToast", ui, new Vector3(0, 0, -7)))
                 .Set("spokeToastText", Toast<MToastText>("SpokeToast", ui, new Vector3(0, -2, -7)))
                 .Set("narrativeToastText", Toast<MToastText>("NarrativeToast", ui, new Vector3(0, -3, -7)))
-                .Set("openingToastText", Toast<MToastOPEND>("OpeningToast", ui, new Vector3(0, -3, -7)))
-                .Set("openingToastText2", Toast<MToastOPEND>("OpeningToast2", ui, new Vector3(0, 0, -7)))
                 .Set("endingToastText", Toast<MToastOPEND>("EndingToast", ui, new Vector3(0, -3, -7)))
                 .Set("endingToastText2", Toast<MToastOPEND>("EndingToast2", ui, new Vector3(0, 0, -7)))
                 .Set("freeTalkToastText", Toast<MToastText>("FreeTalkToast", ui, new Vector3(0, 3, -7), false))
@@ -277,6 +279,9 @@ namespace Host
             // The opening, over the main prefab until it fades.
             var opening = Obj("Opening", root).AddComponent<MOpening>();
             var cover = opening.gameObject.AddComponent<CanvasGroup>();
+            // The opening's toasts fade and close with it.
+            talker.Set("openingToastText", Toast<MToastOPEND>("OpeningToast", opening.transform, new Vector3(0, -3, -7)))
+                .Set("openingToastText2", Toast<MToastOPEND>("OpeningToast2", opening.transform, new Vector3(0, 0, -7)));
             var skip = Button<MVirtualButton>("Skip", opening.transform, new Vector3(1.6f, -0.9f, -8), new Vector3(0.6f, 0.25f, 0.1f), "UI");
             Text("SkipLabel", skip.transform, "Stage_Skip");
             var script = Data($"opening{stageNum}.tsv");

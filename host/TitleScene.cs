@@ -28,13 +28,14 @@ namespace Host
             anim.enabled = false;
 
             var mat = new Material();
-            var title = Obj("Title", root, false).AddComponent<Title>();
             var observer = Obj("RaycastObserver", root).AddComponent<MRaycastObserver>();
             observer.Set("mouseHud", Obj("MouseHud", observer.transform))
                 .Set("padHud", Obj("PadHud", observer.transform, false))
                 .Set("publisher", observer.gameObject.AddComponent<MPublisher>());
+            // The title's buttons are the title's own, so ZoomIn, which hides the title, hides them.
+            var title = Obj("Title", observer.transform, false).AddComponent<Title>();
             var firstFocus = new List<MVirtualButton>();
-            var buttons = observer.transform;
+            var buttons = title.transform;
 
             var cards = new GameObject[3];
             string[] labels = { "Title_EX", "Title_NewGame", "Title_Continue" };
@@ -74,7 +75,7 @@ namespace Host
             Text("CommunityLabel", community.transform, "Title_Community");
             On(community, "_clickEvent", title.OpenCommunity);
 
-            var lang = Obj("Language", buttons, new Vector3(0, 0, -2), false);
+            var lang = Obj("Language", observer.transform, new Vector3(0, 0, -2), false);
             var language = lang.AddComponent<TitleLanguage>();
             string[] names = { "Korean", "English", "Japanese", "CN_gan", "CN_bun" };
             for (int i = 0; i < names.Length; i++)
@@ -86,7 +87,8 @@ namespace Host
                 On(button, "_unHoverEvent", language.UnHoverButton);
                 On(button, "_clickEvent", () => language.ClickButton(index));
             }
-            var outside = Button<MVirtualButton>("Outside", lang.transform, new Vector3(0, 0, 1), new Vector3(20, 12, 0.1f));
+            // The empty space around the panel: a click there, or the gamepad's south button, closes it.
+            var outside = Button<MVirtualButton>("EmptyButton", lang.transform, new Vector3(0, 0, 1), new Vector3(20, 12, 0.1f));
             On(outside, "_clickEvent", language.ClickOutside);
             language.Set("underline", Obj("Underline", root, false)).Set("arrow", Obj("Arrow", root, false)).Set("anim", anim);
 

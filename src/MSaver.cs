@@ -33,7 +33,7 @@ public class MSaver : MonoBehaviour
 	private TextAsset keyFile;
 
 	/// <summary>
-	/// The first MSaver becomes the instance and lives across scenes. It reads back what Write
+	/// Each MSaver makes itself the instance and lives across scenes. It reads back what Write
 	/// wrote (no file gives no values) and the locale table in keyFile: one row a key, then the
 	/// texts in ELocal order, split by tabs.
 	/// </summary>

@@ -26,7 +26,7 @@ public class MSettingApplier : MonoBehaviour
     public static bool tempVsync = false;
     public static bool tempAntialiasing = true;
     public static bool tempPP = true;
-    public static int tempGraphicsLevel = 0;
+    public static int tempGraphicsLevel = 2;
     public static float tempMaster = 1f;
     public static float tempBgm = 1f;
     public static float tempSfx = 1f;

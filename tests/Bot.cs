@@ -17,8 +17,9 @@ namespace Tests
 
         /// <summary>Plays until the scene changes or stop holds. To win it shows its cards to the
         /// monkey (which reads hidden ones) and hides them from the others, and swaps when that
-        /// beats the enemy's cards.</summary>
-        public static void Play(Session game, bool win, float seconds = 2000, Func<bool> stop = null)
+        /// beats the enemy's cards; to lose it lets every enemy read them; otherwise it plays
+        /// plainly.</summary>
+        public static void Play(Session game, bool? win, float seconds = 2000, Func<bool> stop = null)
         {
             int scene = Engine.ActiveScene;
             float end = Time.unscaledTime + seconds;
@@ -42,13 +43,13 @@ namespace Tests
                 {
                     var crow = dice.FirstOrDefault(d => d.Type == MDice.EDiceType.SpecialCrow);
                     bool rolling = dice[0].owner == player && phase != EPhase.RoundStanby;
-                    game.Run("click " + (win && rolling && enemy.StageNum == 3 && crow != null ? crow : dice[0]).name);
+                    game.Run("click " + (win == true && rolling && enemy.StageNum == 3 && crow != null ? crow : dice[0]).name);
                 }
                 else if (player != null && phase == EPhase.StartCardSelect)
                     PlaceCards(game, player, win);
                 else if (player != null && phase == EPhase.CardChange && Shown("Bell"))
                 {
-                    if (win && swappedIn != phase && Beats(enemy.GetSlot(0), player.GetSlot(1)) + Beats(enemy.GetSlot(1), player.GetSlot(0)) < 0)
+                    if (win == true && swappedIn != phase && Beats(enemy.GetSlot(0), player.GetSlot(1)) + Beats(enemy.GetSlot(1), player.GetSlot(0)) < 0)
                         game.Run("click LeftSlot", "wait 0.2", "click SecondOption");
                     swappedIn = phase;
                     game.Run("click Bell");
@@ -86,7 +87,7 @@ namespace Tests
             return (int)p == ((int)e + 1) % 3 ? 1 : -1;
         }
 
-        static void PlaceCards(Session game, MPlayer player, bool win)
+        static void PlaceCards(Session game, MPlayer player, bool? win)
         {
             var hand = Active<MHandCard>().Where(c => c.name.StartsWith("Card") && c.childrenCollider.enabled).ToList();
             if (hand.Any(c => c.transform.position.y < -4))
@@ -102,7 +103,7 @@ namespace Tests
                     return;
                 game.Run("click " + card.name, "wait 0.2", "click " + (i == 0 ? "LeftSlot" : "RightSlot"), "wait 0.2");
                 int stage = Active<MEnemy>()[0].StageNum;
-                if (win && (stage == 1 || (stage == 2 && i == 0)))
+                if (win == true ? stage == 1 || (stage == 2 && i == 0) : win == false && stage != 1)
                     game.Run("click " + (i == 0 ? "LeftSlot" : "RightSlot"), "wait 0.2", "click FirstOption", "wait 0.2");
                 return;
             }

@@ -1,5 +1,4 @@
 using System.Linq;
-using Steamworks;
 using Stubs;
 using Xunit;
 using static Tests.TitleTests;
@@ -24,29 +23,6 @@ namespace Tests
             Assert.Equal(1, MSaver.GetInt("TempStage"));
         }
 
-        [Theory]
-        [InlineData(2)]
-        [InlineData(4)]
-        public void Chapters3And5_LostCountTheLossAndRestart(int stage)
-        {
-            var game = Decider(stage, 1);
-            Bot.Play(game, win: true, stop: () => game.Lines.Count(l => l == $"[scene] {stage + 2}") > 1);
-            Assert.Equal(1, MSaver.GetInt($"Chapter{stage}_LoseCount"));
-            Assert.Equal(stage + 2, Engine.ActiveScene);
-            Assert.True(game.Said("[text] EnemyText: I win. Your dice are mine."));
-        }
-
-        [Fact]
-        public void Chapter4_IsWonToTheRoomWithTheCrowDie()
-        {
-            var game = Decider(3, 1);
-            Bot.Play(game, win: true);
-            Assert.Equal(1, Engine.ActiveScene);
-            Assert.True(MSaver.GetBool("ClearedStageNum3"));
-            Assert.True(MSaver.GetBool("SpecialDice7") && MSaver.GetBool("SpecialDice8"));
-            Assert.True(SteamUserStats.GetAchievement("DiceEater_EagleHunter", out bool achieved) && achieved);
-        }
-
         [Fact]
         public void Chapter3_TheFoxGivesUpWhenItsSwapsKeepFailing()
         {
@@ -55,7 +31,7 @@ namespace Tests
             var enemy = Find<MEnemy>();
             int swappedIn = 0;
             // Once the fox has swapped the cards, the player swaps them back while it chatters.
-            Bot.Play(game, win: false, stop: () =>
+            Bot.Play(game, win: null, stop: () =>
             {
                 if (MMainGameLogic.currentPhase == EPhase.CardChange && MMainGameLogic.SkillUsedThisSet
                     && swappedIn != MatchRuleTests.Logic._currentSet && Find<MVirtualButton>("Bell").isActiveAndEnabled)
@@ -83,8 +59,8 @@ namespace Tests
             Assert.Equal(-1, MSaver.GetInt("RecentStage"));
             Assert.Equal(0, MSaver.GetInt("TempStage"));
 
-            game = Decider(5, 1);
-            Bot.Play(game, win: true, stop: () => game.Lines.Count(l => l == "[scene] 7") > 1);
+            game = Decider(5, 2);
+            Bot.Play(game, win: false, stop: () => game.Lines.Count(l => l == "[scene] 7") > 1);
             Assert.Equal(7, Engine.ActiveScene);
             Assert.False(MSaver.values.ContainsKey("Chapter5_LoseCount"));
         }

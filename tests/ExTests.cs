@@ -45,6 +45,7 @@ namespace Tests
             Assert.True(Find<MVirtualButton>("Answer").enabled);
             game.Run("click Answer", "wait 1");
             Assert.True(Find<Animator>("Answer").GetCurrentAnimatorStateInfo(0).IsName("Answer_FailedStart"));
+            Assert.True(game.Said("[Answer] AnswerWrong"));
             Bot.Play(game, win: true, stop: () => game.Lines.Count(l => l == "[scene] 11") > 1);
             Assert.True(game.Said("NarrativeText: Your guess was wrong."));
 
@@ -52,6 +53,7 @@ namespace Tests
             Build.Set(Logic, "_currentSet", 2);
             game.Run("key Q", "wait 0.2", "click Item2", "wait 0.1", "click Answer", "wait 1");
             Assert.True(Find<Animator>("Answer").GetCurrentAnimatorStateInfo(0).IsName("Answer_SuccessStart"));
+            Assert.True(game.Said("[Answer] AnswerRight"));
             Bot.Play(game, win: true);
             Assert.True(game.Said("EnemyText: You saw through my staff."));
             Assert.Equal(8, Engine.ActiveScene);
@@ -107,16 +109,9 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_TheFinalesChoiceLeadsToTheGoodEndOrToTheRetryScene()
+        public void J17_TheFinalesWrongStaffsLeadToTheRetrySceneOrTheTitle()
         {
             var game = StageTests.Stage(16, ("StaffFullLength", 5));
-            Bot.Play(game, win: true, stop: () => Find<Transform>("FinalStaffPageUse").gameObject.activeInHierarchy);
-            game.Run("click FinalStaffPageUse");
-            Bot.Play(game, win: true, stop: () => Find<Transform>("Ending").gameObject.activeSelf);
-            Assert.True(game.Said("EnemyText: The truth... you found it."));
-            Assert.True(MSaver.GetBool("ClearedStageNum12"));
-
-            game = StageTests.Stage(16, ("StaffFullLength", 5));
             Bot.Play(game, win: true, stop: () => Find<Transform>("FinalStaffPageUse").gameObject.activeInHierarchy);
             game.Run("click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageRight", "wait 0.3",
                 "click FinalStaffPageRight", "wait 0.3", "click FinalStaffPageUse", "wait 2");

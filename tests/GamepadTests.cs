@@ -21,6 +21,15 @@ namespace Tests
             game.Run("pad east", "wait 1.5");
             Assert.Equal(1, Engine.ActiveScene);
 
+            game = new Session();
+            game.Run("wait 14", "pad right", "pad up", "pad east", "wait 1.5", "pad right", "pad left", "pad down", "pad left", "pad up", "pad east");
+            Assert.Equal(0, Engine.ActiveScene);
+            Assert.Equal(2, MSaver.GetInt("Language"));
+            game.Run("pad left", "pad left", "pad east");
+            Assert.Equal(0, MSaver.GetInt("Language", -1));
+            game.Run("pad south", "wait 1.5");
+            Assert.True(Find<Title>().isActiveAndEnabled);
+
             game = new Session(1);
             game.Run("wait 1.5", "pad right", "wait 1.2");
             Assert.Equal("Chapter 2", Find<MLocalText>("ChapterText").text);

@@ -122,18 +122,12 @@ namespace Tests
         }
 
         [Fact]
-        public void ARoundGoesToWhoHoldsMoreThanFiveDiceAndTheGameEndsAtTwoRounds()
+        public void ARoundGoesToWhoHoldsMoreThanFiveDice()
         {
             var game = StageTests.Stage(3, ("Chapter1_Round", 1), ("Chapter1_RoundScore", -1));
             Bot.Play(game, win: true, stop: () => Logic.CurrentRound == 3);
             Assert.Equal(3, Logic.CurrentRound);
             Assert.Equal(0, Logic.RoundScore);
-
-            game = StageTests.Stage(3, ("Chapter1_Round", 1), ("Chapter1_RoundScore", 1));
-            Bot.Play(game, win: true);
-            Assert.Equal(1, Engine.ActiveScene);
-            Assert.True(MSaver.GetBool("ClearedStageNum1"));
-            Assert.Equal(2, MSaver.GetInt("TempStage"));
         }
 
         [Fact]

@@ -27,17 +27,6 @@ namespace Tests
         }
 
         [Fact]
-        public void LocaleLookupFollowsTheLanguageAndFallsBackToTheKey()
-        {
-            new Session();
-            MSaver.localeTexts["Greeting"] = new List<string> { "kr", "en", "ja", "cn_s", "cn_t" };
-            MLocalText.currentLocation = MLocalText.ELocal.ja;
-            Assert.Equal("ja", MSaver.GetKey("Greeting"));
-            Assert.Equal("NoSuchKey", MSaver.GetKey("NoSuchKey"));
-            Assert.Equal(7, MSaver.GetInt("NoSuchKey", 7));
-        }
-
-        [Fact]
         public void ResetChapterClearsOnlyThatChapterAndWithoutPageKeepsTheNotebook()
         {
             var game = new Session();

@@ -19,8 +19,11 @@ namespace Tests
         public void J7_SettingsAreAppliedKeptAndAppliedAgainAtTheNextStart()
         {
             var game = new Session();
-            game.Run("wait 14", "click Option", "wait 0.2");
+            game.Run("wait 14");
+            int level = QualitySettings.GetQualityLevel();
+            game.Run("click Option", "wait 0.2");
             Assert.True(MSettingApplier.opened);
+            Assert.Equal(level, QualitySettings.GetQualityLevel());
             Assert.Equal(0, Time.timeScale);
 
             game.Run("click VsyncOff", "click AAOn", "click PPOn", "click GraphicMedium");

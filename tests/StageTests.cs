@@ -35,6 +35,7 @@ namespace Tests
             game.Run("wait 3", "click Skip", "wait 3", "key Return", "wait 1", "key Return", "wait 1", "key Return", "wait 1", "key Return", "wait 4");
             Assert.False(game.Said("OpeningText: A table waits"));
             Assert.True(game.Said("RoundSub: Round start"));
+            Assert.False(TitleTests.Find<UnityEngine.Transform>("OpeningToast").gameObject.activeInHierarchy);
             Assert.Equal(1, TitleTests.Find<MMainGameLogic>().CurrentRound);
         }
 

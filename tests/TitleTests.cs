@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Stubs;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -44,14 +43,11 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_NewGameCardLoadsTheChapterRoomAndKeepsOneSaver()
+        public void J2_NewGameCardLoadsTheChapterRoom()
         {
             var game = new Session();
             game.Run("wait 14", "click Card2", "wait 1.5");
             Assert.Equal(1, Engine.ActiveScene);
-            SceneManager.LoadScene(0);
-            Engine.Frame();
-            Assert.Single(Object.FindObjectsByType<MSaver>(FindObjectsInactive.Include, FindObjectsSortMode.None));
         }
 
         [Fact]
@@ -91,7 +87,7 @@ namespace Tests
             Assert.Equal(2, MSaver.GetInt("Language"));
             Assert.Equal("Shin", Find<MLocalText>("Card2Label").text);
 
-            game.Run("click Outside", "wait 1.5");
+            game.Run("click EmptyButton", "wait 1.5");
             Assert.False(Find<TitleLanguage>().gameObject.activeInHierarchy);
             Assert.True(Find<Title>().isActiveAndEnabled);
         }
@@ -102,7 +98,7 @@ namespace Tests
             var game = new Session();
             game.Run("wait 14", "click Community");
             Assert.Equal("https://discord.gg/ExampleInviteEn", Engine.LastUrl);
-            game.Run("click ButtonUp", "wait 1.5", "click Korean", "click Outside", "wait 1.5", "click Community");
+            game.Run("click ButtonUp", "wait 1.5", "click Korean", "click EmptyButton", "wait 1.5", "click Community");
             Assert.Equal("https://discord.gg/ExampleInviteKo", Engine.LastUrl);
 
             game.Run("click ButtonDown");

@@ -27,13 +27,11 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        bool sleeping;
-
         public Vector3 linearVelocity { get; set; }
         public Vector3 angularVelocity { get; set; }
 
-        public void Sleep() => sleeping = true;
-        public void WakeUp() => sleeping = false;
+        public void Sleep() { }
+        public void WakeUp() { }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => linearVelocity += force;
     }

@@ -128,11 +128,10 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        bool playing;
         internal bool emitting = true;
 
-        public void Play() => playing = true;
-        public void Pause() => playing = false;
+        public void Play() { }
+        public void Pause() { }
 
         public EmissionModule emission => new EmissionModule(this);
 
