@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Host;
+using Steamworks;
 using Stubs;
 using UnityEngine;
 using Xunit;
@@ -54,6 +55,18 @@ namespace Tests
             game.Run("key Q", "wait 0.2", "key Escape", "wait 0.2");
             Assert.False(Active("BookUI"));
             Assert.Equal(EPhase.StartCardSelect, MMainGameLogic.currentPhase);
+        }
+
+        [Fact]
+        public void J13_TheMonkeysSixNotesCompletedByPlayGiveItsExpertAchievement()
+        {
+            var game = AtCardSelect(3, ("Chapter1_Round", 1), ("Chapter1_EnemyPageCount", 2), ("Chapter1_EnemyPage_0", 1), ("Chapter1_EnemyPage_1", 2));
+            game.Run("key W", "wait 1", "key Return", "wait 1", "key W", "wait 1.5", "click Mask", "wait 1", "key Return", "wait 1", "click EnemyBody", "wait 1", "key Return", "wait 1");
+            Assert.Equal(5, MSaver.GetInt("Chapter1_EnemyPageCount"));
+            Assert.False(SteamUserStats.GetAchievement("DiceEater_MonkeyExpert", out bool achieved) && achieved);
+            Bot.Play(game, null, stop: () => MSaver.GetInt("Chapter1_EnemyPageCount") == 6);
+            game.Run("wait 1");
+            Assert.True(SteamUserStats.GetAchievement("DiceEater_MonkeyExpert", out achieved) && achieved);
         }
 
         [Fact]
