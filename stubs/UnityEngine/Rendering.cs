@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's rendering, audio and asset types. They are plain records: Material
-// keeps its floats, colours and textures by name, Renderer.material hands out an instance copy,
+// keeps its floats and textures by name (colours are set and never read), Renderer.material hands out an instance copy,
 // CanvasGroup clamps alpha, AudioSource reports what it plays. Camera is a real perspective
 // camera on a fixed screen, so that WorldToScreenPoint and ScreenPointToRay agree.
 using System;
@@ -45,7 +45,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material() { }
@@ -56,14 +55,13 @@ namespace UnityEngine
                 return;
             name = source.name;
             floats = new Dictionary<string, float>(source.floats);
-            colors = new Dictionary<string, Color>(source.colors);
             textures = new Dictionary<string, Texture>(source.textures);
         }
 
         public bool HasFloat(string name) => floats.ContainsKey(name);
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public void SetColor(string name, Color value) => colors[name] = value;
+        public void SetColor(string name, Color value) { }
         public Texture GetTexture(string name) => textures.TryGetValue(name, out var v) ? v : null;
         public void SetTexture(string name, Texture value) => textures[name] = value;
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
@@ -171,14 +169,12 @@ namespace UnityEngine
         public float aspect { get => _aspect ?? (float)Screen.width / Screen.height; set => _aspect = value; }
         public RenderTexture targetTexture { get; set; }
 
-        static Camera current;
-
         public static Camera[] allCameras => Engine.Cameras.Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
 
         /// <summary>The MainCamera-tagged camera drawn last, the one with the highest depth.</summary>
         public static Camera main => allCameras.Where(c => c.gameObject.tag == "MainCamera").OrderByDescending(c => c.depth).FirstOrDefault();
 
-        public static void SetupCurrent(Camera cur) => current = cur;
+        public static void SetupCurrent(Camera cur) { }
 
         float TanHalf => MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2);
 
