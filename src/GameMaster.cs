@@ -433,7 +433,7 @@ public class GameMaster : MonoBehaviour
         cameraMain.ForceZoomOut();
         // A higher roll wins, except that a 1 beats a 6. So 1 against 6 is a player win, and 6
         // against 1 is a player loss.
-        if (mine > enemy || (mine == 1 && enemy == 6))
+        if ((mine > enemy && !(mine == 6 && enemy == 1)) || (mine == 1 && enemy == 6))
         {
             _lapPoint++;
             Enemyslot[0].Dump();
@@ -572,7 +572,7 @@ public class GameMaster : MonoBehaviour
         yield return new WaitForSeconds(3f);
         actualEnemyDice[enemy - 1].gameObject.SetActive(false);
         cameraMain.ForceZoomOut();
-        if (mine > enemy || (mine == 1 && enemy == 6))
+        if ((mine > enemy && !(mine == 6 && enemy == 1)) || (mine == 1 && enemy == 6))
         {
             _lapPoint++;
             Enemyslot[1].Dump();
@@ -693,7 +693,7 @@ public class GameMaster : MonoBehaviour
         yield return new WaitForSeconds(3f);
         actualEnemyDice[enemy - 1].gameObject.SetActive(false);
         cameraMain.ForceZoomOut();
-        if (mine > enemy || (mine == 1 && enemy == 6))
+        if ((mine > enemy && !(mine == 6 && enemy == 1)) || (mine == 1 && enemy == 6))
         {
             DiceOwn.Add(DiceEnemy[0]);
             DiceEnemy.RemoveAt(0);

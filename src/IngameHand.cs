@@ -30,7 +30,7 @@ public class IngameHand : MonoBehaviour
         {
             // A child counts as a card only while something under it still has a Collider; the
             // rest are hidden and pushed to the front.
-            var card = transform.GetChild(i).GetComponentInChildren<Collider>();
+            var card = transform.GetChild(i).GetComponentInChildren<Collider>(true);
             if (card != null)
             {
                 card.enabled = true;

@@ -20,7 +20,7 @@ public class IngameInsidePocket : MonoBehaviour
         {
             item.SetInteractable(true);
         }
-        if (Input.GetKeyDown(KeyCode.I))
+        if (Input.GetKeyDown(KeyCode.I) && transform.childCount > 0)
             transform.GetChild(0).SetParent(pocketToward);
     }
 }

@@ -35,7 +35,7 @@ public class MCard : MonoBehaviour
         {
             // Per-instance material copies, so fading one card does not change others that share
             // the material.
-            item.material = new Material(item.material);
+            item.material = new Material(item.sharedMaterial);
         }
 
 

@@ -515,6 +515,7 @@ public class MCommonEnemy : MEnemy
     public IEnumerator SetReadyStage()
     {
         compassUsedThisSet = false;
+        clockUsedThisSet = false;
         int countAE = UsedEnemyPosPosterGetter();
         int countAP = UsedPCPosPosterGetter();
 
@@ -574,15 +575,15 @@ public class MCommonEnemy : MEnemy
         if (enemyThink0 != ECardType.Unknown && enemyThink1 != ECardType.Unknown && playerHadThisTurn.Count != 2)
         {
             rightSlot = playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == (ECardType)(((int)enemyThink0 + 1)%3));
-            leftSlot = playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == (ECardType)(((int)enemyThink1 + 1) % 3) && x != rightSlot && x.GetCardType() != rightSlot.GetCardType());
+            leftSlot = playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == (ECardType)(((int)enemyThink1 + 1) % 3) && x != rightSlot && (rightSlot == null || x.GetCardType() != rightSlot.GetCardType()));
 
 
-            rightSlot = rightSlot != null ? rightSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == enemyThink0 && x != leftSlot && x.GetCardType() != leftSlot.GetCardType());
-            leftSlot = leftSlot != null ? leftSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == enemyThink1 && x != rightSlot && x.GetCardType() != rightSlot.GetCardType());
+            rightSlot = rightSlot != null ? rightSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == enemyThink0 && x != leftSlot && (leftSlot == null || x.GetCardType() != leftSlot.GetCardType()));
+            leftSlot = leftSlot != null ? leftSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == enemyThink1 && x != rightSlot && (rightSlot == null || x.GetCardType() != rightSlot.GetCardType()));
 
 
-            rightSlot = rightSlot != null ? rightSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == (ECardType)(((int)enemyThink0 + 2) % 3) && x != leftSlot && x.GetCardType() != leftSlot.GetCardType());
-            leftSlot = leftSlot != null ? leftSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == (ECardType)(((int)enemyThink1 + 2) % 3) && x != rightSlot && x.GetCardType() != rightSlot.GetCardType());
+            rightSlot = rightSlot != null ? rightSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == (ECardType)(((int)enemyThink0 + 2) % 3) && x != leftSlot && (leftSlot == null || x.GetCardType() != leftSlot.GetCardType()));
+            leftSlot = leftSlot != null ? leftSlot : playerHadThisTurn.FirstOrDefault(x => x.GetCardType() == (ECardType)(((int)enemyThink1 + 2) % 3) && x != rightSlot && (rightSlot == null || x.GetCardType() != rightSlot.GetCardType()));
         }
         else if(enemyThink0 != ECardType.Unknown && enemyThink1 != ECardType.Unknown && playerHadThisTurn.Count == 2)
         {
@@ -636,6 +637,9 @@ public class MCommonEnemy : MEnemy
             int randing2 = (randing + Random.Range(1, 3))%3;
             leftSlot = playerHadThisTurn.FirstOrDefault(x => (int)x.GetCardType() == randing);
             rightSlot = playerHadThisTurn.FirstOrDefault(x => (int)x.GetCardType() == randing2);
+            // A hand without one of the drawn types gives a card of another type in its place.
+            leftSlot = leftSlot != null ? leftSlot : playerHadThisTurn.FirstOrDefault(x => x != rightSlot && (rightSlot == null || x.GetCardType() != rightSlot.GetCardType()));
+            rightSlot = rightSlot != null ? rightSlot : playerHadThisTurn.FirstOrDefault(x => x != leftSlot && x.GetCardType() != leftSlot.GetCardType());
         }
         // The compass is readied only when both placements beat both beliefs. After the swap this
         // enemy would then face its own winning cards.

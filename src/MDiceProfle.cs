@@ -238,9 +238,10 @@ public class MDiceProfle : MonoBehaviour
         {
             underdiceInfos.currentNormalDiceCount--;
             underdiceInfos.normalDiceCount.SetTextWithText("x " + underdiceInfos.currentNormalDiceCount);
-            TValueDiceData valueData = new TValueDiceData(underdiceInfos.normalDiceImage, 1);
+            // The basic-dice image fades out only with the last basic die.
+            TValueDiceData valueData = new TValueDiceData(underdiceInfos.normalDiceImage, underdiceInfos.currentNormalDiceCount > 0 ? -1.3f : 1f);
             tvalueDice.Add(valueData);
-            yield return new WaitUntil(() => underdiceInfos.normalDiceImage.material.GetFloat("_TValue") >= 1f);
+            yield return new WaitUntil(() => underdiceInfos.normalDiceImage.material.GetFloat("_TValue") == valueData.changeValue);
             tvalueDice.Remove(valueData);
             havedDice.Remove(dice);
             SetDiceCount();

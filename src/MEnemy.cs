@@ -1159,12 +1159,13 @@ public class MEnemy : MCharacter
 
     /// <summary>
     /// This swaps card types and front materials between the player's field cards and the enemy's
-    /// field cards. The card objects stay in place. It does nothing if either enemy slot is empty.
+    /// field cards. The card objects stay in place. It does nothing if any of the four slots is
+    /// empty.
     /// </summary>
     public void ExChangePlayerCard(MPlayer player)
     {
         if (GetSlot(0).GetCardData() == null ||
-            GetSlot(1).GetCardData() == null)
+            GetSlot(1).GetCardData() == null || player.GetLeftCard() == null || player.GetRightCard() == null)
         {
             return;
         }

@@ -95,8 +95,12 @@ public class MHand : MonoBehaviour
     public MHandSlot[] AllHandSlots()
         => _handSlots;
 
+    /// <summary>
+    /// In the hand's order, which Shuffle changes; _handSlots keeps the indices of SetHoverCard
+    /// and SetPressCard.
+    /// </summary>
     public MHandSlot[] ActiveHandSlots()
-        => _handSlots.ToList().FindAll(x => x.IsChildCardExist()).ToArray();
+        => _handSlots.ToList().FindAll(x => x.IsChildCardExist()).OrderBy(x => x.transform.GetSiblingIndex()).ToArray();
 
     public MHandSlot[] ActiveVirtualHandSlots()
         => _handSlots.ToList().FindAll(x => x.IsChildCardVirtualExist()).ToArray();

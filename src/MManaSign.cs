@@ -127,6 +127,7 @@ public class MManaSign : MonoBehaviour
             eyeImageUppder.enabled = false;
         }
         if (viewMana && !firstFrame) manaSight.alpha += MTimeSystem.scaledDeltaTime;
+        if (viewMana) time -= MTimeSystem.scaledDeltaTime;
         // The mana camera turns off only once the view has fully faded.
         if (manaSight.alpha <= 0f && !firstFrame) manaCamera.SetActive(false);
         if (firstFrame) firstFrame = false;

@@ -375,7 +375,7 @@ public class MPlayer : MCharacter
     /// </summary>
     public void ExChangePlayerCard(MEnemy enemy)
     {
-        if (enemy.GetLeftCard() == null || enemy.GetRightCard() == null)
+        if (enemy.GetLeftCard() == null || enemy.GetRightCard() == null || GetLeftCard() == null || GetRightCard() == null)
         {
             return;
         }
@@ -407,8 +407,8 @@ public class MPlayer : MCharacter
 
         GetLeftCard().SetCardType(enemyleft);
         GetRightCard().SetCardType(enemyRight);
-        GetLeftCard().SetFrontRendererMaterial(new Material(enemyMatLeft));
-        GetRightCard().SetFrontRendererMaterial(new Material(enemyMatRight));
+        GetLeftCard().SetFrontRendererMaterial(enemyMatLeft);
+        GetRightCard().SetFrontRendererMaterial(enemyMatRight);
 
         enemy.GetLeftCard().SetCardType(left);
         enemy.GetRightCard().SetCardType(right);

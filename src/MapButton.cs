@@ -267,8 +267,8 @@ public class MMapButton : MVirtualButton
                 }
                 else
                 {
-                    l1Type = player.playerHadThisTurn[1].GetCardType();
-                    r1Type = player.playerHadThisTurn[0].GetCardType();
+                    l1Type = enemy.playerHadThisTurn[1].GetCardType();
+                    r1Type = enemy.playerHadThisTurn[0].GetCardType();
                 }
             }
             else

@@ -43,12 +43,30 @@ namespace Tests
             foreach (var i in new[] { 0, 1 })
                 player.PutCardToSlot(player.GetHand().ActiveHandSlots()[0].GetCard(), player.GetSlot(i));
             var believed = new[] { player.GetLeftCard().GetCardType(), player.GetRightCard().GetCardType() };
+            Place(game, enemy);
+            Assert.Equal((ECardType)(((int)believed[0] + 1) % 3), enemy.GetRightCard().GetCardType());
+            Assert.Equal(enemy.GetRightCard().GetCardType(), enemy.putedCard[1]);
+
+            // A hand of three without a Herbivore, the card that beats a believed Plant, or a type
+            // that may be drawn when nothing is believed
+            foreach (bool believes in new[] { true, false })
+            {
+                game = AtExCardSelect(7);
+                enemy = Find<MCommonEnemy>();
+                if (believes)
+                    Belief(enemy, ECardType.Plant, ECardType.Herbivore);
+                enemy.playerHadThisTurn = enemy.playerHadThisTurn.Where(c => c.GetCardType() != ECardType.Herbivore).Take(3).ToList();
+                Place(game, enemy);
+                Assert.NotEqual(enemy.GetLeftCard().GetCardType(), enemy.GetRightCard().GetCardType());
+            }
+        }
+
+        static void Place(Session game, MCommonEnemy enemy)
+        {
             bool done = false;
             enemy.StartCoroutine(Then(enemy.CardReadyStage(), () => done = true));
             game.Run("wait 2.5");
             Assert.True(done);
-            Assert.Equal((ECardType)(((int)believed[0] + 1) % 3), enemy.GetRightCard().GetCardType());
-            Assert.Equal(enemy.GetRightCard().GetCardType(), enemy.putedCard[1]);
         }
 
         static IEnumerator Then(IEnumerator routine, System.Action done)

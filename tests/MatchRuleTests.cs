@@ -53,6 +53,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHandIsFannedInItsShuffledOrder()
+        {
+            var game = AtCardSelect();
+            var hand = Find<MPlayer>().GetHand().transform;
+            Find<MPlayer>().CardShuffle();
+            game.Run("wait 3");
+            var slots = Enumerable.Range(0, hand.childCount).Select(i => hand.GetChild(i)).ToList();
+            Assert.NotEqual(Enumerable.Range(0, 6).Select(i => "HandSlot" + i), slots.Select(s => s.name));
+            var angles = slots.Select(s => (s.localEulerAngles.z + 180) % 360).ToList();
+            Assert.Equal(angles.OrderBy(a => a), angles);
+        }
+
+        [Fact]
         public void EachCardTypeBeatsTheOneBeforeItInTheCycle()
         {
             var game = AtCardSelect();

@@ -52,6 +52,11 @@ namespace Tests
             game.Run("key Q", "wait 0.2");
             Assert.False(Active("BookUI"));
             Assert.Equal(1, MSettingApplier.timeScale);
+            var profile = Find<MDiceProfle>("DiceProfile");
+            MIngameCoroutineManager.instance.SetCoroutineQueue(profile, profile.RemoveDice(Find<MPlayer>().GetPocket().GetAllDices().First(d => d.Type == MDice.EDiceType.Basic)));
+            game.Run("wait 1");
+            Assert.Equal("x 2", Find<MLocalText>("DiceProfileNormalCount").text);
+            Assert.Equal(-1.3f, Find<UnityEngine.UI.Image>("DiceProfileNormalImage").material.GetFloat("_TValue"));
             game.Run("key Q", "wait 0.2", "key Escape", "wait 0.2");
             Assert.False(Active("BookUI"));
             Assert.Equal(EPhase.StartCardSelect, MMainGameLogic.currentPhase);
@@ -112,6 +117,10 @@ namespace Tests
             game.Lines.Clear();
             game.Run("wait 10", "key W", "wait 1");
             Assert.True(Find<MManaSign>().GetSight());
+            game.Run("wait 11");
+            Assert.False(Find<MManaSign>().GetSight());
+            game.Run("key W", "wait 1");
+            Assert.False(Find<MManaSign>().GetSight());
             Assert.False(game.Said("NarrativeText:"));
 
             game.Run("wait 2");
