@@ -9,7 +9,6 @@ public class LanguageSupporter : MonoBehaviour
 
     private void Start()
     {
-        // UpdateText needs this set first, so it must not be called before Start.
         _mine = GetComponent<TextMeshProUGUI>();
     }
 
@@ -20,6 +19,8 @@ public class LanguageSupporter : MonoBehaviour
 
     public void UpdateText(string text)
     {
+        // An inactive supporter, or one whose Start has not run, finds its text here.
+        _mine = _mine != null ? _mine : GetComponent<TextMeshProUGUI>();
         _mine.text = text;
     }
 }

@@ -22,13 +22,14 @@ public class MCameraSync : MonoBehaviour
 
         if (endingCamera != null)
         {
-            // The texture is rebuilt only when the aspect changes. At 16:9, width is (int)(1920 *
-            // 1.777...) = 3413. The old texture is not released here.
+            // The texture is rebuilt only when the aspect changes. At 16:9, width is (int)(1080 *
+            // 1.777...) = 1920. The old texture is released first.
             if (ReplaceRenderTexture == null
-                || ReplaceRenderTexture.width != (int)(1920f * parent.aspect)
+                || ReplaceRenderTexture.width != (int)(1080f * parent.aspect)
                 || ReplaceRenderTexture.height != 1080)
             {
-                ReplaceRenderTexture = new CustomRenderTexture((int)(1920f * parent.aspect), 1080, RenderTextureFormat.Default);
+                if (ReplaceRenderTexture != null) Destroy(ReplaceRenderTexture);
+                ReplaceRenderTexture = new CustomRenderTexture((int)(1080f * parent.aspect), 1080, RenderTextureFormat.Default);
                 Imaged.texture = ReplaceRenderTexture;
                 endingCamera.targetTexture = ReplaceRenderTexture;
                 // Resizes the RawImage to the new texture's pixel size.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Ending sequence: fade in, play the script through MTalker, roll credits, then load scene 0.
@@ -88,11 +89,12 @@ public class MEnding : MonoBehaviour
         for (int i = 0; i < lines.Length; i++)
         {
             // Old row: text, seconds, -, image, BGM, speaker. The one text is copied into all five
-            // language slots. A blank row, as from a trailing newline, has no str[1] and throws.
-            string[] str = lines[i].Trim().Split('\t');
+            // language slots. A blank row, as from a trailing newline, is skipped.
+            if (string.IsNullOrWhiteSpace(lines[i])) continue;
+            string[] str = lines[i].Trim(' ', '\r').Split('\t');
 
             string[] txt = new string[] { str[0], str[0], str[0], str[0], str[0] };
-            float t = float.Parse(str[1]);
+            float t = float.Parse(str[1], CultureInfo.InvariantCulture);
             Sprite image = ClearSprite;
             if (str.Length > 3 && !string.IsNullOrEmpty(str[3]))
             {
@@ -122,11 +124,12 @@ public class MEnding : MonoBehaviour
         for (int i = 0; i < lines.Length; i++)
         {
             // New row: five language texts, seconds, -, image, command, speaker. Rows need at
-            // least six columns.
-            string[] str = lines[i].Trim().Split('\t');
+            // least six columns; a blank row is skipped.
+            if (string.IsNullOrWhiteSpace(lines[i])) continue;
+            string[] str = lines[i].Trim(' ', '\r').Split('\t');
 
             string[] txt = new string[] { str[0], str[1], str[2], str[3], str[4] };
-            float t = float.Parse(str[5]);
+            float t = float.Parse(str[5], CultureInfo.InvariantCulture);
             Sprite image = ClearSprite;
             if (str.Length > 7 && !string.IsNullOrEmpty(str[7]))
             {

@@ -147,9 +147,10 @@ public class MEnemyPageSliderButton : MVirtualButton
         handle.anchoredPosition = new Vector3(handle.anchoredPosition.x, pos);
 
         float dist = maxPosition - minPosition;
-        float percent = (pos - minPosition) / dist;
+        // A handle that fills the track leaves no travel, and the value stays at its minimum.
+        float percent = dist == 0 ? 0 : (pos - minPosition) / dist;
 
-        // The inverse of the value-to-position mapping; a dist of 0 would divide by zero.
+        // The inverse of the value-to-position mapping.
         currentValue = percent * (maxValue - minValue) + minValue;
 
         ValueChangeEvent?.Invoke(currentValue);

@@ -170,7 +170,7 @@ public class MInGameRaycastObserver : MRaycastObserver
         }
         else if (dtimeCursor > 0)
         {
-            dtimeCursor -= Time.deltaTime;
+            dtimeCursor -= Time.unscaledDeltaTime;
         }
 
         if (dtimeCursor <= 0f)

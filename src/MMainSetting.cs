@@ -33,7 +33,7 @@ public class MMainSetting : MonoBehaviour
 		// first launch with no saved values.
 		SetOpeningScreenReso();
 		currentScreenShake = PlayerPrefs.GetInt("currentScreenShake", 0) == 1;
-		currentCharacterAnimation = PlayerPrefs.GetInt("currentScreenShake", 0) == 1;
+		currentCharacterAnimation = PlayerPrefs.GetInt("currentCharacterAnimation", 0) == 1;
 		currentEffect = PlayerPrefs.GetInt("currentEffect", 0) == 1;
 		currentBlur = PlayerPrefs.GetInt("currentBlur", 0) == 1;
 		currentMasterVolume = PlayerPrefs.GetFloat("currentMasterVolume", 0);

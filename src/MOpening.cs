@@ -1,5 +1,6 @@
 using Febucci.UI.Core;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -147,16 +148,17 @@ public class MOpening : MonoBehaviour
     /// <summary>
     /// Old format: one tab-separated row per line, with text, time, an unused column, image, BGM
     /// and talker. The same text fills all five language slots. float.Parse throws if column 1 is
-    /// missing or not numeric, for example on a trailing empty line.
+    /// missing or not numeric; a blank line, as from a trailing newline, is skipped.
     /// </summary>
     private void InputTalk(string[] lines)
     {
         foreach (var item in lines)
         {
-            string[] words = item.Trim().Split("\t"); ;
+            if (string.IsNullOrWhiteSpace(item)) continue;
+            string[] words = item.Trim(' ', '\r').Split("\t"); ;
             // Five entries, one per language slot expected by MTalker.Conversation.
             string[] lineTexts = new string[5] { words[0], words[0], words[0], words[0], words[0] };
-            float time = float.Parse(words[1]);
+            float time = float.Parse(words[1], CultureInfo.InvariantCulture);
             Sprite image = ClearSprite;
             if (words.Length > 3 && string.IsNullOrEmpty(words[3]) == false)
             {
@@ -189,15 +191,16 @@ public class MOpening : MonoBehaviour
     }
     /// <summary>
     /// New format: columns 0–4 hold text per language, 5 the time, 6 is unused, and 7, 8 and 9 hold
-    /// image, BGM and talker. A row with fewer than six columns throws.
+    /// image, BGM and talker. A row with fewer than six columns throws; a blank line is skipped.
     /// </summary>
     private void InputNewTalk(string[] lines)
     {
         foreach (var item in lines)
         {
-            string[] words = item.Trim().Split("\t");
+            if (string.IsNullOrWhiteSpace(item)) continue;
+            string[] words = item.Trim(' ', '\r').Split("\t");
             string[] lineTexts = new string[5] { words[0], words[1], words[2], words[3], words[4] };
-            float time = float.Parse(words[5]);
+            float time = float.Parse(words[5], CultureInfo.InvariantCulture);
             Sprite image = ClearSprite;
             if (words.Length > 7 && string.IsNullOrEmpty(words[7]) == false)
             {

@@ -229,6 +229,8 @@ public class MRaycastObserver : MonoBehaviour
         // A button disabled since the last frame loses focus.
         if (PointedButton?.enabled != true)
             PointedButton = null;
+        if (tmp?.enabled != true)
+            tmp = null;
         if (tmp == null)
         {
             PointedButton?.UnHover();

@@ -286,7 +286,8 @@ public class MTalker : MonoBehaviour
 
         for (int i = 0; i < lines.Length; i++)
         {
-            lines[i] = lines[i].Trim();
+            // Tabs are kept, so an empty first column stays the type column.
+            lines[i] = lines[i].Trim(' ', '\r');
             if (string.IsNullOrEmpty(lines[i])) continue;
 
             string[] values = lines[i].Split('\t');
@@ -294,7 +295,7 @@ public class MTalker : MonoBehaviour
             // Rows with an empty type or talker column are skipped. An unknown type name throws in
             // Enum.Parse.
             if (string.IsNullOrEmpty(values[0])) continue;
-            if (string.IsNullOrEmpty(values[1])) continue;
+            if (values.Length < 2 || string.IsNullOrEmpty(values[1])) continue;
 
             EConvType type = (EConvType)Enum.Parse(typeof(EConvType), values[0], true);
 
@@ -1079,7 +1080,9 @@ public class MTalker : MonoBehaviour
 
     public void EnQueue(Conversation conv)
     {
-        var text = conv.text;
+        // A copy, so the stored lines keep no tags when the same talk comes again.
+        var text = (string[])conv.text.Clone();
+        conv.text = text;
 
         var split = conv.effect.Split("_");
         // Istalking acts as a state: 0 idle, 1 lines queued or between lines, 2 a line on screen.
@@ -1141,12 +1144,12 @@ public class MTalker : MonoBehaviour
                 if (conv.talker.Contains("eagle"))
                 {
                     
-                    text[i] = "{rdir a=0.25}<color=#FFA1FF>" + text[i] + "</color>{/offset}";
+                    text[i] = "{rdir a=0.25}<color=#FFA1FF>" + text[i] + "</color>{/rdir}";
                 }
                 if (conv.talker.Contains("wolf"))
                 {
                     
-                    text[i] = "{size a=0.25 d=0.5}<color=#E2A853>" + text[i] + "</color>{/offset}";
+                    text[i] = "{size a=0.25 d=0.5}<color=#E2A853>" + text[i] + "</color>{/size}";
                 }
 
 

@@ -35,7 +35,7 @@ public class MToastOPEND : MToastText
 
         Coroutine go = null;
 
-        if (chapter2Count == 2)
+        if (chapter2Count == 2 && spr?.name == "opp2")
         {
             // Second "opp2" line slides the image over about three seconds; the end of ShowText
             // waits for this slide.
@@ -50,7 +50,7 @@ public class MToastOPEND : MToastText
 
         // Fades the old image out while pulling the bars off screen in step with alpha, e.g. alpha
         // 0.5 puts each bar 540 units out; "ed2" and "op3" skip this fade.
-        while (spr?.name != "ed2" && (SpriteImage.sprite.name != "ed2" && SpriteImage.sprite != spr && SpriteCV.alpha > 0 && SpriteImage.sprite.name != "op3"))
+        while (spr?.name != "ed2" && (SpriteImage.sprite?.name != "ed2" && SpriteImage.sprite != spr && SpriteCV.alpha > 0 && SpriteImage.sprite?.name != "op3"))
         {
             yield return null;
             SpriteCV.alpha -= Time.deltaTime;
@@ -58,16 +58,14 @@ public class MToastOPEND : MToastText
             Upper.anchoredPosition = Vector2.up * 1080 * SpriteCV.alpha;
         }
 
-        // Unlike the loop above, this reads spr.name without a null check, so a null sprite throws
-        // here.
-        if (spr.name != "ed2" && SpriteImage.sprite != spr)
+        if (spr?.name != "ed2" && SpriteImage.sprite != spr)
         {
             SpriteCV.alpha = 0;
         }
 
         if (string.IsNullOrEmpty(spr?.name) || !imageOn)
         {
-            if (SpriteImage.sprite.name == "ed2")
+            if (SpriteImage.sprite?.name == "ed2")
                 SpriteCV.alpha = 0;
         }
 
@@ -75,7 +73,7 @@ public class MToastOPEND : MToastText
         SpriteImage.sprite = spr;
         SpriteImage.SetNativeSize();
 
-        if (spr.name == "op3")
+        if (spr?.name == "op3")
         {
             Upper.GetComponent<Image>().color = Color.black;
             Downer.GetComponent<Image>().color = Color.black;
@@ -83,7 +81,7 @@ public class MToastOPEND : MToastText
             Downer.anchoredPosition = Vector2.down * 300;
             Upper.anchoredPosition = Vector2.up * 300;
         }
-        else if (spr.name == "ed1")
+        else if (spr?.name == "ed1")
         {
             Upper.GetComponent<Image>().color = Color.black;
             Downer.GetComponent<Image>().color = Color.black;
@@ -91,7 +89,7 @@ public class MToastOPEND : MToastText
             Downer.anchoredPosition = Vector2.down * 300;
             Upper.anchoredPosition = Vector2.up * 160;
         }
-        else if (spr.name != "ed2")
+        else if (spr?.name != "ed2")
         {
             Upper.GetComponent<Image>().color = Color.clear;
             Downer.GetComponent<Image>().color = Color.clear;
@@ -110,7 +108,7 @@ public class MToastOPEND : MToastText
 
         // "op3" and "ed2" show their text right away with a slow zoom; a repeated sprite falls
         // through to the normal path below.
-        if (spr.name == "op3" || spr.name == "ed2")
+        if (spr?.name == "op3" || spr?.name == "ed2")
         {
             if (!isSame)
             {
@@ -143,7 +141,7 @@ public class MToastOPEND : MToastText
         backPlate.alpha = 1;
 
         // Non-short-circuit OR; both sides are plain bools, so the result is the same as ||.
-        if ((spr.name != "op3" && spr.name != "ed2") | isSame)
+        if ((spr?.name != "op3" && spr?.name != "ed2") | isSame)
         {
 
             if (soundtalk)
@@ -155,7 +153,7 @@ public class MToastOPEND : MToastText
 
             // ddtime is a field and never reset, so the white-to-blue text fade runs on the first
             // "ed1" line only.
-            while (ddtime < 1 && spr.name == "ed1")
+            while (ddtime < 1 && spr?.name == "ed1")
             {
                 ddtime += Time.deltaTime * 0.7f;
                 localText.color = Color.Lerp(Color.white, new Color32(66, 141, 243, 255), ddtime * 1);
@@ -221,7 +219,7 @@ public class MToastOPEND : MToastText
             SpriteImage.transform.localScale = Vector3.one * (1 + 0.05f * dtime);
             Downer.anchoredPosition = Vector2.down * (480 * dtime + 300);
 
-            if (SpriteImage.sprite.name == "ed1" || SpriteImage.sprite.name == "ed2")
+            if (SpriteImage.sprite?.name == "ed1" || SpriteImage.sprite?.name == "ed2")
             {
                 Upper.anchoredPosition = Vector2.up * (480 * dtime + 160);
             }
@@ -236,7 +234,7 @@ public class MToastOPEND : MToastText
         Downer.anchoredPosition = Vector2.down * 1260;
 
 
-        if (SpriteImage.sprite.name == "ed1" || SpriteImage.sprite.name == "ed2")
+        if (SpriteImage.sprite?.name == "ed1" || SpriteImage.sprite?.name == "ed2")
         {
             Upper.anchoredPosition = Vector2.up * 1120;
         }

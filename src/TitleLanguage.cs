@@ -28,13 +28,15 @@ public class TitleLanguage : MonoBehaviour
     }
 
     /// <summary>
-    /// Toggling each frame runs OnDisable and OnEnable, so the underline is reset and _lock cleared
-    /// every frame.
+    /// Toggling each frame runs OnDisable and OnEnable, so the underline is reset every frame;
+    /// _lock is kept across the toggle, so the zoom-out lock holds.
     /// </summary>
     public void Update()
     {
+        bool locked = _lock;
         gameObject.SetActive(false);
         gameObject.SetActive(true);
+        _lock = locked;
     }
     void Start()
     {

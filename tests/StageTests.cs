@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Host;
 using Steamworks;
 using Stubs;
 using Xunit;
@@ -58,6 +61,16 @@ namespace Tests
             game.Run("key Return", "wait 4");
             Assert.Equal(0, TitleTests.Find<MTalker>().Istalking);
             Assert.True(game.Said("RoundSub: Round start"));
+
+            // The same talk a second time is styled once
+            game.Run("click Mask", "wait 1", "key Return", "wait 1", "click Mask", "wait 1");
+            Assert.Equal("<color=#EFE9A1>Hands off my mask.</color>", TitleTests.Find<TMPro.TMP_Text>("EnemyText").text);
+
+            // A row with an empty type column, or with nothing past its type, is skipped
+            var talker = TitleTests.Find<MTalker>();
+            talker.Set("textAsset", new UnityEngine.TextAsset("\tmonkey\tIdle\nTouchMask\nTouchMask\t\t\nTouchMask\tmonkey\tIdle\t\t\t\t\t\t\tMine.\n"));
+            typeof(MTalker).GetMethod("ConversationInitialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(talker, null);
+            Assert.Single(((Dictionary<EConvType, List<MTalker.Conversation>>)Build.Get(talker, "conversation"))[EConvType.TouchMask]);
         }
 
         [Fact]

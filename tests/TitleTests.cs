@@ -87,7 +87,8 @@ namespace Tests
             Assert.Equal(2, MSaver.GetInt("Language"));
             Assert.Equal("Shin", Find<MLocalText>("Card2Label").text);
 
-            game.Run("click EmptyButton", "wait 1.5");
+            game.Run("click EmptyButton", "click English", "wait 1.5");
+            Assert.Equal(2, MSaver.GetInt("Language"));
             Assert.False(Find<TitleLanguage>().gameObject.activeInHierarchy);
             Assert.True(Find<Title>().isActiveAndEnabled);
         }
