@@ -38,13 +38,11 @@ namespace Tests
         public void TheOpponentPlacesTheCardsThatBeatWhatItBelieves()
         {
             var game = AtExCardSelect(7);
-            var player = Find<MPlayer>();
             var enemy = Find<MCommonEnemy>();
-            foreach (var i in new[] { 0, 1 })
-                player.PutCardToSlot(player.GetHand().ActiveHandSlots()[0].GetCard(), player.GetSlot(i));
-            var believed = new[] { player.GetLeftCard().GetCardType(), player.GetRightCard().GetCardType() };
+            Belief(enemy, ECardType.Plant, ECardType.Carnivore);
             Place(game, enemy);
-            Assert.Equal((ECardType)(((int)believed[0] + 1) % 3), enemy.GetRightCard().GetCardType());
+            Assert.Equal(ECardType.Herbivore, enemy.GetRightCard().GetCardType());
+            Assert.Equal(ECardType.Plant, enemy.GetLeftCard().GetCardType());
             Assert.Equal(enemy.GetRightCard().GetCardType(), enemy.putedCard[1]);
 
             // A hand of three without a Herbivore, the card that beats a believed Plant, or a type
