@@ -108,18 +108,17 @@ public class MRaycastObserver : MonoBehaviour
                     return false;
                 });
             }
-            var cam = Camera.main;
 
             lastMousePos = Input.mousePosition;
-            var res = false;
+            var uiHit = false;
             mouseHud.SetActive(true);
             padHud.SetActive(false);
 
             // The UI camera gets first try; the world raycast through Camera.main runs only when
             // no UI button is under the mouse.
             if (uiCamera != null)
-                res = UIMouseUpdate(uiCamera);
-            if (!res)
+                uiHit = UIMouseUpdate(uiCamera);
+            if (!uiHit)
                 MouseUpdate();
         }
     }
@@ -130,7 +129,7 @@ public class MRaycastObserver : MonoBehaviour
     /// </summary>
     protected virtual void PadUpdate()
     {
-        MVirtualButton tmp = PointedButton;
+        MVirtualButton target = PointedButton;
         if (Gamepad.current.leftStick.magnitude < deadzone)
         {
             dtime = 0;
@@ -139,11 +138,11 @@ public class MRaycastObserver : MonoBehaviour
         {
             var stick = Gamepad.current.leftStick.value;
             // Stick angle in degrees, 0 = right, 90 = up, range -180..180.
-            var a = Mathf.Atan2(stick.y, stick.x) * Mathf.Rad2Deg;
+            var stickAngle = Mathf.Atan2(stick.y, stick.x) * Mathf.Rad2Deg;
 
             MVirtualButton[] buttons = this.GetComponentsInChildren<MVirtualButton>();
-            MVirtualButton dir = null;
-            var scr = 0f;
+            MVirtualButton nearest = null;
+            var nearestDistance = 0f;
             foreach (var x in buttons)
             {
                 // Candidates must be active, enabled, have an enabled collider, not be the
@@ -158,96 +157,96 @@ public class MRaycastObserver : MonoBehaviour
                     // stops.
                     if (firstFocusButton == x && PointedButton == null)
                     {
-                        tmp = firstFocusButton;
+                        target = firstFocusButton;
                         dtime = maxdtime;
                         break;
                     }
 
                     // Offset from the current button, or from the world origin when nothing is
                     // focused; height is dropped so the angle is measured on the X/Z plane.
-                    var b = PointedButton != null
+                    var offset = PointedButton != null
                         ? x.transform.position - PointedButton.transform.position
                         : x.transform.position;
-                    b.y = 0;
-                    var b_ = Mathf.Atan2(b.z, b.x) * Mathf.Rad2Deg;
+                    offset.y = 0;
+                    var offsetAngle = Mathf.Atan2(offset.z, offset.x) * Mathf.Rad2Deg;
 
 
                     // The nearest candidate is kept: one at equal or shorter distance replaces the
                     // previous pick, provided the stick angle and the offset angle fall in the
-                    // same sector. The sectors overlap, so for example a = 40 and b_ = 20 both
-                    // fall in the -60..60 sector.
-                    if (dir == null || scr >= b.magnitude)
+                    // same sector. The sectors overlap, so for example stickAngle = 40 and
+                    // offsetAngle = 20 both fall in the -60..60 sector.
+                    if (nearest == null || nearestDistance >= offset.magnitude)
                     {
-                        if (a <= 60 && a >= -60 && b_ <= 60 && b_ >= -60)
+                        if (stickAngle <= 60 && stickAngle >= -60 && offsetAngle <= 60 && offsetAngle >= -60)
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
-                        else if (a <= 105 && a >= -15 && b_ <= 105 && b_ >= -15)
+                        else if (stickAngle <= 105 && stickAngle >= -15 && offsetAngle <= 105 && offsetAngle >= -15)
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
-                        else if (a >= -105 && a <= 15 && b_ >= -105 && b_ <= 15)
+                        else if (stickAngle >= -105 && stickAngle <= 15 && offsetAngle >= -105 && offsetAngle <= 15)
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
-                        else if (a <= 150 && a >= 30 && b_ <= 150 && b_ >= 30)
+                        else if (stickAngle <= 150 && stickAngle >= 30 && offsetAngle <= 150 && offsetAngle >= 30)
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
-                        else if (a >= -150 && a <= -30 && b_ >= -150 && b_ <= -30)
+                        else if (stickAngle >= -150 && stickAngle <= -30 && offsetAngle >= -150 && offsetAngle <= -30)
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
-                        else if (((b_ <= 180 && b_ >= 75) || b_ <= -175) && ((a <= 180 && a >= 75) || a <= -175))
+                        else if (((offsetAngle <= 180 && offsetAngle >= 75) || offsetAngle <= -175) && ((stickAngle <= 180 && stickAngle >= 75) || stickAngle <= -175))
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
-                        else if (((b_ >= -180 && b_ <= -75) || b_ > 175) && ((a >= -180 && a <= -75) || a > 175))
+                        else if (((offsetAngle >= -180 && offsetAngle <= -75) || offsetAngle > 175) && ((stickAngle >= -180 && stickAngle <= -75) || stickAngle > 175))
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
-                        else if (b_ <= -120 && b_ > 120 && a <= -120 && a > 120)
+                        else if (offsetAngle <= -120 && offsetAngle > 120 && stickAngle <= -120 && stickAngle > 120)
                         {
-                            dir = x;
-                            scr = b.magnitude;
+                            nearest = x;
+                            nearestDistance = offset.magnitude;
                         }
                     }
                 }
             }
 
-            tmp = dir == null ? tmp : dir;
+            target = nearest == null ? target : nearest;
             dtime = maxdtime;
         }
 
         // A button disabled since the last frame loses focus.
         if (PointedButton?.enabled != true)
             PointedButton = null;
-        if (tmp?.enabled != true)
-            tmp = null;
-        if (tmp == null)
+        if (target?.enabled != true)
+            target = null;
+        if (target == null)
         {
             PointedButton?.UnHover();
             PointedButton = null;
         }
-        else if (PointedButton != tmp)
+        else if (PointedButton != target)
         {
             // Focus does not move while a button is held pushed.
             if(PushedButton == null)
             {
                 PointedButton?.UnHover();
-                PointedButton = tmp;
+                PointedButton = target;
                 PointedButton?.Hover();
             } 
         }
         
-        if(Gamepad.current.buttonEast.wasPressedThisFrame && tmp == null){
+        if(Gamepad.current.buttonEast.wasPressedThisFrame && target == null){
             publisher.CallEvent("PushEmpty");
         }
         
@@ -258,9 +257,9 @@ public class MRaycastObserver : MonoBehaviour
             PushedButton?.UnPush();
             // Hover is cleared before Click and set again after it, so the button's state is
             // refreshed around the click.
-            tmp.Click();
+            target.Click();
 
-            PointedButton = tmp;
+            PointedButton = target;
             PointedButton.Hover();
             PushedButton = null;
         }
@@ -286,8 +285,7 @@ public class MRaycastObserver : MonoBehaviour
 
     protected virtual bool UIMouseUpdate(Camera camera)
     {
-        var mouse_pos = Input.mousePosition;
-        var ray = camera.ScreenPointToRay(mouse_pos);
+        var ray = camera.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         // Above a time scale of 0.1 the ray also hits the "Button" layer; otherwise only "UI" can
         // be hit.
@@ -344,8 +342,7 @@ public class MRaycastObserver : MonoBehaviour
         {
             // Slots with an MFieldSlot component publish an empty event name instead of
             // "PushEmpty".
-            var e = PushedButton.GetComponent<MFieldSlot>() == null ? "PushEmpty" : "";
-            publisher.CallEvent(e);
+            publisher.CallEvent(PushedButton.GetComponent<MFieldSlot>() == null ? "PushEmpty" : "");
             PushedButton?.UnPush();
             PushedButton?.Click();
             PushedButton = null;
@@ -379,8 +376,7 @@ public class MRaycastObserver : MonoBehaviour
     /// </summary>
     protected virtual void MouseUpdate()
     {
-        var mouse_pos = Input.mousePosition;
-        var ray = Camera.main.ScreenPointToRay(mouse_pos);
+        var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         Physics.Raycast(ray, out hit, 1000f, LayerMask.GetMask(new[] { "Button", "UI" }));
         coll = hit.collider;
@@ -425,8 +421,7 @@ public class MRaycastObserver : MonoBehaviour
         if (Input.GetMouseButtonUp(0) && PushedButton != null &&
             PushedButton == button)
         {
-            var e = PushedButton.GetComponent<MFieldSlot>() == null ? "PushEmpty" : "";
-            publisher.CallEvent(e);
+            publisher.CallEvent(PushedButton.GetComponent<MFieldSlot>() == null ? "PushEmpty" : "");
             PushedButton?.UnPush();
             PushedButton?.Click();
             PushedButton = null;
