@@ -75,20 +75,20 @@ public class MSelectSceneManager : MonoBehaviour
 		{
 			stage = 1;
 		}
-		int @int;
+		int tempStage;
 		if (part2)
 		{
-			@int = MSaver.GetInt("TempStagePart2", -1);
+			tempStage = MSaver.GetInt("TempStagePart2", -1);
 		}
 		else
 		{
-			@int = MSaver.GetInt("TempStage", -1);
+			tempStage = MSaver.GetInt("TempStage", -1);
 		}
 		// A pending TempStage from the last session takes precedence over the recent stage and is
 		// consumed here.
-		if (@int != -1)
+		if (tempStage != -1)
 		{
-			stage = @int + 1;
+			stage = tempStage + 1;
 			if (part2)
 			{
 				MSaver.SaveInt("TempStagePart2", -1);
@@ -104,8 +104,8 @@ public class MSelectSceneManager : MonoBehaviour
 		SetStage(stage);
 		// Stage 1 faces 0 degrees, stage 3 faces 120.
 		cameraT.localEulerAngles = Vector3.up * (stage - 1) * 60;
-		bool flag = ((!part2) ? MSaver.GetBool("ClearedStageNum4", defaultValue: false) : MSaver.GetBool("ClearedStageNum10", defaultValue: false));
-		if (flag || stage > 1)
+		bool lastChapterOpen = ((!part2) ? MSaver.GetBool("ClearedStageNum4", defaultValue: false) : MSaver.GetBool("ClearedStageNum10", defaultValue: false));
+		if (lastChapterOpen || stage > 1)
 		{
 			Left.gameObject.SetActive(value: true);
 		}
@@ -160,19 +160,19 @@ public class MSelectSceneManager : MonoBehaviour
 		Reset.enabled = false;
 		Left.enabled = false;
 		Right.enabled = false;
-		Animator animatior = GetComponent<Animator>();
-		animatior.Play("Move", 0, 0f);
-		animatior.Update(0f);
-		while (animatior.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.5f)
+		Animator animator = GetComponent<Animator>();
+		animator.Play("Move", 0, 0f);
+		animator.Update(0f);
+		while (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.5f)
 		{
 			yield return null;
-			cameraT.localEulerAngles = Vector3.up * ((float)((stage - 1) * 60) + 60f * animationCurve.Evaluate(animatior.GetCurrentAnimatorStateInfo(0).normalizedTime));
+			cameraT.localEulerAngles = Vector3.up * ((stage - 1) * 60 + 60f * animationCurve.Evaluate(animator.GetCurrentAnimatorStateInfo(0).normalizedTime));
 		}
 		// Stage is switched at the halfway point of the animation; 6 wraps to 1.
 		SetStage(stage % 6 + 1);
 		cube.material = materials[stage - 1];
-		bool flag = ((!part2) ? MSaver.GetBool("ClearedStageNum4", defaultValue: false) : MSaver.GetBool("ClearedStageNum10", defaultValue: false));
-		if (flag || stage > 1)
+		bool lastChapterOpen = ((!part2) ? MSaver.GetBool("ClearedStageNum4", defaultValue: false) : MSaver.GetBool("ClearedStageNum10", defaultValue: false));
+		if (lastChapterOpen || stage > 1)
 		{
 			Left.gameObject.SetActive(value: true);
 		}
@@ -199,12 +199,12 @@ public class MSelectSceneManager : MonoBehaviour
 		{
 			Right.gameObject.SetActive(value: false);
 		}
-		while (animatior.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
+		while (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
 		{
 			yield return null;
 			// After the switch stage already counts one ahead, so stage-2 keeps the angle
 			// continuous with the first half.
-			cameraT.localEulerAngles = Vector3.up * ((float)((stage - 2) * 60) + 60f * animationCurve.Evaluate(animatior.GetCurrentAnimatorStateInfo(0).normalizedTime));
+			cameraT.localEulerAngles = Vector3.up * ((stage - 2) * 60 + 60f * animationCurve.Evaluate(animator.GetCurrentAnimatorStateInfo(0).normalizedTime));
 		}
 		cameraT.localEulerAngles = Vector3.up * (stage - 1) * 60;
 		Enter.enabled = true;
@@ -219,20 +219,20 @@ public class MSelectSceneManager : MonoBehaviour
 		Reset.enabled = false;
 		Left.enabled = false;
 		Right.enabled = false;
-		Animator animatior = GetComponent<Animator>();
-		animatior.Play("Move", 0, 0f);
-		animatior.Update(0f);
+		Animator animator = GetComponent<Animator>();
+		animator.Play("Move", 0, 0f);
+		animator.Update(0f);
 		int target = stage - 1;
-		while (animatior.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.5f)
+		while (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.5f)
 		{
 			yield return null;
-			cameraT.localEulerAngles = Vector3.up * ((float)(target * 60) - 60f * animationCurve.Evaluate(animatior.GetCurrentAnimatorStateInfo(0).normalizedTime));
+			cameraT.localEulerAngles = Vector3.up * (target * 60 - 60f * animationCurve.Evaluate(animator.GetCurrentAnimatorStateInfo(0).normalizedTime));
 		}
 		// Steps back one with wraparound: 1 becomes 6, 3 becomes 2.
 		SetStage((stage + 4) % 6 + 1);
 		cube.material = materials[stage - 1];
-		bool flag = ((!part2) ? MSaver.GetBool("ClearedStageNum4", defaultValue: false) : MSaver.GetBool("ClearedStageNum10", defaultValue: false));
-		if (flag || stage > 1)
+		bool lastChapterOpen = ((!part2) ? MSaver.GetBool("ClearedStageNum4", defaultValue: false) : MSaver.GetBool("ClearedStageNum10", defaultValue: false));
+		if (lastChapterOpen || stage > 1)
 		{
 			Left.gameObject.SetActive(value: true);
 		}
@@ -259,10 +259,10 @@ public class MSelectSceneManager : MonoBehaviour
 		{
 			Right.gameObject.SetActive(value: false);
 		}
-		while (animatior.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
+		while (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
 		{
 			yield return null;
-			cameraT.localEulerAngles = Vector3.up * ((float)(target * 60) - 60f * animationCurve.Evaluate(animatior.GetCurrentAnimatorStateInfo(0).normalizedTime));
+			cameraT.localEulerAngles = Vector3.up * (target * 60 - 60f * animationCurve.Evaluate(animator.GetCurrentAnimatorStateInfo(0).normalizedTime));
 		}
 		// When leaving stage 1, target is 0 and this ends at -60, which equals stage 6's 300
 		// degrees.
@@ -366,7 +366,7 @@ public class MSelectSceneManager : MonoBehaviour
 		SceneManager.LoadScene(0);
 	}
 
-	private IEnumerator WhiteFadeOut(int num)
+	private IEnumerator WhiteFadeOut(int sceneIndex)
 	{
 		MSettingApplier.ShutDown();
 		fadeImage.color = new Color(0f, 0f, 0f, 0f);
@@ -378,6 +378,6 @@ public class MSelectSceneManager : MonoBehaviour
 			light.intensity = 3000f + fadeImage.color.a * 30000f;
 			yield return null;
 		}
-		SceneManager.LoadScene(num);
+		SceneManager.LoadScene(sceneIndex);
 	}
 }
