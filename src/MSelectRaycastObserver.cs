@@ -32,38 +32,38 @@ public class MSelectRaycastObserver : MRaycastObserver
         PointedButton?.UnHover();
         PointedButton = null;
 
-        MVirtualButton tmp = null;
+        MVirtualButton target = null;
         if (Gamepad.current.buttonEast.wasPressedThisFrame)
         {
-            tmp = startButton;
+            target = startButton;
         }
 
         if (Gamepad.current.buttonSouth.wasPressedThisFrame)
         {
-            tmp = backButton;
+            target = backButton;
         }
 
         if (Gamepad.current.buttonNorth.wasPressedThisFrame)
         {
-            tmp = settingButton;
+            target = settingButton;
         }
 
         if (Gamepad.current.buttonWest.wasPressedThisFrame)
         {
-            tmp = resetButton;
+            target = resetButton;
         }
 
         if (Gamepad.current.leftStick.x.value < -deadzone && dtime <= 0)
         {
-            tmp = leftButton;
+            target = leftButton;
         }
 
         if (Gamepad.current.leftStick.x.value > deadzone && dtime <= 0)
         {
-            tmp = rightButton;
+            target = rightButton;
         }
 
-        if (tmp == null)
+        if (target == null)
         {
             return;
         }
@@ -74,14 +74,14 @@ public class MSelectRaycastObserver : MRaycastObserver
         Ray ray = new Ray()
         {
             origin = Camera.main.transform.position,
-            direction = tmp.transform.position - Camera.main.transform.position
+            direction = target.transform.position - Camera.main.transform.position
         };
 
         Physics.Raycast(ray, out hit, 10000f, LayerMask.GetMask(new[] { "Button" }));
 
-        if (tmp == hit.collider?.GetComponent<MVirtualButton>() && tmp != null)
+        if (target == hit.collider?.GetComponent<MVirtualButton>() && target != null)
         {
-            tmp.Click();
+            target.Click();
         }
     }
 
@@ -96,14 +96,14 @@ public class MSelectRaycastObserver : MRaycastObserver
             StopCoroutine(resetting);
         }
 
-        resetting = StartCoroutine(Fadein());
+        resetting = StartCoroutine(FadeInOut());
     }
 
     /// <summary>
     /// Fades in, then out, at 1 alpha per unscaled second, so the whole cycle takes about 2 seconds
     /// even when the game is paused.
     /// </summary>
-    IEnumerator Fadein()
+    IEnumerator FadeInOut()
     {
         while (resetted.alpha < 1)
         {
