@@ -74,12 +74,12 @@ public class PreTitleSetup : MonoBehaviour
             }
             cGroup.alpha = 1;
             yield return new WaitForSeconds(1.0f);
-            float dtimed = 0;
+            float waited = 0;
             // The splash waits for a click or at most 7 seconds.
-            while (!Input.GetMouseButtonDown(0) && dtimed < 7)
+            while (!Input.GetMouseButtonDown(0) && waited < 7)
             {
                 yield return null;
-                dtimed += Time.deltaTime;
+                waited += Time.deltaTime;
             }
             while (cGroup.alpha > 0)
             {

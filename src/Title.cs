@@ -54,18 +54,18 @@ public class Title : MonoBehaviour
 
         if (!cards[0].GetComponent<MVirtualButton>().enabled)
         {
-            StartCoroutine(CardDisEnable(0));
+            StartCoroutine(CardDisable(0));
         }
         if (!cards[2].GetComponent<MVirtualButton>().enabled)
         {
-            StartCoroutine(CardDisapear(2));
+            StartCoroutine(CardDisappear(2));
         }
 
         MSettingApplier.OpenUp();
         _lock = false;
     }
 
-    private IEnumerator CardDisapear(int index)
+    private IEnumerator CardDisappear(int index)
     {
         // The card's canvas stays shown only if the card is clickable.
         cards[index].GetComponentInChildren<Canvas>(true).gameObject.SetActive(cards[index].GetComponent<MVirtualButton>().enabled);
@@ -79,7 +79,7 @@ public class Title : MonoBehaviour
         cards[index].GetComponent<Renderer>().material.SetFloat("_TValue", 1);
         cards[index].gameObject.SetActive(false);
     }
-    private IEnumerator CardDisEnable(int index)
+    private IEnumerator CardDisable(int index)
     {
         // Locked cards stay visible, with _Alpha rising 3 per second to 1 instead of dissolving.
         while (cards[index].GetComponent<Renderer>().material.GetFloat("_Alpha") < 1)
@@ -129,11 +129,11 @@ public class Title : MonoBehaviour
         currentTargettingButton = button;
         // The button name must be four characters then a number, as in "Card3", or int.Parse
         // throws; "Card3" gives title mark 1.
-        int idx = int.Parse(button.name.Remove(0, 4));
+        int cardNumber = int.Parse(button.name.Remove(0, 4));
         mat.SetFloat("_Visible_Outbox1", 0);
         mat.SetFloat("_Visible_Outbox2", 0);
         mat.SetFloat("_Visible_Title", 1);
-        mat.SetFloat("_Mark_Title", idx - 2);
+        mat.SetFloat("_Mark_Title", cardNumber - 2);
     }
 
     public void CardClick(MVirtualButton button)

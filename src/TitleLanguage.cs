@@ -17,8 +17,7 @@ public class TitleLanguage : MonoBehaviour
     public void SetUnderline()
     {
         // The saved index doubles as a child index, so children must be in language order.
-        int a = MSaver.GetInt("Language");
-        underline.transform.position = transform.GetChild(a).transform.position;
+        underline.transform.position = transform.GetChild(MSaver.GetInt("Language")).transform.position;
         underline.gameObject.SetActive(true);
     }
     void OnEnable()
