@@ -26,9 +26,9 @@ public class MHorizontalMoveButton : MonoBehaviour
     /// Does not invoke KeyChangeEvent, so setting the index from code never applies the setting
     /// again.
     /// </summary>
-    public void Setidx(int gettedidx)
+    public void Setidx(int index)
     {
-        idx = gettedidx;
+        idx = index;
         if (idx <= 0)
         {
             leftButton.gameObject.SetActive(false);

@@ -27,10 +27,10 @@ public class MLocalText : TextMeshProUGUI
 
     protected override void Start()
     {
-        Initaialize();
+        Initialize();
     }
 
-    public void Initaialize()
+    public void Initialize()
     {
         if (!string.IsNullOrEmpty(key))
         {

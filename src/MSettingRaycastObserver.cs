@@ -32,7 +32,7 @@ public class MSettingRaycastObserver : MRaycastObserver
         leftMode = true;
         PointedButton?.UnHover();
         PointedButton = leftbuttons[0];
-        (leftbuttons[0] as MToggleButton).ClickwithOutSound();
+        (leftbuttons[0] as MToggleButton).ClickWithoutSound();
     }
 
     public bool GetMode()

@@ -40,7 +40,7 @@ public class MToggleButton : MVirtualButton
     /// <summary>
     /// For selecting from code without the click sound.
     /// </summary>
-    public void ClickwithOutSound()
+    public void ClickWithoutSound()
     {
         base.Click();
 

@@ -39,10 +39,10 @@ public class MToggleButtonManager : MonoBehaviour
         {
             // A saved index is applied silently and is not saved again.
             Selected = childrenToggles[savedSelectedIndex];
-            Selected.ClickwithOutSound();
+            Selected.ClickWithoutSound();
             return;
         }
-        Selected.ClickwithOutSound();
+        Selected.ClickWithoutSound();
         // Only the default is saved here, on the first run when nothing is stored yet.
         for (int i = 0; i < childrenToggles.Length; i++)
         {

@@ -70,7 +70,7 @@ public class TitleLanguage : MonoBehaviour
         MLocalText[] mlts = FindObjectsByType<MLocalText>(FindObjectsInactive.Include, FindObjectsSortMode.None);
         foreach (var mlt in mlts)
         {
-            mlt.Initaialize();
+            mlt.Initialize();
         }
 
         underline.transform.position = transform.GetChild(index).transform.position;
