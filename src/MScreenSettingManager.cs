@@ -133,34 +133,34 @@ public class MScreenSettingManager : MonoBehaviour
 
     public void SetScreenResolution(string key)
     {
-        var a = key.Split(" X ");
+        var size = key.Split(" X ");
         // The resolution keeps the current mode and the refresh rate of the display the window is
         // on.
-        Screen.SetResolution(int.Parse(a[0]), int.Parse(a[1]), Screen.fullScreenMode, Screen.mainWindowDisplayInfo.refreshRate);
+        Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), Screen.fullScreenMode, Screen.mainWindowDisplayInfo.refreshRate);
         MSettingApplier.TempScreenResolution = key;
         Dirty = 2;
     }
     public void SetScreen(string keyReso, string keyMode)
     {
-        var a = keyReso.Split(" X ");
+        var size = keyReso.Split(" X ");
         switch (keyMode)
         {
             case "FullScreenWindow":
-                Screen.SetResolution(int.Parse(a[0]), int.Parse(a[1]), FullScreenMode.FullScreenWindow, Screen.mainWindowDisplayInfo.refreshRate);
+                Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), FullScreenMode.FullScreenWindow, Screen.mainWindowDisplayInfo.refreshRate);
                 
                 break;
 
             case "ExclusiveFullScreen":
-                Screen.SetResolution(int.Parse(a[0]), int.Parse(a[1]), FullScreenMode.ExclusiveFullScreen, Screen.mainWindowDisplayInfo.refreshRate);
+                Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), FullScreenMode.ExclusiveFullScreen, Screen.mainWindowDisplayInfo.refreshRate);
                 break;
 
             case "Windowed":
-                Screen.SetResolution(int.Parse(a[0]), int.Parse(a[1]), FullScreenMode.Windowed, Screen.mainWindowDisplayInfo.refreshRate);
+                Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), FullScreenMode.Windowed, Screen.mainWindowDisplayInfo.refreshRate);
                 break;
 
             case "MaximizedWindow":
 
-                Screen.SetResolution(int.Parse(a[0]), int.Parse(a[1]), FullScreenMode.MaximizedWindow, Screen.mainWindowDisplayInfo.refreshRate);
+                Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), FullScreenMode.MaximizedWindow, Screen.mainWindowDisplayInfo.refreshRate);
                 break;
 
             default:

@@ -139,9 +139,9 @@ public class MSliderButton : MVirtualButton
     private void UnHover()
     {
         Transform[] transforms = transform.GetComponentsInChildren<Transform>(true);
-        foreach (Transform sprite in transforms)
+        foreach (Transform child in transforms)
         {
-            if (sprite.TryGetComponent<Image>(out Image image))
+            if (child.TryGetComponent<Image>(out Image image))
             {
                 if (image.material?.HasFloat("_Value") ?? false)
                 {
@@ -149,14 +149,14 @@ public class MSliderButton : MVirtualButton
                 }
             }
 
-            if (sprite.TryGetComponent<MLocalText>(out var text))
+            if (child.TryGetComponent<MLocalText>(out var text))
             {
                 if (text.fontMaterial?.HasFloat("_Value") ?? false)
                 {
                     text.fontMaterial?.SetFloat("_Value", 0);
                 }
             }
-            if (sprite.TryGetComponent<Renderer>(out var renderer))
+            if (child.TryGetComponent<Renderer>(out var renderer))
             {
                 if (renderer.material?.HasFloat("_Value") ?? false)
                 {
