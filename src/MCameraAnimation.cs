@@ -59,12 +59,12 @@ public class MCameraAnimation : MonoBehaviour
     public void OnAnimation(ECameraAnimType clipType, float fadeTime = 0.6f)
     {
         string animationName = cameraAnimationDictionary[clipType];
-        var animatorState = animator.GetCurrentAnimatorClipInfo(0);
+        var clipInfo = animator.GetCurrentAnimatorClipInfo(0);
         // With no playing clip or a zero-length clip the raw seconds value is passed through
         // unchanged, which avoids dividing by zero.
-        if (animatorState!=null && animatorState.Length > 0 && animatorState[0].clip != null && animatorState[0].clip.length > 0)
+        if (clipInfo!=null && clipInfo.Length > 0 && clipInfo[0].clip != null && clipInfo[0].clip.length > 0)
         {
-            fadeTime /= animatorState[0].clip.length;
+            fadeTime /= clipInfo[0].clip.length;
         }
         
         currentCameraAnimType = clipType;

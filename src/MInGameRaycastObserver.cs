@@ -200,8 +200,7 @@ public class MInGameRaycastObserver : MRaycastObserver
 
     protected virtual bool CursorUpdate(Camera camera, Vector2 cursorPos)
     {
-        Vector3 pos = cursorPos;
-        Ray     ray = camera.ScreenPointToRay(pos);
+        Ray ray = camera.ScreenPointToRay(cursorPos);
         RaycastHit hitCollider;
 
         // At a time scale of 0.1 or below, only the UI layer is hit, so in-world buttons cannot be

@@ -195,8 +195,8 @@ public class MSaver : MonoBehaviour
 					bool pbAchieved = false;
 					// Strips the four-character "ACH_" prefix to get the platform achievement
 					// name.
-					string text = item.Remove(0, 4);
-					SteamUserStats.GetAchievement(text, out pbAchieved);
+					string achievementName = item.Remove(0, 4);
+					SteamUserStats.GetAchievement(achievementName, out pbAchieved);
 					if (pbAchieved)
 					{
 						// Once the platform reports the achievement, the local flag is cleared so
@@ -204,7 +204,7 @@ public class MSaver : MonoBehaviour
 						SaveBool(item, value: false);
 						continue;
 					}
-					SteamUserStats.SetAchievement(text);
+					SteamUserStats.SetAchievement(achievementName);
 					SteamUserStats.StoreStats();
 				}
 				return;

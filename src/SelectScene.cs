@@ -48,8 +48,8 @@ public class SelectScene : MonoBehaviour
         if (_lerpTime >= 1) _lerpTime = 1;
         // The start is the current angle each frame, so the turn eases out. For example, at level
         // 2 it settles on 120.
-        float _target = Mathf.Lerp(mainCamera.transform.localEulerAngles.y, level * 60,_lerpTime);
-        mainCamera.transform.localEulerAngles = new Vector3(0, _target);
+        float angle = Mathf.Lerp(mainCamera.transform.localEulerAngles.y, level * 60,_lerpTime);
+        mainCamera.transform.localEulerAngles = new Vector3(0, angle);
 
         if (_mouseMode) UpdateMouseMode();
         else UpdatePadMode();
