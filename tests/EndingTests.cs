@@ -8,7 +8,7 @@ namespace Tests
     public class EndingTests
     {
         [Fact]
-        public void J18_TheLastWinPlaysTheEndingThenTheCreditsThenTheTitle()
+        public void TheLastWinPlaysTheEndingThenTheCreditsThenTheTitle()
         {
             var game = StageTests.Stage(7, 2, ("Chapter5_Round", 2), ("Chapter5_RoundScore", 0));
             Bot.Play(game, win: true, stop: () => Find<Credit>() != null && Find<Credit>().isActiveAndEnabled);

@@ -12,7 +12,7 @@ namespace Tests
     public class ExTests
     {
         [Fact]
-        public void J11_AnExChapterIsPlayedFromTheExRoomToItsWinAndBack()
+        public void AnExChapterIsPlayedFromTheExRoomToItsWinAndBack()
         {
             var game = StageTests.Stage(8, ("ClearedStageNum5", true), ("ClearedStageNum6", true), ("TempStagePart2", 1));
             game.Run("wait 1.5", "click Enter", "wait 1.5");
@@ -32,7 +32,7 @@ namespace Tests
         static bool Active(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
 
         [Fact]
-        public void J14_TheReasoningNotebookMarksItemsAndJudgesTheGuess()
+        public void TheReasoningNotebookMarksItemsAndJudgesTheGuess()
         {
             var game = AtExCardSelect(8);
             game.Run("key Q", "wait 0.2", "click Item2", "wait 0.1");
@@ -62,7 +62,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_J17_AnAnswerAfterTheBellAndTheStaffPageInCardChangeTakeEffect()
+        public void AnAnswerAfterTheBellAndTheStaffPageInCardChangeTakeEffect()
         {
             var game = AtExCardSelect(6);
             game.Run("click Card0", "wait 0.2", "click LeftSlot", "wait 0.2", "click Card2", "wait 0.2", "click RightSlot", "wait 0.2",
@@ -88,7 +88,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_TheStaffPageBrowsesTheItemsAndUsesOne()
+        public void TheStaffPageBrowsesTheItemsAndUsesOne()
         {
             var game = AtExCardSelect(7, ("StaffFullLength", 5));
             game.Run("click Staff", "wait 0.5");
@@ -109,7 +109,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_TheFinalesWrongStaffsLeadToTheRetrySceneOrTheTitle()
+        public void TheFinalesWrongStaffsLeadToTheRetrySceneOrTheTitle()
         {
             var game = StageTests.Stage(16, ("StaffFullLength", 5));
             Bot.Play(game, win: true, stop: () => Find<Transform>("FinalStaffPageUse").gameObject.activeInHierarchy);

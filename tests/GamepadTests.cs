@@ -12,7 +12,7 @@ namespace Tests
         static string Focused<T>(string name = null) where T : MRaycastObserver => ((MVirtualButton)Build.Get(Find<T>(name), "PointedButton"))?.name;
 
         [Fact]
-        public void J20_AGamepadDrivesTheTitleTheSettingsAndTheMatch()
+        public void AGamepadDrivesTheTitleTheSettingsAndTheMatch()
         {
             var game = new Session();
             game.Run("wait 14", "pad right");

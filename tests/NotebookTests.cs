@@ -19,7 +19,7 @@ namespace Tests
         static bool Active(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
 
         [Fact]
-        public void J13_TheNotebookOpensTurnsShowsTheNotesAndTheDiceAndCloses()
+        public void TheNotebookOpensTurnsShowsTheNotesAndTheDiceAndCloses()
         {
             var game = WithNotes();
             game.Run("key Q", "wait 0.2");
@@ -63,7 +63,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_TheMonkeysSixNotesCompletedByPlayGiveItsExpertAchievement()
+        public void TheMonkeysSixNotesCompletedByPlayGiveItsExpertAchievement()
         {
             var game = AtCardSelect(3, ("Chapter1_Round", 1), ("Chapter1_EnemyPageCount", 2), ("Chapter1_EnemyPage_0", 1), ("Chapter1_EnemyPage_1", 2));
             game.Run("key W", "wait 1", "key Return", "wait 1", "key W", "wait 1.5", "click Mask", "wait 1", "key Return", "wait 1", "click EnemyBody", "wait 1", "key Return", "wait 1");
@@ -103,7 +103,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_TheEyeShowsTheManaOnceTalksAndFillsTheNotebook()
+        public void TheEyeShowsTheManaOnceTalksAndFillsTheNotebook()
         {
             var game = AtCardSelect(3, ("Chapter1_Round", 1));
             game.Run("key W", "wait 1");
@@ -132,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_AMapObjectShowsItsMemoWhileHoveredAndItsTouchTalks()
+        public void AMapObjectShowsItsMemoWhileHoveredAndItsTouchTalks()
         {
             var game = AtCardSelect(3, ("Chapter1_Round", 1));
             var memo = Find<MMemoButton>().GetComponent<CanvasGroup>();

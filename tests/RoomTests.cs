@@ -21,7 +21,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_RoomsBrowseEnterResetAndLeave()
+        public void RoomsBrowseEnterResetAndLeave()
         {
             var game = new Session();
             game.Run("wait 14", "click Card2", "wait 2.5");

@@ -8,7 +8,7 @@ namespace Tests
     public class SaveTests
     {
         [Fact]
-        public void J19_ProgressSurvivesARestartAndAchievementsReachSteam()
+        public void ProgressSurvivesARestartAndAchievementsReachSteam()
         {
             var game = new Session();
             MSaver.SaveInt("RecentStage", 3);

@@ -16,7 +16,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_SettingsAreAppliedKeptAndAppliedAgainAtTheNextStart()
+        public void SettingsAreAppliedKeptAndAppliedAgainAtTheNextStart()
         {
             var game = new Session();
             game.Run("wait 14");

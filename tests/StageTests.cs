@@ -23,7 +23,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_TheOpeningTalkGoesOnByKeysOrIsSkippedThenRoundOneStarts()
+        public void TheOpeningTalkGoesOnByKeysOrIsSkippedThenRoundOneStarts()
         {
             var game = new Session(3);
             game.Run("wait 3");
@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_TheTalkShowsItsLinesInOrderAndItsCommandsTakeEffect()
+        public void TheTalkShowsItsLinesInOrderAndItsCommandsTakeEffect()
         {
             var game = new Session(3);
             game.Run("wait 3", "click Skip", "wait 0.5");
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_TheSnakesQuestionEndsTheChapterWithTheGloveOrTheMatchGoesOn()
+        public void TheSnakesQuestionEndsTheChapterWithTheGloveOrTheMatchGoesOn()
         {
             foreach (int choice in new[] { 2, 1 })
             {
@@ -91,7 +91,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_ContinueOpensTheSavedChapterAtTheSavedRoundWithoutItsOpening()
+        public void ContinueOpensTheSavedChapterAtTheSavedRoundWithoutItsOpening()
         {
             var game = new Session(3);
             Bot.Play(game, win: true, stop: () => TitleTests.Find<MMainGameLogic>().CurrentRound == 2);
@@ -107,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_AMatchWonInItsLastRoundRunsTheWinCommandsAndLeavesForTheRoom()
+        public void AMatchWonInItsLastRoundRunsTheWinCommandsAndLeavesForTheRoom()
         {
             var game = Stage(3, ("Chapter1_Round", 2), ("Chapter1_RoundScore", 1));
             Bot.Play(game, win: true);
@@ -119,7 +119,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_AMatchLostInItsLastRoundCountsTheLossAndRestartsTheChapter()
+        public void AMatchLostInItsLastRoundCountsTheLossAndRestartsTheChapter()
         {
             var game = Stage(3, ("Chapter1_Round", 2), ("Chapter1_RoundScore", -1));
             Bot.Play(game, win: false, stop: () => game.Lines.Count(l => l == "[scene] 3") > 1);

@@ -14,7 +14,7 @@ namespace Tests
         static bool Enabled(string card) => Find<MVirtualButton>(card).enabled;
 
         [Fact]
-        public void J1_SplashThenTitleWithTheCardsTheSaveAllows()
+        public void SplashThenTitleWithTheCardsTheSaveAllows()
         {
             var game = new Session();
             game.Run("wait 12");
@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_NewGameCardLoadsTheChapterRoom()
+        public void NewGameCardLoadsTheChapterRoom()
         {
             var game = new Session();
             game.Run("wait 14", "click Card2", "wait 1.5");
@@ -51,7 +51,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_ExCardIsRefusedUntilPartOneIsCleared()
+        public void ExCardIsRefusedUntilPartOneIsCleared()
         {
             var game = new Session();
             game.Run("wait 14", "click Card1Lock", "wait 2");
@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_TheGloveAloneOpensTheExPart()
+        public void TheGloveAloneOpensTheExPart()
         {
             var game = new Session();
             MSaver.SaveBool("HaveGlove", true);
@@ -75,7 +75,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_LanguagePanelSavesTheLanguageAndRedrawsEveryText()
+        public void LanguagePanelSavesTheLanguageAndRedrawsEveryText()
         {
             var game = new Session();
             game.Run("wait 14");
@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_QuitAndTheCommunityLinkOfTheLanguage()
+        public void QuitAndTheCommunityLinkOfTheLanguage()
         {
             var game = new Session();
             game.Run("wait 14", "click Community");
