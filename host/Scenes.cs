@@ -2,7 +2,6 @@
 // only the objects, components and serialized references that its scripts read.
 using Stubs;
 using UnityEngine;
-using UnityEngine.Audio;
 using static Host.Build;
 
 namespace Host

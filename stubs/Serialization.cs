@@ -1,7 +1,6 @@
 // Stand-in for Unity's serializer, as far as a new component sees it: every serialized field of a
 // string, list, array, UnityEvent or [Serializable] class holds an empty value, never null.
 using System;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;

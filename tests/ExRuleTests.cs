@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using Host;
-using Stubs;
 using Xunit;
 using static Tests.ExTests;
 using static Tests.TitleTests;

@@ -1,8 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
-using Host;
 using Steamworks;
-using Stubs;
 using UnityEngine;
 using Xunit;
 using static Tests.MatchRuleTests;

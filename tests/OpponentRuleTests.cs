@@ -1,6 +1,5 @@
 using System.Linq;
 using Host;
-using Stubs;
 using UnityEngine;
 using Xunit;
 using static Tests.MatchRuleTests;

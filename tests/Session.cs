@@ -1,6 +1,5 @@
 // A fresh start of the program for one test: the game's statics as at load, a new stand-in, a
 // temporary save folder, the host's scene builders, and the transcript in Lines.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
