@@ -105,9 +105,8 @@ namespace UnityEngine
     public class Cursor
     {
         public static bool visible { get; set; } = true;
-        static Texture2D texture;
 
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Cursor.texture = texture;
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
