@@ -89,7 +89,7 @@ namespace Host
                 var label = Obj($"{type}Label", diceCanvas).AddComponent<CanvasGroup>();
                 label.alpha = 0;
                 Text($"{type}Text", label.transform, "Dice_" + type);
-                diceLabels.Add(Dictionary(game, "DiceDictionary", ("key", type), ("Value", label)));
+                diceLabels.Add(NewEntry(game, "DiceDictionary", ("key", type), ("Value", label)));
             }
             var physMine = PhysDice("PhysDiceMine", ui, new Vector3(-1, 0, -1));
             var physEnemy = PhysDice("PhysDiceEnemy", ui, new Vector3(1, 0, -1));
@@ -363,8 +363,7 @@ namespace Host
             go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.2f, 0.05f);
             var front = Obj("Front", go.transform).AddComponent<MeshRenderer>();
             var back = Obj("Back", go.transform).AddComponent<MeshRenderer>();
-            var card = go.AddComponent<T>();
-            return card.Set("frontRenderer", front).Set("backRenderer", back).Set("cardSpeed", 2f).Set("materialSpeed", 2f)
+            return go.AddComponent<T>().Set("frontRenderer", front).Set("backRenderer", back).Set("cardSpeed", 2f).Set("materialSpeed", 2f)
                 .Set("carnivoreMaterial", new Material { name = "Carnivore" }).Set("herbivorouMaterial", new Material { name = "Herbivore" })
                 .Set("plantMaterial", new Material { name = "Plant" });
         }
@@ -379,8 +378,7 @@ namespace Host
             var anim = go.AddComponent<Animator>();
             anim.SetLength("CardToBack", 0.5f);
             anim.SetLength("CardToFront", 0.5f);
-            var slot = go.AddComponent<MFieldSlot>();
-            return slot.Set("hand", hand).Set("talker", talker)
+            return go.AddComponent<MFieldSlot>().Set("hand", hand).Set("talker", talker)
                 .Set("fieldCard", Card<MFieldCard>(name + "Card", go.transform, "Default"))
                 .Set("cardParents", Obj(name + "Place", go.transform))
                 .Set("settingIconObj", Obj(name + "SettingIcon", go.transform, false))
@@ -410,7 +408,7 @@ namespace Host
             var profile = Obj(name, side, new Vector3(isPlayer ? -6 : 5, isPlayer ? -4 : 4, -1)).AddComponent<MDiceProfle>();
             var info = Obj(name + "Info", profile.transform, false);
             var upper = NewHud(typeof(MDiceProfle).GetNestedType("DiceUpperInfo", System.Reflection.BindingFlags.NonPublic), null, null);
-            upper = upper.Set("group", info).Set("diceType", Text(name + "DiceType", info.transform))
+            upper.Set("group", info).Set("diceType", Text(name + "DiceType", info.transform))
                 .Set("diceCountImage", Enumerable.Range(0, 6).Select(i => Obj($"CountImage{i}", info.transform).AddComponent<Image>()).ToArray())
                 .Set("diceCountString", Enumerable.Range(0, 6).Select(i => Text($"{name}Count{i}", info.transform)).ToArray());
             var under = NewHud(typeof(MDiceProfle).GetNestedType("DiceUnderInfo", System.Reflection.BindingFlags.NonPublic), null, null);
@@ -425,7 +423,7 @@ namespace Host
                 On(buttons[i], "_hoverEvent", () => profile.ShowDiceInfo(index));
                 On(buttons[i], "_unHoverEvent", profile.HideDiceInfo);
             }
-            under = under.Set("normalDiceCount", Text(name + "NormalCount", profile.transform)).Set("diceButtons", buttons)
+            under.Set("normalDiceCount", Text(name + "NormalCount", profile.transform)).Set("diceButtons", buttons)
                 .Set("diceButtonsImage", buttons.Select(b => b.GetComponent<Image>()).ToArray())
                 .Set("normalDiceImage", Obj(name + "NormalImage", profile.transform).AddComponent<Image>())
                 .Set("diceHoverObject", hovers).Set("dicesprites", Sprites("DiceIcon", 12).ToList());
@@ -538,11 +536,11 @@ namespace Host
             return hud;
         }
 
-        static object Dictionary(object owner, string structName, params (string field, object value)[] fields)
+        static object NewEntry(object owner, string structName, params (string field, object value)[] fields)
         {
             object entry = Activator.CreateInstance(owner.GetType().GetNestedType(structName, System.Reflection.BindingFlags.NonPublic));
             foreach (var (field, value) in fields)
-                entry = entry.Set(field, value);
+                entry.Set(field, value);
             return entry;
         }
 

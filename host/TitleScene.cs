@@ -20,9 +20,9 @@ namespace Host
             // table's plane (x right, z up), as MRaycastObserver.PadUpdate measures it.
             var root = Obj("TitleScene").transform;
             root.rotation = Quaternion.Euler(90, 0, 0);
-            var cameraRig = Camera("Main Camera", root, new Vector3(0, 0, -10));
-            cameraRig.gameObject.tag = "MainCamera";
-            var anim = cameraRig.gameObject.AddComponent<Animator>();
+            var camera = Camera("Main Camera", root, new Vector3(0, 0, -10));
+            camera.gameObject.tag = "MainCamera";
+            var anim = camera.gameObject.AddComponent<Animator>();
             anim.defaultState = "Start";
             anim.SetLength("Start", 3);
             anim.enabled = false;
