@@ -101,8 +101,7 @@ namespace Tests
             Assert.Equal(3, MSaver.GetInt("StaffIndex"));
             Assert.Equal("Poster", Find<MLocalText>("StaffItemPageItemName").text);
             game.Run("click StaffItemPageUse", "wait 0.2");
-            var player = Find<MPlayer>();
-            Assert.Equal(3, player.posterLeft.Max());
+            Assert.Equal(3, Find<MPlayer>().posterLeft.Max());
             Assert.False(Active("StaffItemPage"));
             Assert.False(Active("Staff"));
             Assert.Equal(1, MSettingApplier.timeScale);

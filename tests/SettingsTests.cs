@@ -77,8 +77,7 @@ namespace Tests
             MSettingApplier.TempScreenMode = "Windowed";
             MSettingApplier.TempScreenResolution = "1280 X 720";
             game.Run("wait 14", "click Option", "wait 0.1", "click ScreenCategory", "wait 0.1");
-            var resolution = Find<MScreenSettingManager>().ScreenResolutionBar;
-            Assert.Equal(new[] { "1920 X 1080", "1600 X 900", "1280 X 720" }, resolution.barDatas);
+            Assert.Equal(new[] { "1920 X 1080", "1600 X 900", "1280 X 720" }, Find<MScreenSettingManager>().ScreenResolutionBar.barDatas);
             Assert.Equal("1280 X 720", Find<MLocalText>("ResolutionText").text);
             Assert.False(Find<MVirtualButton>("ResolutionRight").gameObject.activeSelf);
             Assert.True(Find<MVirtualButton>("ResolutionLeft").gameObject.activeSelf);
