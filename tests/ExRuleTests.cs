@@ -94,8 +94,8 @@ namespace Tests
             Build.Set(enemy, "clockCoolTime", 0);
             enemy.UseClockSkill();
             Assert.True(enemy.faith && enemy.noteNotChecked && enemy.clockUsedThisSet);
-            Assert.Single(Object.FindObjectsByType<MMapButton>(UnityEngine.FindObjectsInactive.Exclude, UnityEngine.FindObjectsSortMode.None)
-                .Where(b => b.ChangedBySkill && b.GetType() == typeof(MMapButton)));
+            Assert.Single(Object.FindObjectsByType<MMapButton>(UnityEngine.FindObjectsInactive.Exclude, UnityEngine.FindObjectsSortMode.None),
+                b => b.ChangedBySkill && b.GetType() == typeof(MMapButton));
             Assert.Equal(2, (int)Build.Get(enemy, "clockCoolTime"));
             enemy.SetOver();
             Assert.Equal(1, (int)Build.Get(enemy, "clockCoolTime"));
