@@ -72,7 +72,7 @@ public class MBook : MonoBehaviour
     /// <summary>
     /// Stays -1 until SetProfile runs, so any earlier loads and saves use the "Chapter-1_" keys.
     /// </summary>
-    private int _chpaterIndex = -1;
+    private int _chapterIndex = -1;
     private int _currentPage;
     private float dtime = 0;
     /// <summary>
@@ -112,16 +112,16 @@ public class MBook : MonoBehaviour
 
     private void SavePage()
     {
-        MSaver.SaveString($"Chapter{_chpaterIndex}_Mana", _mana);
-        MSaver.SaveString($"Chapter{_chpaterIndex}_Mana2", _mana2);
-        MSaver.SaveString($"Chapter{_chpaterIndex}_Mana3", _mana3);
-        MSaver.SaveString($"Chapter{_chpaterIndex}_Mana4", _mana4);
+        MSaver.SaveString($"Chapter{_chapterIndex}_Mana", _mana);
+        MSaver.SaveString($"Chapter{_chapterIndex}_Mana2", _mana2);
+        MSaver.SaveString($"Chapter{_chapterIndex}_Mana3", _mana3);
+        MSaver.SaveString($"Chapter{_chapterIndex}_Mana4", _mana4);
 
         // The count is saved before the indices, and LoadPage reads entries 0 up to count-1.
-        MSaver.SaveInt($"Chapter{_chpaterIndex}_EnemyPageCount", _getInfoKeys.Count);
+        MSaver.SaveInt($"Chapter{_chapterIndex}_EnemyPageCount", _getInfoKeys.Count);
         for (int i = 0; i < _getInfoKeys.Count; i++)
         {
-            MSaver.SaveInt($"Chapter{_chpaterIndex}_EnemyPage_{i}", _getInfoKeys[i].enemyIdx);
+            MSaver.SaveInt($"Chapter{_chapterIndex}_EnemyPage_{i}", _getInfoKeys[i].enemyIdx);
         }
     }
 
@@ -129,24 +129,24 @@ public class MBook : MonoBehaviour
     {
         // A pending "spin" flag from a change made while the book was closed replays the update
         // animation.
-        if (MSaver.GetBool($"Chapter{_chpaterIndex}_spin", false))
+        if (MSaver.GetBool($"Chapter{_chapterIndex}_spin", false))
         {
             dataUpdateAnim.Play("SpinOn", 0, 0);
             dataUpdateAnim.Update(0);
         }
 
-        int enemyPageCount = MSaver.GetInt($"Chapter{_chpaterIndex}_EnemyPageCount", 0);
-        _enemyPageOpened = MSaver.GetBool($"Chapter{_chpaterIndex}_EnemyPageOpened", false);
+        int enemyPageCount = MSaver.GetInt($"Chapter{_chapterIndex}_EnemyPageCount", 0);
+        _enemyPageOpened = MSaver.GetBool($"Chapter{_chapterIndex}_EnemyPageOpened", false);
         enemyPageButton.SetActive(_enemyPageOpened);
 
-        _mana = MSaver.GetString($"Chapter{_chpaterIndex}_Mana", "???");
-        _mana2 = MSaver.GetString($"Chapter{_chpaterIndex}_Mana2", "???");
-        _mana3 = MSaver.GetString($"Chapter{_chpaterIndex}_Mana3", "???");
-        _mana4 = MSaver.GetString($"Chapter{_chpaterIndex}_Mana4", "???");
+        _mana = MSaver.GetString($"Chapter{_chapterIndex}_Mana", "???");
+        _mana2 = MSaver.GetString($"Chapter{_chapterIndex}_Mana2", "???");
+        _mana3 = MSaver.GetString($"Chapter{_chapterIndex}_Mana3", "???");
+        _mana4 = MSaver.GetString($"Chapter{_chapterIndex}_Mana4", "???");
 
         for (int i = 0; i < enemyPageCount; i++)
         {
-            int num = MSaver.GetInt($"Chapter{_chpaterIndex}_EnemyPage_{i}", 0);
+            int num = MSaver.GetInt($"Chapter{_chapterIndex}_EnemyPage_{i}", 0);
             // Loading twice does not add duplicates, because known indices are skipped.
             if (!HaveEnemyInfo(num))
             {
@@ -165,7 +165,7 @@ public class MBook : MonoBehaviour
         SetManaAbility(_mana);
 
         // Only chapter 5 rebuilds the full mana text; other chapters show just the main mana key.
-        if (_chpaterIndex == 5)
+        if (_chapterIndex == 5)
         {
             LoadText();
         }
@@ -176,7 +176,7 @@ public class MBook : MonoBehaviour
     private void OnEnable()
     {
         // Opening the book clears the pending spin and shows the animation at its end.
-        MSaver.SaveBool($"Chapter{_chpaterIndex}_spin", false);
+        MSaver.SaveBool($"Chapter{_chapterIndex}_spin", false);
         dataUpdateAnim.Play("SpinOff", 0, 1);
         dataUpdateAnim.Update(0);
 
@@ -287,30 +287,30 @@ public class MBook : MonoBehaviour
         {
             case EProfilType.Snake:
                 snakeProfilObj.SetActive(true);
-                _chpaterIndex = 0;
+                _chapterIndex = 0;
                 break;
             case EProfilType.Monkey:
                 monkeyProfilObj.SetActive(true);
-                _chpaterIndex = 1;
+                _chapterIndex = 1;
                 break;
             case EProfilType.Fox:
                 foxProfilObj.SetActive(true);
-                _chpaterIndex = 2;
+                _chapterIndex = 2;
                 OpenEnemyData();
                 break;
             case EProfilType.Eagle:
                 eagleProfilObj.SetActive(true);
-                _chpaterIndex = 3;
+                _chapterIndex = 3;
                 OpenEnemyData();
                 break;
             case EProfilType.Wolf:
                 wolfProfilObj.SetActive(true);
-                _chpaterIndex = 4;
+                _chapterIndex = 4;
                 OpenEnemyData();
                 break;
             case EProfilType.Snake2:
                 snakeProfilObj.SetActive(true);
-                _chpaterIndex = 5;
+                _chapterIndex = 5;
                 OpenEnemyData();
                 break;
         }
@@ -318,7 +318,7 @@ public class MBook : MonoBehaviour
 
     public void OpenEnemyData()
     {
-        MSaver.SaveBool($"Chapter{_chpaterIndex}_EnemyPageOpened", true);
+        MSaver.SaveBool($"Chapter{_chapterIndex}_EnemyPageOpened", true);
         _enemyPageOpened = true;
         enemyPageButton.SetActive(true);
 
@@ -332,10 +332,10 @@ public class MBook : MonoBehaviour
         // reservation.
         for (int i = 0; i < enemyInfoKeys.Count; i++)
         {
-            if (MSaver.GetBool($"Chapter{_chpaterIndex}_ReservedPage_{i}", false))
+            if (MSaver.GetBool($"Chapter{_chapterIndex}_ReservedPage_{i}", false))
             {
                 InsertEnemyInfoImmediate(i);
-                MSaver.SaveBool($"Chapter{_chpaterIndex}_ReservedPage_{i}", false);
+                MSaver.SaveBool($"Chapter{_chapterIndex}_ReservedPage_{i}", false);
             }
         }
     }
@@ -353,7 +353,7 @@ public class MBook : MonoBehaviour
             yield break;
         }
         // While the page is closed, the info is only remembered and applied by OpenEnemyData.
-        MSaver.SaveBool($"Chapter{_chpaterIndex}_ReservedPage_{index}", true);
+        MSaver.SaveBool($"Chapter{_chapterIndex}_ReservedPage_{index}", true);
     }
 
     /// <summary>
@@ -448,13 +448,13 @@ public class MBook : MonoBehaviour
     /// </summary>
     private void InsertEnemyInfoImmediate(int index)
     {
-        if (index == 1 && _chpaterIndex == 1)
+        if (index == 1 && _chapterIndex == 1)
         {
             SetManaAbility("Mana_Eye");
         }
         else if (index == 0)
         {
-            switch (_chpaterIndex)
+            switch (_chapterIndex)
             {
                 case 2:
                     SetManaAbility("Mana_Body");
@@ -483,7 +483,7 @@ public class MBook : MonoBehaviour
         {
             enemyPage.InsertInfoText(i);
         }
-        MSaver.SaveBool($"Chapter{_chpaterIndex}_spin", true);
+        MSaver.SaveBool($"Chapter{_chapterIndex}_spin", true);
         dataUpdateAnim.Play("SpinOn", 0, 0);
         dataUpdateAnim.Update(0);
 
@@ -497,26 +497,26 @@ public class MBook : MonoBehaviour
     /// </summary>
     private void CheckAchievement()
     {
-        if (_chpaterIndex == 1 && _getInfoKeys.Count >= 6 && _mana != "???")
+        if (_chapterIndex == 1 && _getInfoKeys.Count >= 6 && _mana != "???")
         {
             MSaver.instance.Achievement("DiceEater_MonkeyExpert");
         }
-        else if (_chpaterIndex == 2 && _getInfoKeys.Count >= 6 && _mana != "???")
+        else if (_chapterIndex == 2 && _getInfoKeys.Count >= 6 && _mana != "???")
         {
             MSaver.instance.Achievement("DiceEater_FoxExpert");
 
         }
-        else if (_chpaterIndex == 3 && _getInfoKeys.Count >= 6 && _mana != "???")
+        else if (_chapterIndex == 3 && _getInfoKeys.Count >= 6 && _mana != "???")
         {
             MSaver.instance.Achievement("DiceEater_EagleExpert");
 
         }
-        else if (_chpaterIndex == 4 && _getInfoKeys.Count >= 6 && _mana != "???")
+        else if (_chapterIndex == 4 && _getInfoKeys.Count >= 6 && _mana != "???")
         {
             MSaver.instance.Achievement("DiceEater_WolfExpert");
 
         }
-        else if (_chpaterIndex == 5 && _getInfoKeys.Count >= 3)
+        else if (_chapterIndex == 5 && _getInfoKeys.Count >= 3)
         {
             MSaver.instance.Achievement("DiceEater_SnakeExpert");
         }
@@ -527,7 +527,7 @@ public class MBook : MonoBehaviour
         // The update animation and pending flag are set only when the mana actually changes.
         if (_mana != mana)
         {
-            MSaver.SaveBool($"Chapter{_chpaterIndex}_spin", true);
+            MSaver.SaveBool($"Chapter{_chapterIndex}_spin", true);
             dataUpdateAnim.Play("SpinOn", 0, 0);
             dataUpdateAnim.Update(0);
         }
