@@ -146,11 +146,11 @@ public class MBook : MonoBehaviour
 
         for (int i = 0; i < enemyPageCount; i++)
         {
-            int num = MSaver.GetInt($"Chapter{_chapterIndex}_EnemyPage_{i}", 0);
+            int enemyIdx = MSaver.GetInt($"Chapter{_chapterIndex}_EnemyPage_{i}", 0);
             // Loading twice does not add duplicates, because known indices are skipped.
-            if (!HaveEnemyInfo(num))
+            if (!HaveEnemyInfo(enemyIdx))
             {
-                _getInfoKeys.Add(GetEnemyInfo(num));
+                _getInfoKeys.Add(GetEnemyInfo(enemyIdx));
             }
         }
 
