@@ -159,11 +159,11 @@ public class MBook2 : MonoBehaviour
 
         setPage.HoverBookMark();
 
-        int lastPage = page.Count;
+        int pageCount = page.Count;
 
         // 페이지가 첫 번째 페이지이거나 마지막 페이지일 때 버튼 비활성화
         previousPageButton.SetActive(_currentPage != 0);
-        nextPageButton.SetActive(_currentPage != lastPage - 1);
+        nextPageButton.SetActive(_currentPage != pageCount - 1);
     }
 
     public void SetPage(int pageNumber)
@@ -186,11 +186,11 @@ public class MBook2 : MonoBehaviour
 
         setPage.HoverBookMark();
 
-        int lastPage = page.Count;
+        int pageCount = page.Count;
 
         // 페이지가 첫 번째 페이지이거나 마지막 페이지일 때 버튼 비활성화
         previousPageButton.SetActive(_currentPage != 0);
-        nextPageButton.SetActive(_currentPage != lastPage - 1);
+        nextPageButton.SetActive(_currentPage != pageCount - 1);
     }
 
     // 다음 페이지
@@ -208,8 +208,8 @@ public class MBook2 : MonoBehaviour
         previousPageButton.SetActive(true);
 
         // 페이지가 마지막 페이지일 때 버튼 비활성화
-        int lastPage = page.Count;
-        nextPageButton.SetActive(_currentPage != lastPage - 1);
+        int pageCount = page.Count;
+        nextPageButton.SetActive(_currentPage != pageCount - 1);
     }
 
     // 이전 페이지
