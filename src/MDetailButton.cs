@@ -9,7 +9,7 @@ public class MDetailButton : MMapButton
 {
     RectTransform rectTransform;
     BoxCollider box;
-    private string keyA;
+    private string memoKey;
 
     private void Awake()
     {
@@ -32,11 +32,11 @@ public class MDetailButton : MMapButton
 
     public void SetDetailData(string newKey)
     {
-        keyA = newKey;
+        memoKey = newKey;
     }
 
     public override string GetMemoData()
     {
-        return keyA;
+        return memoKey;
     }
 }
