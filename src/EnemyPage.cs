@@ -28,7 +28,7 @@ public class EnemyPage : Page
 
     private void Awake()
     {
-        slider.ValueChangeEvent.AddListener(MoveToContect);
+        slider.ValueChangeEvent.AddListener(MoveToContent);
         // The starting height is the reference for how far the box has grown since.
         originInfoboxSize = infoBox.rect.height;
     }
@@ -42,7 +42,7 @@ public class EnemyPage : Page
         slider.SetHandleSizeFitter(pageSize);
     }
 
-    public void MoveToContect(float value)
+    public void MoveToContent(float value)
     {
         float yPosition = upperPosition;
         float addHeightOnMax = infoBox.rect.height - originInfoboxSize + 40.0f;
