@@ -241,7 +241,7 @@ public abstract class MCharacter : MonoBehaviour
 
     public void StartDiceInitialize()
     {
-        _diceProfle.Initalize(_pocket.GetAllDices());
+        _diceProfle.Initialize(_pocket.GetAllDices());
     }
 
     public void ReNewPocket()

@@ -92,7 +92,7 @@ public class MDiceProfle : MonoBehaviour
         public List<Sprite> dicesprites;
     }
 
-    public void Initalize(List<MDice> dices)
+    public void Initialize(List<MDice> dices)
     {
         // 남아 있던 코루틴 제거
         MIngameCoroutineManager.instance.StopCorotineQueue(this);
