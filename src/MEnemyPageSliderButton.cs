@@ -83,17 +83,17 @@ public class MEnemyPageSliderButton : MVirtualButton
     }
 
     /// <summary>
-    /// mutipleValue is the handle's share of the track, e.g. 0.5 halves the handle and the travel
+    /// multipleValue is the handle's share of the track, e.g. 0.5 halves the handle and the travel
     /// range; with 1 both position limits become 0.
     /// </summary>
-    public void SetHandleSizeFitter(float mutipleValue)
+    public void SetHandleSizeFitter(float multipleValue)
     {
         if (!isFetchOriginProperty) return;
 
-        handle.sizeDelta = new Vector2(handle.rect.width, originHandleSize * mutipleValue);
+        handle.sizeDelta = new Vector2(handle.rect.width, originHandleSize * multipleValue);
 
-        minPosition = originMinPosition * (1 - mutipleValue);
-        maxPosition = originMaxPosition * (1 - mutipleValue);
+        minPosition = originMinPosition * (1 - multipleValue);
+        maxPosition = originMaxPosition * (1 - multipleValue);
 
         // The handle is placed again from the unchanged value, so the value stays the same while
         // its position is rescaled.
