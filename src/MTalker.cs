@@ -276,8 +276,8 @@ public class MTalker : MonoBehaviour
     {
 
         // This builds an empty list for every conversation type, so lookups in Talk never miss a
-        // key. The fixed 415 must cover every EConvType value used.
-        for (int i = 0; i < 415; i++)
+        // key. End must stay above every EConvType value used.
+        for (int i = 0; i < (int)EConvType.End; i++)
         {
             conversation[(EConvType)i] = new List<Conversation>();
         }
