@@ -311,7 +311,7 @@ public class MTalker : MonoBehaviour
                 // gives 2 s.
                 int time = int.Parse(values[4]);
 
-                conv.time = (float)time / 1000f;
+                conv.time = time / 1000f;
             }
             else
             {
@@ -519,8 +519,7 @@ public class MTalker : MonoBehaviour
         // their suffix does not parse as a number.
         if (trigger.Contains("RoundOver") && !trigger.Contains("Count"))
         {
-            var temp = trigger;
-            result = mainGameLogic.CurrentRound >= int.Parse(temp.Remove(0, 9));
+            result = mainGameLogic.CurrentRound >= int.Parse(trigger.Remove(0, 9));
         }
         if (trigger.Contains("RoundOver2Count1"))
         {
