@@ -149,7 +149,7 @@ public class MTalker : MonoBehaviour
     List<Conversation> freeTalkConversation = new List<Conversation>();
 
 
-    bool successed = true;
+    bool succeeded = true;
 
     public bool skillKnowFlag { get; private set; }
 
@@ -482,7 +482,7 @@ public class MTalker : MonoBehaviour
         }
         if (trigger == "ReasoningFail")
         {
-            return !successed;
+            return !succeeded;
         }
         // "pos0" rows play only when the skill count is even, and "pos1" rows only when it is odd.
         if (trigger == "pos0" && enemy.GetSkillCount() % 2 == 1)
@@ -910,18 +910,18 @@ public class MTalker : MonoBehaviour
                 }
 
 
-                var num = 0;
+                var unlockedDice = 0;
                 // This counts unlocked dice 1 to 12 in order and stops at the first gap, so the
                 // achievement needs all twelve.
                 for (var i = 1; i < 13; i++)
                 {
                     if (!MSaver.GetBool($"SpecialDice{i}"))
                         break;
-                    num++;
+                    unlockedDice++;
                 }
 
 
-                if (num == 12)
+                if (unlockedDice == 12)
                 {
                     MSaver.instance.Achievement("DiceEater_TheDiceEater");
                 }
@@ -1355,11 +1355,11 @@ public class MTalker : MonoBehaviour
 
     public IEnumerator Reason(bool success)
     {
-        successed = success;
+        succeeded = success;
         MSubUI.Instance.CloseMemo();
         MSubUI.Instance.CloseUI();
 
-        if (successed)
+        if (succeeded)
         {
             mainGameLogic.rectUI.GetComponentsInChildren<MVirtualButton>(true).All((x) => { x.enabled = false; return true; });
 
@@ -1598,7 +1598,7 @@ public class MTalker : MonoBehaviour
     {
         if (freeTalkConversation.Count == 0) yield break;
 
-        Coroutine isRunning = null;
+        Coroutine freeTalkShow = null;
 
         // Idle chatter runs only during card selection and card change, and never while a talk is
         // active. It waits 5–6 s, shows a random line, then keeps it up to 5–7 s.
@@ -1623,7 +1623,7 @@ public class MTalker : MonoBehaviour
 
                     enemy.freeTalking = true;
 
-                    isRunning = StartCoroutine(freeTalkToastText.ShowText(temp.text[(int)MLocalText.currentLocation], 10f, ClearSprite));
+                    freeTalkShow = StartCoroutine(freeTalkToastText.ShowText(temp.text[(int)MLocalText.currentLocation], 10f, ClearSprite));
                 }
             }
 
@@ -1635,11 +1635,11 @@ public class MTalker : MonoBehaviour
                 yield return null;
                 dtime += MTimeSystem.DoublescaledDeltaTime;
             }
-            if (isRunning != null)
+            if (freeTalkShow != null)
             {
                 enemy.freeTalking = false;
                 enemy.EndFreeTalking();
-                StopCoroutine(isRunning);
+                StopCoroutine(freeTalkShow);
                 StartCoroutine(freeTalkToastText.CloseBackPlate());
             }
 
@@ -1660,11 +1660,11 @@ public class MTalker : MonoBehaviour
         return enemy.freeTalking;
     }
 
-    public bool HasPageNumber(int num)
+    public bool HasPageNumber(int page)
     {
         // With no book, every page counts as present.
         return mbook != null
-            ? mbook.HasInfoDataPage(num)
+            ? mbook.HasInfoDataPage(page)
             : true;
     }
 
