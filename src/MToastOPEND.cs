@@ -33,13 +33,13 @@ public class MToastOPEND : MToastText
             }
         }
 
-        Coroutine go = null;
+        Coroutine opp2Slide = null;
 
         if (chapter2Count == 2 && spr?.name == "opp2")
         {
             // Second "opp2" line slides the image over about three seconds; the end of ShowText
             // waits for this slide.
-            go = StartCoroutine(GoOpp2());
+            opp2Slide = StartCoroutine(GoOpp2());
         }
 
         if (chapter2Count >= 3 && spr?.name == "opp2")
@@ -96,7 +96,7 @@ public class MToastOPEND : MToastText
         }
 
         // Started before the image fade-in so the fade counts toward the wait for time.
-        Coroutine ti = StartCoroutine(Timer(time));
+        Coroutine timer = StartCoroutine(Timer(time));
 
 
         while (imageOn && SpriteCV.alpha < 1)
@@ -127,7 +127,7 @@ public class MToastOPEND : MToastText
 
         if (time > 0)
         {
-            yield return ti;
+            yield return timer;
         }
 
 
@@ -185,9 +185,9 @@ public class MToastOPEND : MToastText
 
         clicked = false;
 
-        if (go != null)
+        if (opp2Slide != null)
         {
-            yield return go;
+            yield return opp2Slide;
         }
 
         while (!imageOn && SpriteCV.alpha > 0)
