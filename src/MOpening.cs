@@ -155,7 +155,7 @@ public class MOpening : MonoBehaviour
         foreach (var item in lines)
         {
             if (string.IsNullOrWhiteSpace(item)) continue;
-            string[] words = item.Trim(' ', '\r').Split("\t"); ;
+            string[] words = item.Trim(' ', '\r').Split("\t");
             // Five entries, one per language slot expected by MTalker.Conversation.
             string[] lineTexts = new string[5] { words[0], words[0], words[0], words[0], words[0] };
             float time = float.Parse(words[1], CultureInfo.InvariantCulture);

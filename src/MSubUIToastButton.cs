@@ -49,7 +49,7 @@ public class MSubUIToastButton : MVirtualButton
             this.box.size = new Vector3(textSize.x, textSize.y, this.box.size.z);
             // Dirty counts 0 = waiting for layout, 1 = laid out but not shown yet, 2 = visible
             // with its collider enabled.
-            this.Dirty++; ;
+            this.Dirty++;
         }
     }
 

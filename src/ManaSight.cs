@@ -44,10 +44,9 @@ public class ManaSight : MonoBehaviour
         while (dtime <= 1)
         {
             dtime += Time.deltaTime * 10;
-            manaTexture.color = new Color(1, 1, 1, dtime); ;
+            manaTexture.color = new Color(1, 1, 1, dtime);
             foreach (var i in allObj.GetComponentsInChildren<Renderer>(true))
             {
-                float preDtime = i.material.GetFloat("_Mana");
                 i.material.SetFloat("_Mana", dtime);
             }
             yield return null;
