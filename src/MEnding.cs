@@ -115,8 +115,8 @@ public class MEnding : MonoBehaviour
                 }
             }
 
-            MTalker.Conversation ctt = new MTalker.Conversation { text = txt, time = t, talker = (str.Length > 5 && !string.IsNullOrEmpty(str[5])) ? str[5] : "systemOpening", animation = "Idle", command = command, effect = "", sound = "", trigger = "", image = image };
-            talker.EnQueue(ctt);
+            MTalker.Conversation conv = new MTalker.Conversation { text = txt, time = t, talker = (str.Length > 5 && !string.IsNullOrEmpty(str[5])) ? str[5] : "systemOpening", animation = "Idle", command = command, effect = "", sound = "", trigger = "", image = image };
+            talker.EnQueue(conv);
         }
     }
     void InputNewTalk(string[] lines)
@@ -153,8 +153,8 @@ public class MEnding : MonoBehaviour
                 }
             }
 
-            MTalker.Conversation ctt = new MTalker.Conversation { text = txt, time = t, talker = (str.Length > 9 && !string.IsNullOrEmpty(str[9])) ? str[9] : "systemOpening", animation = "Idle", command = command, effect = "", sound = "", trigger = "", image = image };
-            talker.EnQueue(ctt);
+            MTalker.Conversation conv = new MTalker.Conversation { text = txt, time = t, talker = (str.Length > 9 && !string.IsNullOrEmpty(str[9])) ? str[9] : "systemOpening", animation = "Idle", command = command, effect = "", sound = "", trigger = "", image = image };
+            talker.EnQueue(conv);
         }
     }
 }

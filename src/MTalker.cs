@@ -358,27 +358,27 @@ public class MTalker : MonoBehaviour
 
     public IEnumerator TalkWrite(string str)
     {
-        Conversation temp = new Conversation();
-        temp.talker = "system";
-        temp.animation = "";
-        temp.trigger = "";
-        temp.command = "";
-        temp.image = ClearSprite;
-        temp.effect = "";
-        temp.sound = "";
+        Conversation conv = new Conversation();
+        conv.talker = "system";
+        conv.animation = "";
+        conv.trigger = "";
+        conv.command = "";
+        conv.image = ClearSprite;
+        conv.effect = "";
+        conv.sound = "";
 
 
         // All five language slots hold the same string, so the text shows the same in every
         // language.
-        temp.text = new string[5];
-        temp.text[0] = str;
-        temp.text[1] = str;
-        temp.text[2] = str;
-        temp.text[3] = str;
-        temp.text[4] = str;
-        temp.time = 2f;
+        conv.text = new string[5];
+        conv.text[0] = str;
+        conv.text[1] = str;
+        conv.text[2] = str;
+        conv.text[3] = str;
+        conv.text[4] = str;
+        conv.time = 2f;
 
-        EnQueue(temp);
+        EnQueue(conv);
 
         while (Istalking != 0)
         {
@@ -679,9 +679,9 @@ public class MTalker : MonoBehaviour
                 previousCameraType = mainGameLogic.cameraAnim.CurrentCameraAnimType;
             }
 
-            var temp = command.Remove(0, 4);
+            var target = command.Remove(0, 4);
 
-            ECameraAnimType targetCameraAnim = temp switch
+            ECameraAnimType targetCameraAnim = target switch
             {
                 "Back" when previousCameraType.HasValue => previousCameraType.Value,
                 "Idle" => ECameraAnimType.Idle,
@@ -690,7 +690,7 @@ public class MTalker : MonoBehaviour
                 _ => ECameraAnimType.Idle
             };
 
-            if (temp == "Back")
+            if (target == "Back")
             {
                 previousCameraType = null;
             }
@@ -725,9 +725,9 @@ public class MTalker : MonoBehaviour
         {
             // The digits after the 7-character "AddPage" prefix are the page number. Example:
             // "AddPage4" gives 4.
-            var temp = int.Parse(command.Remove(0, 7));
+            var page = int.Parse(command.Remove(0, 7));
 
-            mbook?.InsertEnemyInfo(temp);
+            mbook?.InsertEnemyInfo(page);
         }
 
 
@@ -1616,14 +1616,14 @@ public class MTalker : MonoBehaviour
             {
                 if (Istalking == 0)
                 {
-                    var temp = freeTalkConversation[UnityEngine.Random.Range(0, freeTalkConversation.Count)];
+                    var conv = freeTalkConversation[UnityEngine.Random.Range(0, freeTalkConversation.Count)];
 
                     if (enemy is MCommonEnemy)
                         (enemy as MCommonEnemy).StartFreeTalking();
 
                     enemy.freeTalking = true;
 
-                    freeTalkShow = StartCoroutine(freeTalkToastText.ShowText(temp.text[(int)MLocalText.currentLocation], 10f, ClearSprite));
+                    freeTalkShow = StartCoroutine(freeTalkToastText.ShowText(conv.text[(int)MLocalText.currentLocation], 10f, ClearSprite));
                 }
             }
 
