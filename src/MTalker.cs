@@ -149,7 +149,7 @@ public class MTalker : MonoBehaviour
     List<Conversation> freeTalkConversation = new List<Conversation>();
 
 
-    bool successed = true;
+    bool succeeded = true;
 
     public bool skillKnowFlag { get; private set; }
 
@@ -276,8 +276,8 @@ public class MTalker : MonoBehaviour
     {
 
         // This builds an empty list for every conversation type, so lookups in Talk never miss a
-        // key. The fixed 415 must cover every EConvType value used.
-        for (int i = 0; i < 415; i++)
+        // key. End must stay above every EConvType value used.
+        for (int i = 0; i < (int)EConvType.End; i++)
         {
             conversation[(EConvType)i] = new List<Conversation>();
         }
@@ -311,7 +311,7 @@ public class MTalker : MonoBehaviour
                 // gives 2 s.
                 int time = int.Parse(values[4]);
 
-                conv.time = (float)time / 1000f;
+                conv.time = time / 1000f;
             }
             else
             {
@@ -358,27 +358,27 @@ public class MTalker : MonoBehaviour
 
     public IEnumerator TalkWrite(string str)
     {
-        Conversation temp = new Conversation();
-        temp.talker = "system";
-        temp.animation = "";
-        temp.trigger = "";
-        temp.command = "";
-        temp.image = ClearSprite;
-        temp.effect = "";
-        temp.sound = "";
+        Conversation conv = new Conversation();
+        conv.talker = "system";
+        conv.animation = "";
+        conv.trigger = "";
+        conv.command = "";
+        conv.image = ClearSprite;
+        conv.effect = "";
+        conv.sound = "";
 
 
         // All five language slots hold the same string, so the text shows the same in every
         // language.
-        temp.text = new string[5];
-        temp.text[0] = str;
-        temp.text[1] = str;
-        temp.text[2] = str;
-        temp.text[3] = str;
-        temp.text[4] = str;
-        temp.time = 2f;
+        conv.text = new string[5];
+        conv.text[0] = str;
+        conv.text[1] = str;
+        conv.text[2] = str;
+        conv.text[3] = str;
+        conv.text[4] = str;
+        conv.time = 2f;
 
-        EnQueue(temp);
+        EnQueue(conv);
 
         while (Istalking != 0)
         {
@@ -482,7 +482,7 @@ public class MTalker : MonoBehaviour
         }
         if (trigger == "ReasoningFail")
         {
-            return !successed;
+            return !succeeded;
         }
         // "pos0" rows play only when the skill count is even, and "pos1" rows only when it is odd.
         if (trigger == "pos0" && enemy.GetSkillCount() % 2 == 1)
@@ -519,8 +519,7 @@ public class MTalker : MonoBehaviour
         // their suffix does not parse as a number.
         if (trigger.Contains("RoundOver") && !trigger.Contains("Count"))
         {
-            var temp = trigger;
-            result = mainGameLogic.CurrentRound >= int.Parse(temp.Remove(0, 9));
+            result = mainGameLogic.CurrentRound >= int.Parse(trigger.Remove(0, 9));
         }
         if (trigger.Contains("RoundOver2Count1"))
         {
@@ -680,9 +679,9 @@ public class MTalker : MonoBehaviour
                 previousCameraType = mainGameLogic.cameraAnim.CurrentCameraAnimType;
             }
 
-            var temp = command.Remove(0, 4);
+            var target = command.Remove(0, 4);
 
-            ECameraAnimType targetCameraAnim = temp switch
+            ECameraAnimType targetCameraAnim = target switch
             {
                 "Back" when previousCameraType.HasValue => previousCameraType.Value,
                 "Idle" => ECameraAnimType.Idle,
@@ -691,7 +690,7 @@ public class MTalker : MonoBehaviour
                 _ => ECameraAnimType.Idle
             };
 
-            if (temp == "Back")
+            if (target == "Back")
             {
                 previousCameraType = null;
             }
@@ -726,9 +725,9 @@ public class MTalker : MonoBehaviour
         {
             // The digits after the 7-character "AddPage" prefix are the page number. Example:
             // "AddPage4" gives 4.
-            var temp = int.Parse(command.Remove(0, 7));
+            var page = int.Parse(command.Remove(0, 7));
 
-            mbook?.InsertEnemyInfo(temp);
+            mbook?.InsertEnemyInfo(page);
         }
 
 
@@ -911,18 +910,18 @@ public class MTalker : MonoBehaviour
                 }
 
 
-                var num = 0;
+                var unlockedDice = 0;
                 // This counts unlocked dice 1 to 12 in order and stops at the first gap, so the
                 // achievement needs all twelve.
                 for (var i = 1; i < 13; i++)
                 {
                     if (!MSaver.GetBool($"SpecialDice{i}"))
                         break;
-                    num++;
+                    unlockedDice++;
                 }
 
 
-                if (num == 12)
+                if (unlockedDice == 12)
                 {
                     MSaver.instance.Achievement("DiceEater_TheDiceEater");
                 }
@@ -1356,11 +1355,11 @@ public class MTalker : MonoBehaviour
 
     public IEnumerator Reason(bool success)
     {
-        successed = success;
+        succeeded = success;
         MSubUI.Instance.CloseMemo();
         MSubUI.Instance.CloseUI();
 
-        if (successed)
+        if (succeeded)
         {
             mainGameLogic.rectUI.GetComponentsInChildren<MVirtualButton>(true).All((x) => { x.enabled = false; return true; });
 
@@ -1599,7 +1598,7 @@ public class MTalker : MonoBehaviour
     {
         if (freeTalkConversation.Count == 0) yield break;
 
-        Coroutine isRunning = null;
+        Coroutine freeTalkShow = null;
 
         // Idle chatter runs only during card selection and card change, and never while a talk is
         // active. It waits 5–6 s, shows a random line, then keeps it up to 5–7 s.
@@ -1617,14 +1616,14 @@ public class MTalker : MonoBehaviour
             {
                 if (Istalking == 0)
                 {
-                    var temp = freeTalkConversation[UnityEngine.Random.Range(0, freeTalkConversation.Count)];
+                    var conv = freeTalkConversation[UnityEngine.Random.Range(0, freeTalkConversation.Count)];
 
                     if (enemy is MCommonEnemy)
                         (enemy as MCommonEnemy).StartFreeTalking();
 
                     enemy.freeTalking = true;
 
-                    isRunning = StartCoroutine(freeTalkToastText.ShowText(temp.text[(int)MLocalText.currentLocation], 10f, ClearSprite));
+                    freeTalkShow = StartCoroutine(freeTalkToastText.ShowText(conv.text[(int)MLocalText.currentLocation], 10f, ClearSprite));
                 }
             }
 
@@ -1636,11 +1635,11 @@ public class MTalker : MonoBehaviour
                 yield return null;
                 dtime += MTimeSystem.DoublescaledDeltaTime;
             }
-            if (isRunning != null)
+            if (freeTalkShow != null)
             {
                 enemy.freeTalking = false;
                 enemy.EndFreeTalking();
-                StopCoroutine(isRunning);
+                StopCoroutine(freeTalkShow);
                 StartCoroutine(freeTalkToastText.CloseBackPlate());
             }
 
@@ -1661,11 +1660,11 @@ public class MTalker : MonoBehaviour
         return enemy.freeTalking;
     }
 
-    public bool HasPageNumber(int num)
+    public bool HasPageNumber(int page)
     {
         // With no book, every page counts as present.
         return mbook != null
-            ? mbook.HasInfoDataPage(num)
+            ? mbook.HasInfoDataPage(page)
             : true;
     }
 
