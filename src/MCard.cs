@@ -21,7 +21,7 @@ public class MCard : MonoBehaviour
     protected Renderer[] childrenRenderers;
 
     private Material originFrontMaterial;
-    private Material originBackMateriale;
+    private Material originBackMaterial;
 
     protected bool isAlpha;
     protected bool isTValue;
@@ -45,7 +45,7 @@ public class MCard : MonoBehaviour
         SetCustomMaterialOff();
         SetMaterialOn();
         originFrontMaterial = new Material(frontRenderer.material);
-        originBackMateriale = new Material(backRenderer.material);
+        originBackMaterial = new Material(backRenderer.material);
     }
 
     protected virtual void LateUpdate()
@@ -131,7 +131,7 @@ public class MCard : MonoBehaviour
     public virtual void ResetCardData()
     {
         frontRenderer.material = originFrontMaterial;
-        backRenderer.material = originBackMateriale;
+        backRenderer.material = originBackMaterial;
     }
 
     public virtual void SetBackRendererMaterial()

@@ -470,7 +470,7 @@ public class MCommonEnemy : MEnemy
     }
     /// <summary>
     /// Per-set reset of beliefs, opened states and noticed-item flags. ganpadCompass is re-armed so
-    /// a compass notice can show again this set. It ends by seeding a fresh guess with MakeBelive.
+    /// a compass notice can show again this set. It ends by seeding a fresh guess with MakeBelieve.
     /// </summary>
     private void Starting()
     {
@@ -505,7 +505,7 @@ public class MCommonEnemy : MEnemy
 
         playerSlot0Type = ECardType.Unknown;
         playerSlot1Type = ECardType.Unknown;
-        MakeBelive();
+        MakeBelieve();
     }
     /// <summary>
     /// Set start. The compass is considered before Starting clears state, because the decision
@@ -900,7 +900,7 @@ public class MCommonEnemy : MEnemy
     /// Seed the belief about the player's cards (ClockedSeen). Exact card data wins, then visible
     /// field data, then the player's two-card hand, otherwise a random pair of distinct types.
     /// </summary>
-    public void MakeBelive()
+    public void MakeBelieve()
     {
         if(player.GetSlot(0).GetCardData() != null && player.GetSlot(1).GetCardData() != null)
         {
@@ -977,7 +977,7 @@ public class MCommonEnemy : MEnemy
     {
         if (faith && noteNotChecked)
         {
-            MakeBelive();
+            MakeBelieve();
         }
         if (faith)
         {
@@ -1617,7 +1617,7 @@ public class MCommonEnemy : MEnemy
 
         if (faith && noteNotChecked)
         {
-            MakeBelive();
+            MakeBelieve();
         }
         else
         {
@@ -1642,7 +1642,7 @@ public class MCommonEnemy : MEnemy
 
         clockUsedThisSet = true;
         noteNotChecked = true;
-        MakeBelive();
+        MakeBelieve();
 
         int random = Random.Range(0, 4);
         if(random == 0) { sculpture0.SetChanged(player, this); }

@@ -95,7 +95,7 @@ public class MDiceProfle : MonoBehaviour
     public void Initalize(List<MDice> dices)
     {
         // 남아 있던 코루틴 제거
-        MIngameCoroutineManager.instance.StopCorotineQueue(this);
+        MIngameCoroutineManager.instance.StopCoroutineQueue(this);
         havedDice.Clear();
         diceInfos.group.SetActive(false);
 

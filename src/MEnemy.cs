@@ -103,7 +103,7 @@ public class MEnemy : MCharacter
         return !noteNotChecked;
     }
 
-    public string WriteSclpture()
+    public string WriteSculpture()
     {
         return MSubUI.Instance.GetMemo(sculpture0);
     }

@@ -22,7 +22,7 @@ public class MIngameCoroutineManager : MonoBehaviour
     /// Stops both the queue loop and the coroutine it is currently running, then drops anything
     /// still queued for that runner.
     /// </summary>
-    public void StopCorotineQueue(MonoBehaviour runner)
+    public void StopCoroutineQueue(MonoBehaviour runner)
     {
         if (isRunning.ContainsKey(runner) && isRunning[runner] != null)
         {

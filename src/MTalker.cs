@@ -202,7 +202,7 @@ public class MTalker : MonoBehaviour
     {
         if (index == 300)
         {
-            StartCoroutine(TalkWrite(enemy.WriteSclpture()));
+            StartCoroutine(TalkWrite(enemy.WriteSculpture()));
             if (enemy.StageNum == 2)
                 MapEvent("AddCondition1_2");
             return;

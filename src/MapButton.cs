@@ -123,7 +123,7 @@ public class MMapButton : MVirtualButton
 
         if ((this.enemy as MCommonEnemy).faith && (this.enemy as MCommonEnemy).noteNotChecked)
 		{
-            (this.enemy as MCommonEnemy).MakeBelive();
+            (this.enemy as MCommonEnemy).MakeBelieve();
 		}
 
         // A believing enemy takes the cards it saw through the clock as its guess.
