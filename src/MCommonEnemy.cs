@@ -18,8 +18,8 @@ public class MCommonEnemy : MEnemy
     public ECardType[] putedCard = new ECardType[2];
     public ECardType[] putedCardShoot = new ECardType[2];
     private int[] usedPCPoster = new int[2] { 0, 0 };
-    private bool[] mycardOpeneded = new bool[2] { false, false };
-    private bool[] pccardOpeneded = new bool[2] { false, false };
+    private bool[] mycardOpened = new bool[2] { false, false };
+    private bool[] pccardOpened = new bool[2] { false, false };
     private bool usedPCCompassNow;
     private bool usedPCCompassBefore;
     public bool usedPCClockNow;
@@ -479,11 +479,11 @@ public class MCommonEnemy : MEnemy
         noteNotChecked = false;
         mySlot0Type = ECardType.Unknown;
         mySlot1Type = ECardType.Unknown;
-        mycardOpeneded[0] = false;
-        mycardOpeneded[1] = false;
+        mycardOpened[0] = false;
+        mycardOpened[1] = false;
         ganpadCompass = true;
-        pccardOpeneded[0] = false;
-        pccardOpeneded[1] = false;
+        pccardOpened[0] = false;
+        pccardOpened[1] = false;
         putedCard[0] = ECardType.Unknown;
         putedCard[1] = ECardType.Unknown;
         putedCardShoot[0] = ECardType.Unknown;
@@ -563,8 +563,8 @@ public class MCommonEnemy : MEnemy
             player.SetWasFront(true);
 
         }
-        pccardOpeneded[0] = player.GetSlot(0).GetIsFront();
-        pccardOpeneded[1] = player.GetSlot(1).GetIsFront();
+        pccardOpened[0] = player.GetSlot(0).GetIsFront();
+        pccardOpened[1] = player.GetSlot(1).GetIsFront();
         CardCheck();
 
         ECardType enemyThink0 = faith ? ClockedSeen0 : playerSlot0Type;
@@ -665,8 +665,8 @@ public class MCommonEnemy : MEnemy
             _field.GetLeftField().ReverseForce(this);
             _field.GetRightField().ReverseForce(this);
         }
-        mycardOpeneded[0] = GetSlot(0).GetIsFront();
-        mycardOpeneded[1] = GetSlot(1).GetIsFront();
+        mycardOpened[0] = GetSlot(0).GetIsFront();
+        mycardOpened[1] = GetSlot(1).GetIsFront();
 
         SetMyCard(leftSlot.GetCardType(), rightSlot.GetCardType());
 
@@ -993,8 +993,8 @@ public class MCommonEnemy : MEnemy
             CardOn(slotIndex, forceView, changedCompass);
         }
 
-        mycardOpeneded[0] = GetSlot(0).GetIsFront();
-        mycardOpeneded[1] = GetSlot(1).GetIsFront();
+        mycardOpened[0] = GetSlot(0).GetIsFront();
+        mycardOpened[1] = GetSlot(1).GetIsFront();
     }
     /// <summary>
     /// One pass of the belief update. It compares old beliefs with face-up cards, sets change
@@ -1004,20 +1004,20 @@ public class MCommonEnemy : MEnemy
     {
         // When one slot index is forced, the other side's opened flags are re-synced first so the
         // opened-state comparison further down does not report a change on the forced side.
-        if(slotIndex == 0) { mycardOpeneded[1] = GetSlot(1).GetIsFront(); pccardOpeneded[0] = player.GetSlot(0).GetIsFront(); }
-        if (slotIndex == 1) { mycardOpeneded[0] = GetSlot(0).GetIsFront(); pccardOpeneded[1] = player.GetSlot(1).GetIsFront(); }
+        if(slotIndex == 0) { mycardOpened[1] = GetSlot(1).GetIsFront(); pccardOpened[0] = player.GetSlot(0).GetIsFront(); }
+        if (slotIndex == 1) { mycardOpened[0] = GetSlot(0).GetIsFront(); pccardOpened[1] = player.GetSlot(1).GetIsFront(); }
         if (slotIndex != 0)
         {
-            if (pccardOpeneded[0] != player.GetSlot(0).GetIsFront())
+            if (pccardOpened[0] != player.GetSlot(0).GetIsFront())
             {
-                pccardOpeneded[0] = !pccardOpeneded[0];
+                pccardOpened[0] = !pccardOpened[0];
             }
         }
         if (slotIndex != 1)
         {
-            if (pccardOpeneded[1] != player.GetSlot(1).GetIsFront())
+            if (pccardOpened[1] != player.GetSlot(1).GetIsFront())
             {
-                pccardOpeneded[1] = !pccardOpeneded[1];
+                pccardOpened[1] = !pccardOpened[1];
             }
         }
 
@@ -1239,7 +1239,7 @@ public class MCommonEnemy : MEnemy
         }
 
         // An enemy card flipping outside a forced single-slot check counts as a change.
-        if (mycardOpeneded[0] != GetSlot(0).GetIsFront() || mycardOpeneded[1] != GetSlot(1).GetIsFront())
+        if (mycardOpened[0] != GetSlot(0).GetIsFront() || mycardOpened[1] != GetSlot(1).GetIsFront())
         {
             if(slotIndex == -1)
             {
@@ -1478,8 +1478,8 @@ public class MCommonEnemy : MEnemy
         {
             return;
         }
-        pccardOpeneded[0] = player.GetSlot(0).GetIsFront();
-        pccardOpeneded[1] = player.GetSlot(1).GetIsFront();
+        pccardOpened[0] = player.GetSlot(0).GetIsFront();
+        pccardOpened[1] = player.GetSlot(1).GetIsFront();
         CardCheck();
     }
 
@@ -1490,8 +1490,8 @@ public class MCommonEnemy : MEnemy
             return;
         }
         CardCheck();
-        pccardOpeneded[0] = player.GetSlot(0).GetIsFront();
-        pccardOpeneded[1] = player.GetSlot(1).GetIsFront();
+        pccardOpened[0] = player.GetSlot(0).GetIsFront();
+        pccardOpened[1] = player.GetSlot(1).GetIsFront();
     }
 
     public override void CatchPlayerCardReverse()

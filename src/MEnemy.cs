@@ -1746,8 +1746,8 @@ public class MEnemy : MCharacter
         // shows whether the memos are currently swapped.
         skillActiveCount++;
         var memo0 = sculpture0.GetMemoData();
-        var menmo1 = sculpture1.GetMemoData();
-        sculpture0.SetMemoData(menmo1);
+        var memo1 = sculpture1.GetMemoData();
+        sculpture0.SetMemoData(memo1);
         sculpture1.SetMemoData(memo0);
         ExChangePlayerCard(player);
         playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
@@ -1891,8 +1891,8 @@ public class MEnemy : MCharacter
         if (StageNum == 2 && skillActiveCount%2 == 1)
         {
             var memo0 = sculpture0.GetMemoData();
-            var menmo1 = sculpture1.GetMemoData();
-            sculpture0.SetMemoData(menmo1);
+            var memo1 = sculpture1.GetMemoData();
+            sculpture0.SetMemoData(memo1);
             sculpture1.SetMemoData(memo0);
         }
     }
