@@ -173,7 +173,7 @@ public class MEnemy : MCharacter
     private void LateUpdate()
     {
         var renderer1 = spineAnim == null ? null : spineAnim?.GetComponent<Renderer>();
-        var rendere2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
+        var renderer2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
         var renderer3 = spineAnimArm2 == null ? null : spineAnimArm2?.GetComponent<Renderer>();
         var renderer4 = spineAnimOther == null ? null : spineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -184,9 +184,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetColor("_EColor", enemyColor);
             }
@@ -224,8 +224,8 @@ public class MEnemy : MCharacter
 
         if (renderer1 != null)
             renderer1.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
-        if (rendere2 != null)
-            rendere2.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
+        if (renderer2 != null)
+            renderer2.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer3 != null)
             renderer3.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer4 != null)
@@ -235,7 +235,7 @@ public class MEnemy : MCharacter
 
 
         renderer1 = ownerSpineAnim == null ? null : ownerSpineAnim?.GetComponent<Renderer>();
-        rendere2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
+        renderer2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
         renderer3 = ownerSpineAnimArm2 == null ? null : ownerSpineAnimArm2?.GetComponent<Renderer>();
         renderer4 = ownerSpineAnimOther == null ? null : ownerSpineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -246,9 +246,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetColor("_EColor", ownerColor);
             }
@@ -272,8 +272,8 @@ public class MEnemy : MCharacter
 
         if (renderer1 != null)
             renderer1.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
-        if (rendere2 != null)
-            rendere2.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
+        if (renderer2 != null)
+            renderer2.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer3 != null)
             renderer3.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer4 != null)
@@ -294,7 +294,7 @@ public class MEnemy : MCharacter
         }
 
         var renderer1 = spineAnim == null ? null : spineAnim?.GetComponent<Renderer>();
-        var rendere2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
+        var renderer2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
         var renderer3 = spineAnimArm2 == null ? null : spineAnimArm2?.GetComponent<Renderer>();
         var renderer4 = spineAnimOther == null ? null : spineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -305,9 +305,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetFloat("_Value", 0);
             }
@@ -333,7 +333,7 @@ public class MEnemy : MCharacter
 
 
         renderer1 = ownerSpineAnim == null ? null : ownerSpineAnim?.GetComponent<Renderer>();
-        rendere2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
+        renderer2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
         renderer3 = ownerSpineAnimArm2 == null ? null : ownerSpineAnimArm2?.GetComponent<Renderer>();
         renderer4 = ownerSpineAnimOther == null ? null : ownerSpineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -344,9 +344,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetFloat("_Value", 0);
             }
@@ -1424,11 +1424,6 @@ public class MEnemy : MCharacter
         nowShowing = true;
         isEnemy = true;
         ClearChar();
-        var renderer1 = spineAnim == null ? null : spineAnim?.GetComponent<Renderer>();
-        var rendere2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
-        var renderer3 = spineAnimArm2 == null ? null : spineAnimArm2?.GetComponent<Renderer>();
-        var renderer4 = spineAnimOther == null ? null : spineAnimOther?.GetComponent<Renderer>();
-
 
         var col = new Color(1, 1, 1, 0);
         enemyColor = col;
@@ -1464,11 +1459,6 @@ public class MEnemy : MCharacter
         nowShowing = true;
         isEnemy = false;
         ClearChar();
-        var renderer1 = ownerSpineAnim == null ? null : ownerSpineAnim?.GetComponent<Renderer>();
-        var rendere2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
-        var renderer3 = ownerSpineAnimArm2 == null ? null : ownerSpineAnimArm2?.GetComponent<Renderer>();
-        var renderer4 = ownerSpineAnimOther == null ? null : ownerSpineAnimOther?.GetComponent<Renderer>();
-
 
         var col = new Color(1, 1, 1, 0);
         ownerColor = col;
