@@ -424,8 +424,8 @@ public class MEnemy : MCharacter
     {
         if (key == "Hiding")
         {
-            var a = spineAnim.GetCurrentAnimatorStateInfo(0);
-            if (a.IsName("HidingIdle"))
+            var state = spineAnim.GetCurrentAnimatorStateInfo(0);
+            if (state.IsName("HidingIdle"))
             {
                 lastAnimationkey = key;
                 return;
@@ -718,20 +718,20 @@ public class MEnemy : MCharacter
 
         // By default the guess uses whether each player card was shown face up. Stage 1 reverses
         // this rule and reads the cards that were face down instead.
-        var playerCardBacks = player.GetSlot(0).GetWasFront();
-        var playerCardFronts = player.GetSlot(1).GetWasFront();
+        var slot0Read = player.GetSlot(0).GetWasFront();
+        var slot1Read = player.GetSlot(1).GetWasFront();
         if (StageNum == 1)
         {
-            playerCardBacks = player.GetSlot(0).GetWasBack();
-            playerCardFronts = player.GetSlot(1).GetWasBack();
+            slot0Read = player.GetSlot(0).GetWasBack();
+            slot1Read = player.GetSlot(1).GetWasBack();
         }
 
-        if (playerCardBacks == true)
+        if (slot0Read == true)
         {
             playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
         }
 
-        if (playerCardFronts == true)
+        if (slot1Read == true)
         {
             playerSlot1Type = player.GetSlot(1).GetCardData().GetCardType();
         }
@@ -1051,12 +1051,12 @@ public class MEnemy : MCharacter
             playerSlot1Type = b.GetCardData().GetCardType();
         }
 
-        var readBack = player.GetSlot(0).GetWasBack();
-        var readFront = player.GetSlot(1).GetWasBack();
+        var slot0WasBack = player.GetSlot(0).GetWasBack();
+        var slot1WasBack = player.GetSlot(1).GetWasBack();
 
         // On stage 1, if nothing was read earlier, the enemy swaps as soon as one of its slots is
         // beaten by the player's card across from it. The check uses real player data directly.
-        if (StageNum == 1 && !readBack && !readFront)
+        if (StageNum == 1 && !slot0WasBack && !slot1WasBack)
         {
             if (((int)GetSlot(0).GetCardData().GetCardType() + 1) % 3 == (int)player.GetSlot(0).GetCardData().GetCardType())
             {
@@ -1720,8 +1720,8 @@ public class MEnemy : MCharacter
             mypack.Add(GetLeftCard().GetCardType());
             mypack.Add(GetRightCard().GetCardType());
 
-            var a = mypack.FindIndex(x => ((int)x + 1) % 3 == (int)pack[0] || ((int)x + 1) % 3 == (int)pack[1]);
-            if (a == -1)
+            var beatingIndex = mypack.FindIndex(x => ((int)x + 1) % 3 == (int)pack[0] || ((int)x + 1) % 3 == (int)pack[1]);
+            if (beatingIndex == -1)
             {
                 skillActiveCount += 2;
                 manaParticle?.ActiveMana(true);
