@@ -290,12 +290,12 @@ public class MCommonEnemy : MEnemy
     /// </summary>
     public void FeedBackRollTheDice(MDice dicePlayer, MDice dice, int dicePlayerCount, int diceCount)
     {
-        List<MDice.EDiceType> notHave1 = new List<MDice.EDiceType>();
-        notHave1.Add(MDice.EDiceType.SpecialCrow);
-        notHave1.Add(MDice.EDiceType.SpecialMonkey);
-        notHave1.Add(MDice.EDiceType.SpecialFox);
-        notHave1.Add(MDice.EDiceType.SpecialWolf);
-        notHave1.Add(MDice.EDiceType.SpecialDog);
+        List<MDice.EDiceType> notHave6 = new List<MDice.EDiceType>();
+        notHave6.Add(MDice.EDiceType.SpecialCrow);
+        notHave6.Add(MDice.EDiceType.SpecialMonkey);
+        notHave6.Add(MDice.EDiceType.SpecialFox);
+        notHave6.Add(MDice.EDiceType.SpecialWolf);
+        notHave6.Add(MDice.EDiceType.SpecialDog);
         int countAE = UsedEnemyPosPosterGetter();
         int countAP = UsedPCPosPosterGetter();
         if(countAE > 0 && countAP > 0)
@@ -308,8 +308,8 @@ public class MCommonEnemy : MEnemy
             if( countAE > 0 && diceCount != 6)  { countAE -= 3; }
             else if (countAP > 0 && dicePlayerCount != 6) { countAP -= 3; }
         }
-        bool EnemyP6 = (countAE == 0 && diceCount == 6 && notHave1.Contains(dice.Type));
-        bool PCP6 = (countAP == 0 && dicePlayerCount == 6 && notHave1.Contains(dicePlayer.Type));
+        bool EnemyP6 = (countAE == 0 && diceCount == 6 && notHave6.Contains(dice.Type));
+        bool PCP6 = (countAP == 0 && dicePlayerCount == 6 && notHave6.Contains(dicePlayer.Type));
         if(countAE > 0 && countAP > 0 && diceCount != 6) { CheckCompass(); }
         else if(countAE > 0 && countAP > 0 && dicePlayerCount != 6) { CheckCompass(); }
         else if(countAP > 0 && dicePlayerCount != 6 && countAE == 0) { CheckCompass(); }
@@ -519,14 +519,14 @@ public class MCommonEnemy : MEnemy
         int countAE = UsedEnemyPosPosterGetter();
         int countAP = UsedPCPosPosterGetter();
 
-        List<MDice.EDiceType> notSwallow = new List<MDice.EDiceType>();
-        notSwallow.Add(MDice.EDiceType.SpecialSwallow);
-        notSwallow.Add(MDice.EDiceType.SpecialGorilla);
-        notSwallow.Add(MDice.EDiceType.SpecialCat);
-        notSwallow.Add(MDice.EDiceType.SpecialPelican);
-        notSwallow.Add(MDice.EDiceType.SpecialDog);
-        notSwallow.Add(MDice.EDiceType.SpecialLizard);
-        if (countAE > 0 && countAP == 0 && usedCrowPClastTurn && _pocket.GetAllDices().FindIndex(x=> !notSwallow.Contains(x.Type)) != -1 && havedStaff.Contains(EStaff.Compass))
+        List<MDice.EDiceType> notHave1 = new List<MDice.EDiceType>();
+        notHave1.Add(MDice.EDiceType.SpecialSwallow);
+        notHave1.Add(MDice.EDiceType.SpecialGorilla);
+        notHave1.Add(MDice.EDiceType.SpecialCat);
+        notHave1.Add(MDice.EDiceType.SpecialPelican);
+        notHave1.Add(MDice.EDiceType.SpecialDog);
+        notHave1.Add(MDice.EDiceType.SpecialLizard);
+        if (countAE > 0 && countAP == 0 && usedCrowPClastTurn && _pocket.GetAllDices().FindIndex(x=> !notHave1.Contains(x.Type)) != -1 && havedStaff.Contains(EStaff.Compass))
         {
             UseCompassSkill(true);
         }
@@ -831,19 +831,19 @@ public class MCommonEnemy : MEnemy
 
         if (usedPCCompassNow || usedPCClockNow || usedPCGlassNow)
         {
-            string konsolSAs = "";
+            string itemNames = "";
             if(usedPCCompassNow)
             {
                 ganpadCompass = false;
-                konsolSAs += " '" + MSaver.GetKey("Compass") + "'";
+                itemNames += " '" + MSaver.GetKey("Compass") + "'";
             }
             if (usedPCClockNow)
             {
-                konsolSAs += " '" + MSaver.GetKey("Watch") + "'";
+                itemNames += " '" + MSaver.GetKey("Watch") + "'";
             }
             if (usedPCGlassNow)
             {
-                konsolSAs += " '" + MSaver.GetKey("Glass") + "'";
+                itemNames += " '" + MSaver.GetKey("Glass") + "'";
             }
             if (talker.GetConvCount(EConvType.Detection) < 1)
             {
@@ -851,23 +851,23 @@ public class MCommonEnemy : MEnemy
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.kr)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 " + konsolSAs + " 사용을 의심합니다.");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 " + itemNames + " 사용을 의심합니다.");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.en)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("Your opponent suspects you of using the " + konsolSAs + ".");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("Your opponent suspects you of using the " + itemNames + ".");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.ja)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("相手プレイヤーが " + konsolSAs + "の使用を疑っています。");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("相手プレイヤーが " + itemNames + "の使用を疑っています。");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.cn_s)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("对手怀疑你在使用" + konsolSAs + "。");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("对手怀疑你在使用" + itemNames + "。");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.cn_t)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("對手懷疑你在使用" + konsolSAs + "。");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("對手懷疑你在使用" + itemNames + "。");
             }
             ganpa.SetActive(true);
             ganpa.GetComponent<Animator>().Play("Detection", 0, 0f);
@@ -1453,20 +1453,20 @@ public class MCommonEnemy : MEnemy
         bool AM = havedStaff.Contains(EStaff.Poster) && !isKnownMyPosition;
         bool AMP = !havedStaff.Contains(EStaff.Poster) && ((isKnownMyPosition && usedPCPoster[1] > 0) || (!isKnownMyPosition && usedPCPoster[0] > 0));
         // Crow presence is checked among special dice only.
-        bool crowPC = !(GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
-        bool crowP = !(player.GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
+        bool enemyHasCrow = !(GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
+        bool playerHasCrow = !(player.GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
 
-        if (AE && !crowP) { return false; }
-        else if (AE && crowP) { return true; }
+        if (AE && !playerHasCrow) { return false; }
+        else if (AE && playerHasCrow) { return true; }
 
-        if (AM && crowPC) { return false; }
-        else if (AM && !crowPC) { return true; }
+        if (AM && enemyHasCrow) { return false; }
+        else if (AM && !enemyHasCrow) { return true; }
 
-        if (AEP && !crowP) { return false; }
-        else if (AEP && crowP) { return true; }
+        if (AEP && !playerHasCrow) { return false; }
+        else if (AEP && playerHasCrow) { return true; }
 
-        if (AMP && crowPC) { return false; }
-        else if (AMP && !crowPC) { return true; }
+        if (AMP && enemyHasCrow) { return false; }
+        else if (AMP && !enemyHasCrow) { return true; }
 
 
         return true;
@@ -1506,8 +1506,8 @@ public class MCommonEnemy : MEnemy
         // An exchange seen while a player clock or compass is noticed drops faith; the beliefs are
         // then mirrored to follow the swap.
         faith = !(usedPCClockNow) && !(usedPCCompassNow) && faith;
-        ECardType xSA = playerSlot0Type;
-        ECardType xSB = playerSlot1Type;
+        ECardType oldSlot0Type = playerSlot0Type;
+        ECardType oldSlot1Type = playerSlot1Type;
         if (!faith)
         {
             ECardType placeHolder = playerSlot1Type;
@@ -1521,7 +1521,7 @@ public class MCommonEnemy : MEnemy
         }
         CardCheck();
         // If the recheck altered the beliefs, faith is dropped.
-        if (xSA != playerSlot0Type || xSB != playerSlot1Type)
+        if (oldSlot0Type != playerSlot0Type || oldSlot1Type != playerSlot1Type)
         {
             faith = false;
             frame0.SeetheMemo();
@@ -1574,15 +1574,15 @@ public class MCommonEnemy : MEnemy
         compassUsedThisSet = true;
         if (player.clockUsedThisSet) { faith = false; }
 
-        string sss = sculpture0.GetMemoData();
-        string sss2 = sculpture1.GetMemoData();
-        string fff = frame0.GetMemoData();
-        string fff2 = frame1.GetMemoData();
+        string sculpture0Memo = sculpture0.GetMemoData();
+        string sculpture1Memo = sculpture1.GetMemoData();
+        string frame0Memo = frame0.GetMemoData();
+        string frame1Memo = frame1.GetMemoData();
 
-        sculpture0.SetMemoData(sss2);
-        sculpture1.SetMemoData(sss);
-        frame0.SetMemoData(fff2);
-        frame1.SetMemoData(fff);
+        sculpture0.SetMemoData(sculpture1Memo);
+        sculpture1.SetMemoData(sculpture0Memo);
+        frame0.SetMemoData(frame1Memo);
+        frame1.SetMemoData(frame0Memo);
 
         (sculpture0.enemy, sculpture1.enemy) = (sculpture1.enemy, sculpture0.enemy);
         (sculpture0.player, sculpture1.player) = (sculpture1.player, sculpture0.player);
