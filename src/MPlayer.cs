@@ -75,7 +75,7 @@ public class MPlayer : MCharacter
         return _pocket.GetSpecialDices().Count == 1;
     }
 
-    public override void StartSpecialDiceSelection(MCharacter pocket)
+    public override void StartSpecialDiceSelection(MCharacter character)
     {
         currentSelectedDice = null;
     }
@@ -215,16 +215,16 @@ public class MPlayer : MCharacter
 
         // All four memos are read before any is written, so the swap does not use an already
         // changed value.
-        string SoMemo = sculpture0.GetMemoData();
-        string SsMemo = sculpture1.GetMemoData();
-        string FoMemo = frame0.GetMemoData();
-        string FsMemo = frame1.GetMemoData();
+        string sculpture0Memo = sculpture0.GetMemoData();
+        string sculpture1Memo = sculpture1.GetMemoData();
+        string frame0Memo = frame0.GetMemoData();
+        string frame1Memo = frame1.GetMemoData();
 
 
-        sculpture0.SetMemoData(SsMemo);
-        sculpture1.SetMemoData(SoMemo);
-        frame0.SetMemoData(FsMemo);
-        frame1.SetMemoData(FoMemo);
+        sculpture0.SetMemoData(sculpture1Memo);
+        sculpture1.SetMemoData(sculpture0Memo);
+        frame0.SetMemoData(frame1Memo);
+        frame1.SetMemoData(frame0Memo);
 
         (sculpture0.enemy, sculpture1.enemy) = (sculpture1.enemy, sculpture0.enemy);
         (sculpture0.player, sculpture1.player) = (sculpture1.player, sculpture0.player);
@@ -318,20 +318,20 @@ public class MPlayer : MCharacter
             frame1.SeetheMemo();
         }
         // Random.Range(0, 4) gives 0–3, one value per map spot.
-        int randomPosion = Random.Range(0, 4);
-        if (randomPosion == 0)
+        int randomPosition = Random.Range(0, 4);
+        if (randomPosition == 0)
         {
             sculpture0.SetChangedByUser(this, enemy);
         }
-        if (randomPosion == 1)
+        if (randomPosition == 1)
         {
             sculpture1.SetChangedByUser(this, enemy);
         }
-        if (randomPosion == 2)
+        if (randomPosition == 2)
         {
             frame0.SetChangedByUser(this, enemy);
         }
-        if (randomPosion == 3)
+        if (randomPosition == 3)
         {
             frame1.SetChangedByUser(this, enemy);
         }
@@ -392,7 +392,7 @@ public class MPlayer : MCharacter
             enemy.ForceReverseLeft();
         }
 
-        ECardType enemyleft = enemy.GetLeftCard().GetCardType();
+        ECardType enemyLeft = enemy.GetLeftCard().GetCardType();
         ECardType enemyRight = enemy.GetRightCard().GetCardType();
         // Materials are copied before either side is overwritten, so each side receives the
         // other's original look.
@@ -405,7 +405,7 @@ public class MPlayer : MCharacter
         Material matRight = new Material(GetRightCard().GetFrontRendererMaterial());
 
 
-        GetLeftCard().SetCardType(enemyleft);
+        GetLeftCard().SetCardType(enemyLeft);
         GetRightCard().SetCardType(enemyRight);
         GetLeftCard().SetFrontRendererMaterial(enemyMatLeft);
         GetRightCard().SetFrontRendererMaterial(enemyMatRight);
@@ -428,13 +428,13 @@ public class MPlayer : MCharacter
             || currentSelectedDice.Type == MDice.EDiceType.SpecialFox
             || currentSelectedDice.Type == MDice.EDiceType.SpecialWolf
             || currentSelectedDice.Type == MDice.EDiceType.SpecialDog;
-        bool notSix = false;
+        bool forceSix = false;
         if (enemy is MCommonEnemy)
         {
-            bool isMyPositon = (enemy as MCommonEnemy).isMyPostion;
-            notSix = ((isMyPositon && posterLeft[1] > 0) || (!isMyPositon && posterLeft[0] > 0) || (!isMyPositon && (enemy as MCommonEnemy).havedStaff.Contains(EStaff.Poster)));
+            bool isMyPosition = (enemy as MCommonEnemy).isMyPostion;
+            forceSix = ((isMyPosition && posterLeft[1] > 0) || (!isMyPosition && posterLeft[0] > 0) || (!isMyPosition && (enemy as MCommonEnemy).havedStaff.Contains(EStaff.Poster)));
         }
-        if (phyDice != null && specialDice && notSix)
+        if (phyDice != null && specialDice && forceSix)
         {
             phyDice.ExchangeNormalMaterial(6);
         }
@@ -443,12 +443,12 @@ public class MPlayer : MCharacter
             phyDice.SetPhyDiceMaterial(currentSelectedDice);
         }
 
-        return notSix ? 6 : currentSelectedDice.Roll();
+        return forceSix ? 6 : currentSelectedDice.Roll();
     }
 
-    public void SetWasFront(bool isitTrue)
+    public void SetWasFront(bool value)
     {
-        wasFrontExposed = isitTrue;
+        wasFrontExposed = value;
     }
 
     public bool GetWasFront()
