@@ -206,8 +206,6 @@ public class MMainGameLogic : EventGetter
             // typeOnScreenIdx, so two dice of one type get different labels.
             if (add != -1 && count != typeOnScreenIdx.Count)
             {
-                DiceDictionary dict = diceContextDict.Find(x => x.key == diceButton[i].Type);
-
                 for (int j = 0; j < count; j++)
                 {
                     if (!typeOnScreenIdx[diceButton[i].Type].Contains(j))
@@ -288,14 +286,14 @@ public class MMainGameLogic : EventGetter
         enemy.SetCheckCount();
         publisher.CallEvent(Call_RoundStanby);
 
-        foreach (var nPocketAndSlot in player.GetHand().AllHandSlots())
+        foreach (var handSlot in player.GetHand().AllHandSlots())
         {
-            nPocketAndSlot.GetCard().gameObject.SetActive(true);
+            handSlot.GetCard().gameObject.SetActive(true);
         }
 
-        foreach (var nPocketAndSlot in enemy.GetHand().AllHandSlots())
+        foreach (var handSlot in enemy.GetHand().AllHandSlots())
         {
-            nPocketAndSlot.GetCard().gameObject.SetActive(true);
+            handSlot.GetCard().gameObject.SetActive(true);
         }
         player.GetSlot(0).SetDump();
         player.GetSlot(1).SetDump();
@@ -618,12 +616,12 @@ public class MMainGameLogic : EventGetter
 
     protected virtual IEnumerator EndCardSelect()
     {
-        var manastaffb = false;
+        var staffButtonEnabled = false;
         if (manaStaffButton != null)
         {
             // The staff button's enabled state is saved before reveals and restored afterward, so
             // the reveal cannot be interrupted by the staff.
-            manastaffb = manaStaffButton.GetComponent<MVirtualButton>().enabled;
+            staffButtonEnabled = manaStaffButton.GetComponent<MVirtualButton>().enabled;
             manaStaffButton.GetComponent<MVirtualButton>().enabled = false;
         }
 
@@ -693,7 +691,7 @@ public class MMainGameLogic : EventGetter
         _bellClicked = false;
         if (manaStaffButton != null)
         {
-            manaStaffButton.GetComponent<MVirtualButton>().enabled = manastaffb;
+            manaStaffButton.GetComponent<MVirtualButton>().enabled = staffButtonEnabled;
         }
 
         StartPhase(EPhase.CardChange);
@@ -1455,9 +1453,6 @@ public class MMainGameLogic : EventGetter
 
         yield return hudUI.StartCoroutine(hudUI.EnQueueMessage(EHUDType.Dice, new HudUIMessageData(_currentDiceWinner, MLanguageKey.HudUIs.DicerollScore(diceMine, diceEnemy), enemy.StageNum, 2f)));
 
-        // The cast gives null for the enemy, so this is true only when the player won the roll.
-        bool isPlayerWin = _currentDiceWinner as MPlayer == player;
-
         if (((diceMine == 1 && diceEnemy == 6) || (diceMine == 6 && diceEnemy == 1)) && enemy.StageNum == 0 && talker.GetConversationCount(EConvType.OneWinSix) == 0)
         {
             yield return talker.Talk(EConvType.OneWinSix);
@@ -1620,8 +1615,7 @@ public class MMainGameLogic : EventGetter
             dices.Add(normal[0]);
         for (int i = 0; i < dices.Count; i++)
         {
-            var j = i;
-            SetClickableDice(i, dices[j].Type, character);
+            SetClickableDice(i, dices[i].Type, character);
             ShowClickableDice(i);
         }
         for (int i = 0; i < dices.Count; i++)
