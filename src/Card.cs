@@ -68,9 +68,9 @@ public class Card : MonoBehaviour
             // Parentless cards raise _Value by 2 per second up to 0.3, and parented cards lower it
             // to -1.3.
             v = v > 0.3f ? 0.3f : v;
-            foreach (var str in GetComponentsInChildren<Renderer>())
+            foreach (var renderer in GetComponentsInChildren<Renderer>())
             {
-                str.material.SetFloat("_Value", v);
+                renderer.material.SetFloat("_Value", v);
             }
         }
         else
@@ -78,20 +78,19 @@ public class Card : MonoBehaviour
             var v = GetComponentInChildren<Renderer>().sharedMaterial.GetFloat("_Value");
             v -= 2 * Time.deltaTime;
             v = v < -1.3f ? -1.3f : v;
-            foreach (var str in GetComponentsInChildren<Renderer>())
+            foreach (var renderer in GetComponentsInChildren<Renderer>())
             {
-                str.material.SetFloat("_Value", v);
+                renderer.material.SetFloat("_Value", v);
             }
             if (time <= 1)
             {
                 time += Time.deltaTime;
-                Vector3 middleRot = originPosition + transform.parent.position;
-                middleRot /= 2;
-                middleRot += ((Vector3.forward + Vector3.up * 0.02f) * myrandomQ);
-                Quaternion middleQuat = Quaternion.Lerp(originRotation, transform.rotation, 0.5f);
+                Vector3 middlePos = originPosition + transform.parent.position;
+                middlePos /= 2;
+                middlePos += ((Vector3.forward + Vector3.up * 0.02f) * myrandomQ);
                 // A quadratic Bezier whose control point is the midpoint pushed by myrandomQ, so
                 // the card arcs off to one side.
-                transform.position = Vector3.Lerp(Vector3.Lerp(originPosition, middleRot, time), Vector3.Lerp(middleRot, transform.parent.position, time), time);
+                transform.position = Vector3.Lerp(Vector3.Lerp(originPosition, middlePos, time), Vector3.Lerp(middlePos, transform.parent.position, time), time);
                 transform.rotation = Quaternion.Lerp(originRotation, transform.parent.rotation, time);
                 transform.localScale = Vector3.Lerp(originScale, Vector3.one, time);
             }

@@ -20,8 +20,8 @@ public class DiceObj : MonoBehaviour
     public void Clicked()
     {
         // Disables the die after one click, so it stays off until something turns it back on.
-        var ss = transform.GetComponent<CustomButton>();
-        ss?.SetInteractable(false);
-        ss?.SetHover(false);
+        var button = transform.GetComponent<CustomButton>();
+        button?.SetInteractable(false);
+        button?.SetHover(false);
     }
 }

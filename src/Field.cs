@@ -6,10 +6,10 @@ public class Field : MonoBehaviour
     [SerializeField] IngameHand hand;
     [SerializeField] Material mat;
     [HideInInspector]public FieldSlot pressed;
-    public void ShowIcons(bool IsVisible)
+    public void ShowIcons(bool isVisible)
     {
         // Assumes exactly two slots; any further slots are left as they are.
-        slot[0].ShowIcon(IsVisible);
-        slot[1].ShowIcon(IsVisible);
+        slot[0].ShowIcon(isVisible);
+        slot[1].ShowIcon(isVisible);
     }
 }

@@ -888,8 +888,7 @@ public class GameMaster : MonoBehaviour
         }
         if (clicked == true)
         {
-            Dice d = hit.collider.GetComponent<Dice>();
-            SetDice(d);
+            SetDice(hit.collider.GetComponent<Dice>());
         }
 
 

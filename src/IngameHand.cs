@@ -30,10 +30,10 @@ public class IngameHand : MonoBehaviour
         {
             // A child counts as a card only while something under it still has a Collider; the
             // rest are hidden and pushed to the front.
-            var card = transform.GetChild(i).GetComponentInChildren<Collider>(true);
-            if (card != null)
+            var cardCollider = transform.GetChild(i).GetComponentInChildren<Collider>(true);
+            if (cardCollider != null)
             {
-                card.enabled = true;
+                cardCollider.enabled = true;
                 transform.GetChild(i).gameObject.SetActive(true);
                 count++;
             }
@@ -45,17 +45,17 @@ public class IngameHand : MonoBehaviour
                 transform.GetChild(i).SetAsFirstSibling();
             }
         }
-        int num = 0;
+        int shownIndex = 0;
         for (int i = 0; i < transform.childCount; i++)
         {
             if (transform.GetChild(i).gameObject.activeSelf)
             {
                 // The tilt fans the cards: count - 1 degrees for the first card, 2 degrees less
                 // for each next one. With 6 cards the first gets 5 and the last -5.
-                var rot = Quaternion.RotateTowards(transform.GetChild(i).localRotation, Quaternion.Euler(0, 0, 5f * (count - 1) / 5 - 2 * num), Time.deltaTime * 30);
+                var rot = Quaternion.RotateTowards(transform.GetChild(i).localRotation, Quaternion.Euler(0, 0, 5f * (count - 1) / 5 - 2 * shownIndex), Time.deltaTime * 30);
                 // Each later card sits 0.01 lower in z so they stack in order, and the whole hand
                 // lifts 0.3 while a card is pressed.
-                var pos = Vector3.MoveTowards(transform.GetChild(i).localPosition, new Vector3(0, -5.4f, 1.1f - 0.01f * num + (pressed == null ? 0 : 0.3f)), Time.deltaTime * 0.6f);
+                var pos = Vector3.MoveTowards(transform.GetChild(i).localPosition, new Vector3(0, -5.4f, 1.1f - 0.01f * shownIndex + (pressed == null ? 0 : 0.3f)), Time.deltaTime * 0.6f);
                 // A pressed card rises to 5.6, a hovered one to 5.5, and the rest rest at 5.4.
                 if (pressed == transform.GetChild(i).GetComponentInChildren<Card>())
                 {
@@ -71,7 +71,7 @@ public class IngameHand : MonoBehaviour
                 }
                 transform.GetChild(i).transform.localRotation = rot;
                 transform.GetChild(i).transform.localPosition = pos;
-                num++;
+                shownIndex++;
             }
         }
     }
