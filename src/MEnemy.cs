@@ -1227,16 +1227,16 @@ public class MEnemy : MCharacter
             return;
 
 
-        var a = player.GetSlot(0).GetCardData() != null;
-        var b = player.GetSlot(1).GetCardData() != null;
+        var slot0Filled = player.GetSlot(0).GetCardData() != null;
+        var slot1Filled = player.GetSlot(1).GetCardData() != null;
 
-        if (a && b)
+        if (slot0Filled && slot1Filled)
         {
             playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
             playerSlot1Type = player.GetSlot(1).GetCardData().GetCardType();
         }
 
-        if (a && !b)
+        if (slot0Filled && !slot1Filled)
         {
             playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
             if (player.GetHand().ActiveHandSlots().Length <= 2)
@@ -1253,7 +1253,7 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (!a && b)
+        if (!slot0Filled && slot1Filled)
         {
             playerSlot1Type = player.GetSlot(1).GetCardData().GetCardType();
             if (player.GetHand().ActiveHandSlots().Length <= 2)
@@ -1266,7 +1266,7 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (!a && !b)
+        if (!slot0Filled && !slot1Filled)
         {
             if (player.GetHand().ActiveHandSlots().Length <= 2)
             {
