@@ -11,7 +11,7 @@ public class MIngameCoroutineManager : MonoBehaviour
     public static MIngameCoroutineManager instance;
     
     Dictionary<MonoBehaviour, Queue<IEnumerator>> coroutineQueue = new Dictionary<MonoBehaviour, Queue<IEnumerator>>();
-    Dictionary<MonoBehaviour, Coroutine> isRunning = new Dictionary<MonoBehaviour, Coroutine>();
+    Dictionary<MonoBehaviour, Coroutine> queueLoop = new Dictionary<MonoBehaviour, Coroutine>();
     Dictionary<MonoBehaviour, Coroutine> runningCoroutine = new Dictionary<MonoBehaviour, Coroutine>();
     void Awake()
     {
@@ -24,9 +24,9 @@ public class MIngameCoroutineManager : MonoBehaviour
     /// </summary>
     public void StopCoroutineQueue(MonoBehaviour runner)
     {
-        if (isRunning.ContainsKey(runner) && isRunning[runner] != null)
+        if (queueLoop.ContainsKey(runner) && queueLoop[runner] != null)
         {
-            StopCoroutine(isRunning[runner]);
+            StopCoroutine(queueLoop[runner]);
 
             if (runningCoroutine[runner] != null)
             {
@@ -34,7 +34,7 @@ public class MIngameCoroutineManager : MonoBehaviour
             }
 
             runningCoroutine[runner] = null;
-            isRunning[runner] = null;
+            queueLoop[runner] = null;
             coroutineQueue[runner].Clear();
         }
     }
@@ -49,10 +49,10 @@ public class MIngameCoroutineManager : MonoBehaviour
         coroutineQueue[runner].Enqueue(coroutine);
         // A null entry means the runner's queue loop has finished, so a new loop is started;
         // otherwise the running loop picks up the new item.
-        if(!isRunning.ContainsKey(runner) || isRunning[runner] == null)
+        if(!queueLoop.ContainsKey(runner) || queueLoop[runner] == null)
         {
             runningCoroutine[runner] = null;
-            isRunning[runner] = StartCoroutine(CoroutineQueue(runner));
+            queueLoop[runner] = StartCoroutine(CoroutineQueue(runner));
         }
     }
 
@@ -66,6 +66,6 @@ public class MIngameCoroutineManager : MonoBehaviour
         }
 
         // Clearing this entry lets the next SetCoroutineQueue call start a new loop.
-        isRunning[runner] = null;
+        queueLoop[runner] = null;
     }
 }
