@@ -985,9 +985,8 @@ public class MCommonEnemy : MEnemy
             playerSlot1Type = ClockedSeen1;
         }
 
-        // Three passes, presumably so flags changed in one pass (faith, opened states) feed the
-        // next. With the shown logic a single pass may not settle, so keep the count unless
-        // convergence is shown.
+        // Three passes, so that flags changed in one pass (faith, opened states) feed the next; a
+        // single pass may not settle.
         for (int i = 0; i < 3; i++)
         {
             CardOn(slotIndex, forceView, changedCompass);
