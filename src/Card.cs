@@ -15,8 +15,8 @@ public class Card : MonoBehaviour
     Vector3 originScale;
     Quaternion prevRotation;
     Transform preparent;
-    float randomQ;
-    float myrandomQ;
+    float nextArcOffset;
+    float arcOffset;
     public void Start()
     {
         originPosition = transform.parent.position;
@@ -26,8 +26,8 @@ public class Card : MonoBehaviour
     public void Change(bool Own)
     {
         // The offset applies to the next move only, because LateUpdate copies it and then sets
-        // randomQ back to 0.
-        randomQ = Own ? 1.5f : -1.5f;
+        // nextArcOffset back to 0.
+        nextArcOffset = Own ? 1.5f : -1.5f;
     }
     public int GetEType() => type;
     public void BacktoHand() 
@@ -58,8 +58,8 @@ public class Card : MonoBehaviour
             // prevRotation is used because the card's own rotation may already have changed with
             // the new parent.
             originRotation = prevRotation;
-            myrandomQ = randomQ;
-            randomQ = 0;
+            arcOffset = nextArcOffset;
+            nextArcOffset = 0;
         }
         if(transform.parent == null)
         {
@@ -87,8 +87,8 @@ public class Card : MonoBehaviour
                 time += Time.deltaTime;
                 Vector3 middlePos = originPosition + transform.parent.position;
                 middlePos /= 2;
-                middlePos += ((Vector3.forward + Vector3.up * 0.02f) * myrandomQ);
-                // A quadratic Bezier whose control point is the midpoint pushed by myrandomQ, so
+                middlePos += ((Vector3.forward + Vector3.up * 0.02f) * arcOffset);
+                // A quadratic Bezier whose control point is the midpoint pushed by arcOffset, so
                 // the card arcs off to one side.
                 transform.position = Vector3.Lerp(Vector3.Lerp(originPosition, middlePos, time), Vector3.Lerp(middlePos, transform.parent.position, time), time);
                 transform.rotation = Quaternion.Lerp(originRotation, transform.parent.rotation, time);
