@@ -15,8 +15,8 @@ public class Card : MonoBehaviour
     Vector3 originScale;
     Quaternion prevRotation;
     Transform preparent;
-    float randomQ;
-    float myrandomQ;
+    float nextArcOffset;
+    float arcOffset;
     public void Start()
     {
         originPosition = transform.parent.position;
@@ -26,8 +26,8 @@ public class Card : MonoBehaviour
     public void Change(bool Own)
     {
         // The offset applies to the next move only, because LateUpdate copies it and then sets
-        // randomQ back to 0.
-        randomQ = Own ? 1.5f : -1.5f;
+        // nextArcOffset back to 0.
+        nextArcOffset = Own ? 1.5f : -1.5f;
     }
     public int GetEType() => type;
     public void BacktoHand() 
@@ -58,8 +58,8 @@ public class Card : MonoBehaviour
             // prevRotation is used because the card's own rotation may already have changed with
             // the new parent.
             originRotation = prevRotation;
-            myrandomQ = randomQ;
-            randomQ = 0;
+            arcOffset = nextArcOffset;
+            nextArcOffset = 0;
         }
         if(transform.parent == null)
         {
@@ -68,9 +68,9 @@ public class Card : MonoBehaviour
             // Parentless cards raise _Value by 2 per second up to 0.3, and parented cards lower it
             // to -1.3.
             v = v > 0.3f ? 0.3f : v;
-            foreach (var str in GetComponentsInChildren<Renderer>())
+            foreach (var renderer in GetComponentsInChildren<Renderer>())
             {
-                str.material.SetFloat("_Value", v);
+                renderer.material.SetFloat("_Value", v);
             }
         }
         else
@@ -78,20 +78,19 @@ public class Card : MonoBehaviour
             var v = GetComponentInChildren<Renderer>().sharedMaterial.GetFloat("_Value");
             v -= 2 * Time.deltaTime;
             v = v < -1.3f ? -1.3f : v;
-            foreach (var str in GetComponentsInChildren<Renderer>())
+            foreach (var renderer in GetComponentsInChildren<Renderer>())
             {
-                str.material.SetFloat("_Value", v);
+                renderer.material.SetFloat("_Value", v);
             }
             if (time <= 1)
             {
                 time += Time.deltaTime;
-                Vector3 middleRot = originPosition + transform.parent.position;
-                middleRot /= 2;
-                middleRot += ((Vector3.forward + Vector3.up * 0.02f) * myrandomQ);
-                Quaternion middleQuat = Quaternion.Lerp(originRotation, transform.rotation, 0.5f);
-                // A quadratic Bezier whose control point is the midpoint pushed by myrandomQ, so
+                Vector3 middlePos = originPosition + transform.parent.position;
+                middlePos /= 2;
+                middlePos += ((Vector3.forward + Vector3.up * 0.02f) * arcOffset);
+                // A quadratic Bezier whose control point is the midpoint pushed by arcOffset, so
                 // the card arcs off to one side.
-                transform.position = Vector3.Lerp(Vector3.Lerp(originPosition, middleRot, time), Vector3.Lerp(middleRot, transform.parent.position, time), time);
+                transform.position = Vector3.Lerp(Vector3.Lerp(originPosition, middlePos, time), Vector3.Lerp(middlePos, transform.parent.position, time), time);
                 transform.rotation = Quaternion.Lerp(originRotation, transform.parent.rotation, time);
                 transform.localScale = Vector3.Lerp(originScale, Vector3.one, time);
             }

@@ -18,8 +18,8 @@ public class MCommonEnemy : MEnemy
     public ECardType[] putedCard = new ECardType[2];
     public ECardType[] putedCardShoot = new ECardType[2];
     private int[] usedPCPoster = new int[2] { 0, 0 };
-    private bool[] mycardOpeneded = new bool[2] { false, false };
-    private bool[] pccardOpeneded = new bool[2] { false, false };
+    private bool[] mycardOpened = new bool[2] { false, false };
+    private bool[] pccardOpened = new bool[2] { false, false };
     private bool usedPCCompassNow;
     private bool usedPCCompassBefore;
     public bool usedPCClockNow;
@@ -290,12 +290,12 @@ public class MCommonEnemy : MEnemy
     /// </summary>
     public void FeedBackRollTheDice(MDice dicePlayer, MDice dice, int dicePlayerCount, int diceCount)
     {
-        List<MDice.EDiceType> notHave1 = new List<MDice.EDiceType>();
-        notHave1.Add(MDice.EDiceType.SpecialCrow);
-        notHave1.Add(MDice.EDiceType.SpecialMonkey);
-        notHave1.Add(MDice.EDiceType.SpecialFox);
-        notHave1.Add(MDice.EDiceType.SpecialWolf);
-        notHave1.Add(MDice.EDiceType.SpecialDog);
+        List<MDice.EDiceType> notHave6 = new List<MDice.EDiceType>();
+        notHave6.Add(MDice.EDiceType.SpecialCrow);
+        notHave6.Add(MDice.EDiceType.SpecialMonkey);
+        notHave6.Add(MDice.EDiceType.SpecialFox);
+        notHave6.Add(MDice.EDiceType.SpecialWolf);
+        notHave6.Add(MDice.EDiceType.SpecialDog);
         int countAE = UsedEnemyPosPosterGetter();
         int countAP = UsedPCPosPosterGetter();
         if(countAE > 0 && countAP > 0)
@@ -308,8 +308,8 @@ public class MCommonEnemy : MEnemy
             if( countAE > 0 && diceCount != 6)  { countAE -= 3; }
             else if (countAP > 0 && dicePlayerCount != 6) { countAP -= 3; }
         }
-        bool EnemyP6 = (countAE == 0 && diceCount == 6 && notHave1.Contains(dice.Type));
-        bool PCP6 = (countAP == 0 && dicePlayerCount == 6 && notHave1.Contains(dicePlayer.Type));
+        bool EnemyP6 = (countAE == 0 && diceCount == 6 && notHave6.Contains(dice.Type));
+        bool PCP6 = (countAP == 0 && dicePlayerCount == 6 && notHave6.Contains(dicePlayer.Type));
         if(countAE > 0 && countAP > 0 && diceCount != 6) { CheckCompass(); }
         else if(countAE > 0 && countAP > 0 && dicePlayerCount != 6) { CheckCompass(); }
         else if(countAP > 0 && dicePlayerCount != 6 && countAE == 0) { CheckCompass(); }
@@ -470,7 +470,7 @@ public class MCommonEnemy : MEnemy
     }
     /// <summary>
     /// Per-set reset of beliefs, opened states and noticed-item flags. ganpadCompass is re-armed so
-    /// a compass notice can show again this set. It ends by seeding a fresh guess with MakeBelive.
+    /// a compass notice can show again this set. It ends by seeding a fresh guess with MakeBelieve.
     /// </summary>
     private void Starting()
     {
@@ -479,11 +479,11 @@ public class MCommonEnemy : MEnemy
         noteNotChecked = false;
         mySlot0Type = ECardType.Unknown;
         mySlot1Type = ECardType.Unknown;
-        mycardOpeneded[0] = false;
-        mycardOpeneded[1] = false;
+        mycardOpened[0] = false;
+        mycardOpened[1] = false;
         ganpadCompass = true;
-        pccardOpeneded[0] = false;
-        pccardOpeneded[1] = false;
+        pccardOpened[0] = false;
+        pccardOpened[1] = false;
         putedCard[0] = ECardType.Unknown;
         putedCard[1] = ECardType.Unknown;
         putedCardShoot[0] = ECardType.Unknown;
@@ -505,7 +505,7 @@ public class MCommonEnemy : MEnemy
 
         playerSlot0Type = ECardType.Unknown;
         playerSlot1Type = ECardType.Unknown;
-        MakeBelive();
+        MakeBelieve();
     }
     /// <summary>
     /// Set start. The compass is considered before Starting clears state, because the decision
@@ -519,14 +519,14 @@ public class MCommonEnemy : MEnemy
         int countAE = UsedEnemyPosPosterGetter();
         int countAP = UsedPCPosPosterGetter();
 
-        List<MDice.EDiceType> notSwallow = new List<MDice.EDiceType>();
-        notSwallow.Add(MDice.EDiceType.SpecialSwallow);
-        notSwallow.Add(MDice.EDiceType.SpecialGorilla);
-        notSwallow.Add(MDice.EDiceType.SpecialCat);
-        notSwallow.Add(MDice.EDiceType.SpecialPelican);
-        notSwallow.Add(MDice.EDiceType.SpecialDog);
-        notSwallow.Add(MDice.EDiceType.SpecialLizard);
-        if (countAE > 0 && countAP == 0 && usedCrowPClastTurn && _pocket.GetAllDices().FindIndex(x=> !notSwallow.Contains(x.Type)) != -1 && havedStaff.Contains(EStaff.Compass))
+        List<MDice.EDiceType> notHave1 = new List<MDice.EDiceType>();
+        notHave1.Add(MDice.EDiceType.SpecialSwallow);
+        notHave1.Add(MDice.EDiceType.SpecialGorilla);
+        notHave1.Add(MDice.EDiceType.SpecialCat);
+        notHave1.Add(MDice.EDiceType.SpecialPelican);
+        notHave1.Add(MDice.EDiceType.SpecialDog);
+        notHave1.Add(MDice.EDiceType.SpecialLizard);
+        if (countAE > 0 && countAP == 0 && usedCrowPClastTurn && _pocket.GetAllDices().FindIndex(x=> !notHave1.Contains(x.Type)) != -1 && havedStaff.Contains(EStaff.Compass))
         {
             UseCompassSkill(true);
         }
@@ -563,8 +563,8 @@ public class MCommonEnemy : MEnemy
             player.SetWasFront(true);
 
         }
-        pccardOpeneded[0] = player.GetSlot(0).GetIsFront();
-        pccardOpeneded[1] = player.GetSlot(1).GetIsFront();
+        pccardOpened[0] = player.GetSlot(0).GetIsFront();
+        pccardOpened[1] = player.GetSlot(1).GetIsFront();
         CardCheck();
 
         ECardType enemyThink0 = faith ? ClockedSeen0 : playerSlot0Type;
@@ -665,8 +665,8 @@ public class MCommonEnemy : MEnemy
             _field.GetLeftField().ReverseForce(this);
             _field.GetRightField().ReverseForce(this);
         }
-        mycardOpeneded[0] = GetSlot(0).GetIsFront();
-        mycardOpeneded[1] = GetSlot(1).GetIsFront();
+        mycardOpened[0] = GetSlot(0).GetIsFront();
+        mycardOpened[1] = GetSlot(1).GetIsFront();
 
         SetMyCard(leftSlot.GetCardType(), rightSlot.GetCardType());
 
@@ -831,19 +831,19 @@ public class MCommonEnemy : MEnemy
 
         if (usedPCCompassNow || usedPCClockNow || usedPCGlassNow)
         {
-            string konsolSAs = "";
+            string itemNames = "";
             if(usedPCCompassNow)
             {
                 ganpadCompass = false;
-                konsolSAs += " '" + MSaver.GetKey("Compass") + "'";
+                itemNames += " '" + MSaver.GetKey("Compass") + "'";
             }
             if (usedPCClockNow)
             {
-                konsolSAs += " '" + MSaver.GetKey("Watch") + "'";
+                itemNames += " '" + MSaver.GetKey("Watch") + "'";
             }
             if (usedPCGlassNow)
             {
-                konsolSAs += " '" + MSaver.GetKey("Glass") + "'";
+                itemNames += " '" + MSaver.GetKey("Glass") + "'";
             }
             if (talker.GetConvCount(EConvType.Detection) < 1)
             {
@@ -851,23 +851,23 @@ public class MCommonEnemy : MEnemy
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.kr)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 " + konsolSAs + " 사용을 의심합니다.");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("상대 플레이어가 " + itemNames + " 사용을 의심합니다.");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.en)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("Your opponent suspects you of using the " + konsolSAs + ".");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("Your opponent suspects you of using the " + itemNames + ".");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.ja)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("相手プレイヤーが " + konsolSAs + "の使用を疑っています。");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("相手プレイヤーが " + itemNames + "の使用を疑っています。");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.cn_s)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("对手怀疑你在使用" + konsolSAs + "。");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("对手怀疑你在使用" + itemNames + "。");
             }
             if (MLocalText.currentLocation == MLocalText.ELocal.cn_t)
             {
-                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("對手懷疑你在使用" + konsolSAs + "。");
+                ganpa.transform.GetChild(2).GetComponent<MLocalText>().SetTextWithText("對手懷疑你在使用" + itemNames + "。");
             }
             ganpa.SetActive(true);
             ganpa.GetComponent<Animator>().Play("Detection", 0, 0f);
@@ -900,7 +900,7 @@ public class MCommonEnemy : MEnemy
     /// Seed the belief about the player's cards (ClockedSeen). Exact card data wins, then visible
     /// field data, then the player's two-card hand, otherwise a random pair of distinct types.
     /// </summary>
-    public void MakeBelive()
+    public void MakeBelieve()
     {
         if(player.GetSlot(0).GetCardData() != null && player.GetSlot(1).GetCardData() != null)
         {
@@ -977,7 +977,7 @@ public class MCommonEnemy : MEnemy
     {
         if (faith && noteNotChecked)
         {
-            MakeBelive();
+            MakeBelieve();
         }
         if (faith)
         {
@@ -985,16 +985,15 @@ public class MCommonEnemy : MEnemy
             playerSlot1Type = ClockedSeen1;
         }
 
-        // Three passes, presumably so flags changed in one pass (faith, opened states) feed the
-        // next. With the shown logic a single pass may not settle, so keep the count unless
-        // convergence is shown.
+        // Three passes, so that flags changed in one pass (faith, opened states) feed the next; a
+        // single pass may not settle.
         for (int i = 0; i < 3; i++)
         {
             CardOn(slotIndex, forceView, changedCompass);
         }
 
-        mycardOpeneded[0] = GetSlot(0).GetIsFront();
-        mycardOpeneded[1] = GetSlot(1).GetIsFront();
+        mycardOpened[0] = GetSlot(0).GetIsFront();
+        mycardOpened[1] = GetSlot(1).GetIsFront();
     }
     /// <summary>
     /// One pass of the belief update. It compares old beliefs with face-up cards, sets change
@@ -1004,20 +1003,20 @@ public class MCommonEnemy : MEnemy
     {
         // When one slot index is forced, the other side's opened flags are re-synced first so the
         // opened-state comparison further down does not report a change on the forced side.
-        if(slotIndex == 0) { mycardOpeneded[1] = GetSlot(1).GetIsFront(); pccardOpeneded[0] = player.GetSlot(0).GetIsFront(); }
-        if (slotIndex == 1) { mycardOpeneded[0] = GetSlot(0).GetIsFront(); pccardOpeneded[1] = player.GetSlot(1).GetIsFront(); }
+        if(slotIndex == 0) { mycardOpened[1] = GetSlot(1).GetIsFront(); pccardOpened[0] = player.GetSlot(0).GetIsFront(); }
+        if (slotIndex == 1) { mycardOpened[0] = GetSlot(0).GetIsFront(); pccardOpened[1] = player.GetSlot(1).GetIsFront(); }
         if (slotIndex != 0)
         {
-            if (pccardOpeneded[0] != player.GetSlot(0).GetIsFront())
+            if (pccardOpened[0] != player.GetSlot(0).GetIsFront())
             {
-                pccardOpeneded[0] = !pccardOpeneded[0];
+                pccardOpened[0] = !pccardOpened[0];
             }
         }
         if (slotIndex != 1)
         {
-            if (pccardOpeneded[1] != player.GetSlot(1).GetIsFront())
+            if (pccardOpened[1] != player.GetSlot(1).GetIsFront())
             {
-                pccardOpeneded[1] = !pccardOpeneded[1];
+                pccardOpened[1] = !pccardOpened[1];
             }
         }
 
@@ -1239,7 +1238,7 @@ public class MCommonEnemy : MEnemy
         }
 
         // An enemy card flipping outside a forced single-slot check counts as a change.
-        if (mycardOpeneded[0] != GetSlot(0).GetIsFront() || mycardOpeneded[1] != GetSlot(1).GetIsFront())
+        if (mycardOpened[0] != GetSlot(0).GetIsFront() || mycardOpened[1] != GetSlot(1).GetIsFront())
         {
             if(slotIndex == -1)
             {
@@ -1453,20 +1452,20 @@ public class MCommonEnemy : MEnemy
         bool AM = havedStaff.Contains(EStaff.Poster) && !isKnownMyPosition;
         bool AMP = !havedStaff.Contains(EStaff.Poster) && ((isKnownMyPosition && usedPCPoster[1] > 0) || (!isKnownMyPosition && usedPCPoster[0] > 0));
         // Crow presence is checked among special dice only.
-        bool crowPC = !(GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
-        bool crowP = !(player.GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
+        bool enemyHasCrow = !(GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
+        bool playerHasCrow = !(player.GetPocket().GetSpecialDices().FindIndex(x => x.Type == MDice.EDiceType.SpecialCrow) == -1);
 
-        if (AE && !crowP) { return false; }
-        else if (AE && crowP) { return true; }
+        if (AE && !playerHasCrow) { return false; }
+        else if (AE && playerHasCrow) { return true; }
 
-        if (AM && crowPC) { return false; }
-        else if (AM && !crowPC) { return true; }
+        if (AM && enemyHasCrow) { return false; }
+        else if (AM && !enemyHasCrow) { return true; }
 
-        if (AEP && !crowP) { return false; }
-        else if (AEP && crowP) { return true; }
+        if (AEP && !playerHasCrow) { return false; }
+        else if (AEP && playerHasCrow) { return true; }
 
-        if (AMP && crowPC) { return false; }
-        else if (AMP && !crowPC) { return true; }
+        if (AMP && enemyHasCrow) { return false; }
+        else if (AMP && !enemyHasCrow) { return true; }
 
 
         return true;
@@ -1478,8 +1477,8 @@ public class MCommonEnemy : MEnemy
         {
             return;
         }
-        pccardOpeneded[0] = player.GetSlot(0).GetIsFront();
-        pccardOpeneded[1] = player.GetSlot(1).GetIsFront();
+        pccardOpened[0] = player.GetSlot(0).GetIsFront();
+        pccardOpened[1] = player.GetSlot(1).GetIsFront();
         CardCheck();
     }
 
@@ -1490,8 +1489,8 @@ public class MCommonEnemy : MEnemy
             return;
         }
         CardCheck();
-        pccardOpeneded[0] = player.GetSlot(0).GetIsFront();
-        pccardOpeneded[1] = player.GetSlot(1).GetIsFront();
+        pccardOpened[0] = player.GetSlot(0).GetIsFront();
+        pccardOpened[1] = player.GetSlot(1).GetIsFront();
     }
 
     public override void CatchPlayerCardReverse()
@@ -1506,8 +1505,8 @@ public class MCommonEnemy : MEnemy
         // An exchange seen while a player clock or compass is noticed drops faith; the beliefs are
         // then mirrored to follow the swap.
         faith = !(usedPCClockNow) && !(usedPCCompassNow) && faith;
-        ECardType xSA = playerSlot0Type;
-        ECardType xSB = playerSlot1Type;
+        ECardType oldSlot0Type = playerSlot0Type;
+        ECardType oldSlot1Type = playerSlot1Type;
         if (!faith)
         {
             ECardType placeHolder = playerSlot1Type;
@@ -1521,7 +1520,7 @@ public class MCommonEnemy : MEnemy
         }
         CardCheck();
         // If the recheck altered the beliefs, faith is dropped.
-        if (xSA != playerSlot0Type || xSB != playerSlot1Type)
+        if (oldSlot0Type != playerSlot0Type || oldSlot1Type != playerSlot1Type)
         {
             faith = false;
             frame0.SeetheMemo();
@@ -1574,15 +1573,15 @@ public class MCommonEnemy : MEnemy
         compassUsedThisSet = true;
         if (player.clockUsedThisSet) { faith = false; }
 
-        string sss = sculpture0.GetMemoData();
-        string sss2 = sculpture1.GetMemoData();
-        string fff = frame0.GetMemoData();
-        string fff2 = frame1.GetMemoData();
+        string sculpture0Memo = sculpture0.GetMemoData();
+        string sculpture1Memo = sculpture1.GetMemoData();
+        string frame0Memo = frame0.GetMemoData();
+        string frame1Memo = frame1.GetMemoData();
 
-        sculpture0.SetMemoData(sss2);
-        sculpture1.SetMemoData(sss);
-        frame0.SetMemoData(fff2);
-        frame1.SetMemoData(fff);
+        sculpture0.SetMemoData(sculpture1Memo);
+        sculpture1.SetMemoData(sculpture0Memo);
+        frame0.SetMemoData(frame1Memo);
+        frame1.SetMemoData(frame0Memo);
 
         (sculpture0.enemy, sculpture1.enemy) = (sculpture1.enemy, sculpture0.enemy);
         (sculpture0.player, sculpture1.player) = (sculpture1.player, sculpture0.player);
@@ -1617,7 +1616,7 @@ public class MCommonEnemy : MEnemy
 
         if (faith && noteNotChecked)
         {
-            MakeBelive();
+            MakeBelieve();
         }
         else
         {
@@ -1642,7 +1641,7 @@ public class MCommonEnemy : MEnemy
 
         clockUsedThisSet = true;
         noteNotChecked = true;
-        MakeBelive();
+        MakeBelieve();
 
         int random = Random.Range(0, 4);
         if(random == 0) { sculpture0.SetChanged(player, this); }

@@ -103,7 +103,7 @@ public class MEnemy : MCharacter
         return !noteNotChecked;
     }
 
-    public string WriteSclpture()
+    public string WriteSculpture()
     {
         return MSubUI.Instance.GetMemo(sculpture0);
     }
@@ -173,7 +173,7 @@ public class MEnemy : MCharacter
     private void LateUpdate()
     {
         var renderer1 = spineAnim == null ? null : spineAnim?.GetComponent<Renderer>();
-        var rendere2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
+        var renderer2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
         var renderer3 = spineAnimArm2 == null ? null : spineAnimArm2?.GetComponent<Renderer>();
         var renderer4 = spineAnimOther == null ? null : spineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -184,9 +184,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetColor("_EColor", enemyColor);
             }
@@ -224,8 +224,8 @@ public class MEnemy : MCharacter
 
         if (renderer1 != null)
             renderer1.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
-        if (rendere2 != null)
-            rendere2.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
+        if (renderer2 != null)
+            renderer2.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer3 != null)
             renderer3.shadowCastingMode = enemyColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer4 != null)
@@ -235,7 +235,7 @@ public class MEnemy : MCharacter
 
 
         renderer1 = ownerSpineAnim == null ? null : ownerSpineAnim?.GetComponent<Renderer>();
-        rendere2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
+        renderer2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
         renderer3 = ownerSpineAnimArm2 == null ? null : ownerSpineAnimArm2?.GetComponent<Renderer>();
         renderer4 = ownerSpineAnimOther == null ? null : ownerSpineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -246,9 +246,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetColor("_EColor", ownerColor);
             }
@@ -272,8 +272,8 @@ public class MEnemy : MCharacter
 
         if (renderer1 != null)
             renderer1.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
-        if (rendere2 != null)
-            rendere2.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
+        if (renderer2 != null)
+            renderer2.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer3 != null)
             renderer3.shadowCastingMode = ownerColor.a > 0f ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         if (renderer4 != null)
@@ -294,7 +294,7 @@ public class MEnemy : MCharacter
         }
 
         var renderer1 = spineAnim == null ? null : spineAnim?.GetComponent<Renderer>();
-        var rendere2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
+        var renderer2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
         var renderer3 = spineAnimArm2 == null ? null : spineAnimArm2?.GetComponent<Renderer>();
         var renderer4 = spineAnimOther == null ? null : spineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -305,9 +305,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetFloat("_Value", 0);
             }
@@ -333,7 +333,7 @@ public class MEnemy : MCharacter
 
 
         renderer1 = ownerSpineAnim == null ? null : ownerSpineAnim?.GetComponent<Renderer>();
-        rendere2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
+        renderer2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
         renderer3 = ownerSpineAnimArm2 == null ? null : ownerSpineAnimArm2?.GetComponent<Renderer>();
         renderer4 = ownerSpineAnimOther == null ? null : ownerSpineAnimOther?.GetComponent<Renderer>();
         if (renderer1 != null)
@@ -344,9 +344,9 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (rendere2 != null)
+        if (renderer2 != null)
         {
-            foreach (var item in rendere2.materials)
+            foreach (var item in renderer2.materials)
             {
                 item.SetFloat("_Value", 0);
             }
@@ -424,8 +424,8 @@ public class MEnemy : MCharacter
     {
         if (key == "Hiding")
         {
-            var a = spineAnim.GetCurrentAnimatorStateInfo(0);
-            if (a.IsName("HidingIdle"))
+            var state = spineAnim.GetCurrentAnimatorStateInfo(0);
+            if (state.IsName("HidingIdle"))
             {
                 lastAnimationkey = key;
                 return;
@@ -718,20 +718,20 @@ public class MEnemy : MCharacter
 
         // By default the guess uses whether each player card was shown face up. Stage 1 reverses
         // this rule and reads the cards that were face down instead.
-        var playerCardBacks = player.GetSlot(0).GetWasFront();
-        var playerCardFronts = player.GetSlot(1).GetWasFront();
+        var slot0Read = player.GetSlot(0).GetWasFront();
+        var slot1Read = player.GetSlot(1).GetWasFront();
         if (StageNum == 1)
         {
-            playerCardBacks = player.GetSlot(0).GetWasBack();
-            playerCardFronts = player.GetSlot(1).GetWasBack();
+            slot0Read = player.GetSlot(0).GetWasBack();
+            slot1Read = player.GetSlot(1).GetWasBack();
         }
 
-        if (playerCardBacks == true)
+        if (slot0Read == true)
         {
             playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
         }
 
-        if (playerCardFronts == true)
+        if (slot1Read == true)
         {
             playerSlot1Type = player.GetSlot(1).GetCardData().GetCardType();
         }
@@ -1051,12 +1051,12 @@ public class MEnemy : MCharacter
             playerSlot1Type = b.GetCardData().GetCardType();
         }
 
-        var readBack = player.GetSlot(0).GetWasBack();
-        var readFront = player.GetSlot(1).GetWasBack();
+        var slot0WasBack = player.GetSlot(0).GetWasBack();
+        var slot1WasBack = player.GetSlot(1).GetWasBack();
 
         // On stage 1, if nothing was read earlier, the enemy swaps as soon as one of its slots is
         // beaten by the player's card across from it. The check uses real player data directly.
-        if (StageNum == 1 && !readBack && !readFront)
+        if (StageNum == 1 && !slot0WasBack && !slot1WasBack)
         {
             if (((int)GetSlot(0).GetCardData().GetCardType() + 1) % 3 == (int)player.GetSlot(0).GetCardData().GetCardType())
             {
@@ -1227,16 +1227,16 @@ public class MEnemy : MCharacter
             return;
 
 
-        var a = player.GetSlot(0).GetCardData() != null;
-        var b = player.GetSlot(1).GetCardData() != null;
+        var slot0Filled = player.GetSlot(0).GetCardData() != null;
+        var slot1Filled = player.GetSlot(1).GetCardData() != null;
 
-        if (a && b)
+        if (slot0Filled && slot1Filled)
         {
             playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
             playerSlot1Type = player.GetSlot(1).GetCardData().GetCardType();
         }
 
-        if (a && !b)
+        if (slot0Filled && !slot1Filled)
         {
             playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
             if (player.GetHand().ActiveHandSlots().Length <= 2)
@@ -1253,7 +1253,7 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (!a && b)
+        if (!slot0Filled && slot1Filled)
         {
             playerSlot1Type = player.GetSlot(1).GetCardData().GetCardType();
             if (player.GetHand().ActiveHandSlots().Length <= 2)
@@ -1266,7 +1266,7 @@ public class MEnemy : MCharacter
             }
         }
 
-        if (!a && !b)
+        if (!slot0Filled && !slot1Filled)
         {
             if (player.GetHand().ActiveHandSlots().Length <= 2)
             {
@@ -1424,11 +1424,6 @@ public class MEnemy : MCharacter
         nowShowing = true;
         isEnemy = true;
         ClearChar();
-        var renderer1 = spineAnim == null ? null : spineAnim?.GetComponent<Renderer>();
-        var rendere2 = spineAnimArm1 == null ? null : spineAnimArm1?.GetComponent<Renderer>();
-        var renderer3 = spineAnimArm2 == null ? null : spineAnimArm2?.GetComponent<Renderer>();
-        var renderer4 = spineAnimOther == null ? null : spineAnimOther?.GetComponent<Renderer>();
-
 
         var col = new Color(1, 1, 1, 0);
         enemyColor = col;
@@ -1464,11 +1459,6 @@ public class MEnemy : MCharacter
         nowShowing = true;
         isEnemy = false;
         ClearChar();
-        var renderer1 = ownerSpineAnim == null ? null : ownerSpineAnim?.GetComponent<Renderer>();
-        var rendere2 = ownerSpineAnimArm1 == null ? null : ownerSpineAnimArm1?.GetComponent<Renderer>();
-        var renderer3 = ownerSpineAnimArm2 == null ? null : ownerSpineAnimArm2?.GetComponent<Renderer>();
-        var renderer4 = ownerSpineAnimOther == null ? null : ownerSpineAnimOther?.GetComponent<Renderer>();
-
 
         var col = new Color(1, 1, 1, 0);
         ownerColor = col;
@@ -1730,8 +1720,8 @@ public class MEnemy : MCharacter
             mypack.Add(GetLeftCard().GetCardType());
             mypack.Add(GetRightCard().GetCardType());
 
-            var a = mypack.FindIndex(x => ((int)x + 1) % 3 == (int)pack[0] || ((int)x + 1) % 3 == (int)pack[1]);
-            if (a == -1)
+            var beatingIndex = mypack.FindIndex(x => ((int)x + 1) % 3 == (int)pack[0] || ((int)x + 1) % 3 == (int)pack[1]);
+            if (beatingIndex == -1)
             {
                 skillActiveCount += 2;
                 manaParticle?.ActiveMana(true);
@@ -1746,8 +1736,8 @@ public class MEnemy : MCharacter
         // shows whether the memos are currently swapped.
         skillActiveCount++;
         var memo0 = sculpture0.GetMemoData();
-        var menmo1 = sculpture1.GetMemoData();
-        sculpture0.SetMemoData(menmo1);
+        var memo1 = sculpture1.GetMemoData();
+        sculpture0.SetMemoData(memo1);
         sculpture1.SetMemoData(memo0);
         ExChangePlayerCard(player);
         playerSlot0Type = player.GetSlot(0).GetCardData().GetCardType();
@@ -1891,8 +1881,8 @@ public class MEnemy : MCharacter
         if (StageNum == 2 && skillActiveCount%2 == 1)
         {
             var memo0 = sculpture0.GetMemoData();
-            var menmo1 = sculpture1.GetMemoData();
-            sculpture0.SetMemoData(menmo1);
+            var memo1 = sculpture1.GetMemoData();
+            sculpture0.SetMemoData(memo1);
             sculpture1.SetMemoData(memo0);
         }
     }
